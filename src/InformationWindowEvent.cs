@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class InformationWindowEvent : WindowEvent {
+
+    public override void OnInit() {
+    }
+}

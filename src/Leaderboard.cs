@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using CustomDataTypes;
+using Extensions;
+using ServerActions;
+
+public class Leaderboard {
+	public class LeaderboardItem {
+		public int place;
+		public int previousPlace;
+		public int victoryCounter;
+		public int defeatCounter;
+		public ServerCommon.PlayerInfo info;
+
+		public LeaderboardItem() {
+		}
+
+		public LeaderboardItem( JSON data, int place ) {
+			this.place = place;
+			this.info = new ServerCommon.PlayerInfo( data );
+			int rplace = data.ToInt( "pplace" );
+			this.previousPlace = rplace > 0 ? rplace : place;
+		}
+
+		public LeaderboardItem( ServerCommon.PlayerInfo info, int place, int points, int prevPlace ) {
+			this.place = place;
+			this.info = info;
+			this.info.points = points;
+			this.previousPlace = prevPlace;
+		}
+	}
+
+	private static Cache<string, LeaderboardItem[]> leaderBoardsCache = new Cache<string, LeaderboardItem[]>();
+	private static Cache<string, LeaderboardItem> leaderBoardsCacheMy = new Cache<string, LeaderboardItem>();
+	public enum TopPeriod {
+		AllTime = 0,
+		Day = 1,
+		Week = 2
+	}
+
+	private static Leaderboard.LeaderboardItem lastMyInfo;
+
+	private static Dictionary<string, string> dic1 = new Dictionary<string, string>() {
+		{ "uid", UserInfo.GetDeviceID() },
+		{ "period", "0" },
+		{ "key", string.Empty },
+		{ "league", string.Empty },
+	};
+
+	private static Dictionary<string, string> dic2 = new Dictionary<string, string>();
+
+	public static void GetLeadeboards( string key, Action<Leaderboard.LeaderboardItem[]> onSuccess, Action<Leaderboard.LeaderboardItem> onSuccessMyInfo, Action onError, Leaderboard.TopPeriod period = TopPeriod.AllTime, bool forced = false, bool friendsOnly = false, bool includeSocial = true, int limit = -1 ) {
+		var keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague();
+		if( !forced && !friendsOnly && leaderBoardsCache.HasValidKey( keyWithPeriod ) ) {
+			if( onSuccess != null ) {
+				onSuccess(leaderBoardsCache.GetValue( keyWithPeriod ));
+			}
+			if( onSuccessMyInfo != null ) {
+				onSuccessMyInfo(leaderBoardsCacheMy.GetValue( keyWithPeriod ));
+			}
+			return;
+		}
+		
+		dic1.Clear();
+		dic1.Add( "uid", UserInfo.GetDeviceID() );
+		dic1.Add( "period", ( (int)period ).ToString() );
+		dic1.Add( "key", key );
+		var league = friendsOnly ? "10" : TopsWindowEvent.GetCurrentLeague().ToString();
+		dic1.Add( "league", league );
+		
+		if( friendsOnly ) {
+			dic1.Add( "friend", "1" );
+			dic1.Add( "fcount", limit.ToString() );
+
+			if( includeSocial ) {
+				var friends = ServerCommon.LoadFriends( ServerCommon.FriendInfo.Type.FacebookInGame );
+				var ids = new string[friends.Length];
+				for( int i = 0, imax = friends.Length; i < imax; i++ ) {
+					ids[i] = friends[i].id;
+				}
+				var snq = "[{\"sn" + (int)SceneController.CurrentSocialNet + "\": {\"$in\": " + ME.Network.JSONBuilder.MakeArray( true, ids ) + "}}]";
+				dic1.Add( "sns", snq );
+			}
+		}
+
+		if( !friendsOnly ) {
+			lbRecievedKey = string.Empty;
+			resetWait = true;
+			var kind = "tops";
+			if( period == TopPeriod.Day ) {
+				kind = "daily";
+			} 
+			if( period == TopPeriod.Week ) {
+				kind = "weekly";
+			}		
+			var path = "leaderboard/" + kind + "/" + key + "/" + league;
+			NSController.instance.SendWwwIE( ME.Network.Common.NetworkConstants.Common.CACHE_SERVER + "/" + path, ( res ) => {
+				if( string.IsNullOrEmpty( res ) ) {
+					if( onError != null ) {
+						onError();
+					}
+					return;
+				}
+				var json = new CustomDataTypes.JSON() { serialized = "{\"leaders\":" + res.Trim() + "}" };
+				var data = json.ToArray( "leaders" );
+				ParseLeaderboard( data, key, keyWithPeriod, onSuccess, friendsOnly, limit );
+				lbRecievedKey = keyWithPeriod;
+			}, onError );
+			NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetMyPlace, ( result ) => {
+				var my = result.ToJSON( "my" );
+				Leaderboard.LeaderboardItem li;
+				if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
+					li = Leaderboard.lastMyInfo;
+				} else {
+					var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "points" );
+					Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+				}
+				
+				if( lbRecievedKey != keyWithPeriod ) {
+					NSController.instance.StartCoroutine( WaitLeaderboard( keyWithPeriod, li, onSuccessMyInfo ) );
+				} else {
+					li = FixMyPlace( li, keyWithPeriod );
+					if( onSuccessMyInfo != null ) {
+						onSuccessMyInfo( li );
+					}
+				}
+			}, ( error ) => {
+				if( onError != null ) {
+					onError();
+				}
+			}, dic1, true );
+			
+			return;
+		}
+		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetLeaderboard, ( result ) => {
+			var my = result.ToJSON("my");
+			Leaderboard.LeaderboardItem li;
+			if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
+				li = Leaderboard.lastMyInfo;
+			} else {
+				var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "points" );
+				Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+			}
+			
+			ParseLeaderboard( result.ToArray( "leaders" ), key, keyWithPeriod, onSuccess, friendsOnly, limit, li );
+
+			leaderBoardsCacheMy.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem>( li ) );
+			if( onSuccessMyInfo != null ) {
+				onSuccessMyInfo( li );
+			}
+		}, ( err ) => {
+			if( onError != null ) {
+				onError();
+			}
+		}, dic1, true );
+	}
+
+
+	private static bool resetWait = false;
+	private static System.Collections.IEnumerator WaitLeaderboard( string keyWithPeriod, Leaderboard.LeaderboardItem my, Action<Leaderboard.LeaderboardItem> callback ) {
+		resetWait = false;
+		while( keyWithPeriod != lbRecievedKey ) {
+			if( resetWait ) {
+				yield break;
+			}
+			yield return false;
+		}
+		my = FixMyPlace( my, keyWithPeriod );
+		if( callback != null ) {
+			callback( my );
+		}
+	}
+	private static Leaderboard.LeaderboardItem FixMyPlace( Leaderboard.LeaderboardItem my, string key ) {
+		var leaders = leaderBoardsCache.GetValue( key );
+		if( leaders != null ) {
+			var isIn = false;
+			for( int i = 0, imax = leaders.Length; i < imax; i++ ) {
+				if( leaders[i].info.uid == my.info.uid ) {
+					my.info.points = leaders[i].info.points;
+					my.place = i + 1;
+					isIn = true;
+					break;
+				}
+			}
+			
+			if( !isIn && leaders.Length < 100 && my.place <= leaders.Length ) {
+				my.place = leaders.Length + 1;
+			}
+		}
+		leaderBoardsCacheMy.AddValue( key, new CacheItem<Leaderboard.LeaderboardItem>( my ) );
+		return my;
+	}
+	private static string lbRecievedKey = string.Empty;
+	private static void ParseLeaderboard( CustomDataTypes.JSON[] data, string key, string keyWithPeriod, Action<Leaderboard.LeaderboardItem[]> onSuccess, bool friendsOnly, int limit, Leaderboard.LeaderboardItem my = null ) {
+		int count = data.Length;
+		var leaders = new Leaderboard.LeaderboardItem[ count ];
+		for( int i = 0; i < count; i++ ) {
+			leaders[ i ] = new Leaderboard.LeaderboardItem( data[ i ], i + 1 );
+		}
+
+		leaderBoardsCache.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem[]>( leaders ) );
+		
+		if( my != null && friendsOnly && my.info.points > 0 ) {
+			var isIn = false;
+			foreach( var v in leaders ) {
+				if( v.info.uid == my.info.uid ) {
+					isIn = true;
+					break;
+				}
+			}
+			
+			if( !isIn ) {
+				if( leaders.Length < limit ) {
+					System.Array.Resize( ref leaders, leaders.Length + 1 );
+				}
+				leaders[leaders.Length - 1] = my;
+			}
+		}
+
+		if( onSuccess != null ) {
+			onSuccess( leaders );
+		}
+	}
+
+	public static void PostResults( string key, int points, bool meWon, int league ) {
+		dic2.Clear();
+		dic2.Add( "uid", UserInfo.GetDeviceID().Trim() );
+        dic2.Add( "key", key.Trim() );
+		dic2.Add( "win", meWon ? "1" : "0" );
+		dic2.Add( "points", points.ToString() );
+		dic2.Add( "league", league.ToString() );
+
+		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.PostTopResults, ( r ) => {
+			var pds = System.Enum.GetValues( typeof(TopPeriod) );
+			Leaderboard.lastMyInfo = null;
+			foreach( TopPeriod pd in pds ) {
+				string keyWithPeriod = key + "." + ( (int)pd ) + "." + TopsWindowEvent.GetCurrentLeague();
+				leaderBoardsCache.ResetByKey( key );
+				leaderBoardsCacheMy.ResetByKey( key );
+			}
+		}, ( err ) => {
+			global::SendagainManager.Add(err);
+		}, dic2 , true);
+	}
+
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+public class LifesWindowModule : WindowModule {
+
+	public UILabel lifes;
+
+	#region public
+
+	public override void OnEnable() {
+		
+		base.OnEnable();
+		
+		RaceController.onStart += OnStart;
+		RaceController.onRestart += OnRestart;
+
+	}
+
+	public override void OnDisable() {
+		
+		base.OnDisable();
+		
+		RaceController.onStart -= OnStart;
+		RaceController.onRestart -= OnRestart;
+
+	}
+
+	public override void OnInit() {
+		
+		this.UpdateLifes();
+		
+	}
+	
+	void OnStart() {
+		
+		this.UpdateLifes();
+		
+	}
+
+	void OnRestart() {
+		
+		this.UpdateLifes();
+		
+	}
+
+	public void UpdateLifes() {
+		
+		int maxTry = RaceController.GetCurrentRaceTry();
+		
+		int maxLifes = Cars.GetBonusLifes();
+		int lifes = maxLifes - maxTry;
+		if (lifes < 0) lifes = 0;
+
+		this.lifes.text = lifes + "/" + maxLifes;
+		
+	}
+	
+	#endregion
+
+}

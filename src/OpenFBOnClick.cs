@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OpenFBOnClick : MonoBehaviourExt {
+
+    public void OnClick() {
+        Application.OpenURL("http://facebook.com/roadsmash");
+    }
+
+}

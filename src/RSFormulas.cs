@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class RSFormulas
+{
+    public static int GetCashFromPoints(int points)
+    {
+        return Mathf.FloorToInt(points / 20f);
+    }
+}

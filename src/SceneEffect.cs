@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class SceneEffect : MonoBehaviourExt
+{
+	public ParticleSystem mainParticleSystem;
+	public ParticleSystem cameraParticleSystem;
+
+	private float settingsQuality;
+	private float density;
+	private int maxParticles;
+	private int cameraParticleSystemMaxParticles;
+
+	public void OnEnable()
+	{
+		this.Init();
+		Settings.onVisualEffectsChanged += this.OnChanged;
+	}
+
+	public void OnDisable()
+	{
+		Settings.onVisualEffectsChanged -= this.OnChanged;
+	}
+
+	private void Init()
+	{
+		this.maxParticles = this.mainParticleSystem.maxParticles;
+		if (this.cameraParticleSystem != null) this.cameraParticleSystemMaxParticles = this.cameraParticleSystem.maxParticles;
+	}
+
+	private void OnChanged(float value)
+	{
+		this.settingsQuality = value;
+		this.SetDensity_INTERNAL(this.density * this.settingsQuality);
+	}
+
+	public void SetDensity(float density)
+	{
+		this.density = density;
+		this.settingsQuality = Settings.GetVisualEffects();
+		this.SetDensity_INTERNAL(this.density * this.settingsQuality);
+	}
+
+	private void SetDensity_INTERNAL(float density)
+	{
+		var mp = this.maxParticles * density;
+		this.mainParticleSystem.maxParticles = Mathf.RoundToInt(mp);
+		this.mainParticleSystem.emissionRate = mp;
+		if (this.cameraParticleSystem != null)
+		{
+			mp = this.cameraParticleSystemMaxParticles * density;
+			this.cameraParticleSystem.maxParticles = Mathf.RoundToInt(mp);
+			this.cameraParticleSystem.emissionRate = mp;
+		}
+	}
+
+	public void SetColors(Color mainColor, Color screenColor)
+	{
+		this.mainParticleSystem.startColor = mainColor;
+		if (this.cameraParticleSystem != null) this.cameraParticleSystem.startColor = screenColor;
+	}
+
+	public void Destroy()
+	{
+		GameObject.Destroy(this.gameObject);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShowFriendsOnClick : MonoBehaviourExt {
+
+    public void OnClick() {
+        WindowsExt.ShowFriends();
+    }
+
+}

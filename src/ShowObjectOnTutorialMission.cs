@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShowObjectOnTutorialMission : MonoBehaviour
+{
+    public void OnEnable()
+	{
+			gameObject.SetActive(RaceController.IsStarted() && Missions.itemInfo != null && Missions.itemInfo.tutorialSettings);
+	}
+}

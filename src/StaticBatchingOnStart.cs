@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StaticBatchingOnStart : MonoBehaviour {
+
+    void Start() {
+
+        StaticBatching.Batch(this.gameObject);
+        
+    }
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TipInfo : ScriptableObject
+{
+    public string text;
+
+    public string GetText()
+    {
+        return Localization.Localize(text);
+    }
+}
