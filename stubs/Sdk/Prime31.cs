@@ -1,0 +1,96 @@
+// Stands in for the Prime31 Android plugins (Etcetera, Twitter) and Prime31.Json (by Newtonsoft.Json): no camera, album or Twitter account on this machine.
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public static class EtceteraAndroid
+{
+    public static void showSMSComposer(string body)
+    {
+    }
+
+    public static void promptToTakePhoto(string name)
+    {
+        SdkDispatcher.Post(() => EtceteraAndroidManager.photoChooserCancelledEvent?.Invoke());
+    }
+
+    public static void promptForPictureFromAlbum(string name)
+    {
+        SdkDispatcher.Post(() => EtceteraAndroidManager.albumChooserCancelledEvent?.Invoke());
+    }
+
+    public static Texture2D textureFromFileAtPath(string path)
+    {
+        if (!File.Exists(path))
+        {
+            return null;
+        }
+        var texture = new Texture2D(1, 1);
+        texture.LoadImage(File.ReadAllBytes(path));
+        return texture;
+    }
+
+    public static void scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData, int requestCode)
+    {
+    }
+
+    public static void cancelAllNotifications()
+    {
+    }
+}
+
+public static class EtceteraAndroidManager
+{
+    public static Action<string> photoChooserSucceededEvent;
+    public static Action photoChooserCancelledEvent;
+    public static Action<string> albumChooserSucceededEvent;
+    public static Action albumChooserCancelledEvent;
+}
+
+public static class TwitterAndroid
+{
+    public static void init(string consumerKey, string consumerSecret)
+    {
+    }
+
+    public static bool isLoggedIn()
+    {
+        return false;
+    }
+
+    public static void showLoginDialog()
+    {
+        SdkDispatcher.Post(() => TwitterManager.loginFailedEvent?.Invoke("no Twitter account"));
+    }
+
+    public static void postStatusUpdate(string status)
+    {
+    }
+
+    public static void postStatusUpdate(string status, byte[] image)
+    {
+    }
+
+    public static void performRequest(string methodType, string path, System.Collections.Generic.Dictionary<string, string> parameters)
+    {
+    }
+}
+
+public static class TwitterManager
+{
+    public static Action<string> loginSucceededEvent;
+    public static Action<string> loginFailedEvent;
+    public static Action<object> requestDidFinishEvent;
+}
+
+namespace Prime31
+{
+    public static class Json
+    {
+        public static string encode(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+    }
+}
