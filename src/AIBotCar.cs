@@ -1,4 +1,5 @@
 using ME;
+using com.welretec.ProtectorPursuit;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ public class CarViewOffroadEffect : MonoBehaviour
 {
     public VFX leftVfx;
     public VFX rightVfx;
-    public CarView carView;
+    public CarViewGarage carView;
     private Car car;
     private float wheelShift;
     public float wheelWidth = 0.5f;
@@ -31,7 +31,7 @@ public class CarViewOffroadEffect : MonoBehaviour
     {
         car = carView.car;
 
-        System.Collections.Generic.IEnumerable<CarViewGarage.Wheel> wheels = carView.GetWheels();
+        System.Collections.Generic.IEnumerable<CarViewGarage.Wheel> wheels = carView.wheels;
         if (wheels == null) return;
         GameObject wheel = wheels.First().currentWheel;
         if (wheel == null) return;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ServerCommon;
+using static ServerCommon;
 
 public static class Career {
 

@@ -162,8 +162,7 @@ public class CareerController : MonoBehaviourExt {
             value += 1;
             PlayerPrefs.SetInt(saveKey, value);
 
-            Services.AdsSdkController.Show(
-                () => RaceController.StartRace(RaceController.RaceType.Career),
+            Services.AdsSdkController.ShowBanner(
                 () => RaceController.StartRace(RaceController.RaceType.Career)
             );
 

@@ -100,7 +100,7 @@ public class Cars : MonoBehaviourExt
         return info.id;
     }
 
-    public static CarViewGarage CreateInstance(int carId, int vinylId, int colorId, int wheelsId, int neonId)
+    public static CarViewGarage CreateInstance(int carId, int vinylId = 0, int colorId = 0, int wheelsId = 0, int neonId = 0)
     {
         var info = GetCar(carId);
         var carView = GameObject.Instantiate(info.GetCarView()) as CarViewGarage;

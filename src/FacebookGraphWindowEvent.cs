@@ -5,8 +5,9 @@ using System.Linq;
 
 using UnityEngine;
 
-using ME.SocialService;
-using ServerCommon;
+using ME;
+using static ME.SocialService;
+using static ServerCommon;
 
 public class FacebookGraphWindowEvent : WindowEvent
 {

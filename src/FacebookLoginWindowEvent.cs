@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using ME.SocialService;
+using ME;
 
 public class FacebookLoginWindowEvent : WindowEvent
 {

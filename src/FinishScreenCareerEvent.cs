@@ -50,7 +50,7 @@ public class FinishScreenCareerEvent : WindowEvent
 			++current;
 
 			PlayerPrefs.SetInt(key, current);
-			Services.AdsSdkController.Show();
+			Services.AdsSdkController.ShowBanner();
 		}
 	}
 

@@ -85,7 +85,7 @@ public class FinishScreenEvent : WindowEvent
 			++current;
 
 			PlayerPrefs.SetInt(key, current);
-			Services.AdsSdkController.Show();
+			Services.AdsSdkController.ShowBanner();
 		}
 	}
 

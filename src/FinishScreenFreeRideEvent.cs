@@ -70,7 +70,7 @@ public class FinishScreenFreeRideEvent : WindowEvent
 			++current;
 
 			PlayerPrefs.SetInt(key, current);
-			Services.AdsSdkController.Show();
+			Services.AdsSdkController.ShowBanner();
 		}
 	}
 

@@ -53,7 +53,7 @@ public class GridItemMissionItemTask : MonoBehaviourExt {
                 var inst = GameObject.Instantiate<ComboListItemIcon>(this.comboSource);
                 inst.SetParent(this.comboGrid.transform);
                 inst.name = "Item" + (++counter).ToString("0000");
-                inst.Init(text1, useCombo: true, showAsEnabled: true);
+                inst.Init(text1, true, true);
                 this.comboGrid.AddGridItem(inst.transform);
 
             }

@@ -796,7 +796,7 @@ public class HUDTrickController : MonoBehaviourExt
     {
       return;
     }
-    if (item.type == CombosInfo.Type.single)
+    if (item.type == CombosInfo.Item.Type.Once)
     {
       if (item.GetPoints() > 0)
       {
@@ -825,7 +825,7 @@ public class HUDTrickController : MonoBehaviourExt
     {
       return;
     }
-    if (item.type == CombosInfo.Type.single)
+    if (item.type == CombosInfo.Item.Type.Once)
     {
       return;
     }
@@ -880,7 +880,7 @@ public class HUDTrickController : MonoBehaviourExt
     {
       return;
     }
-    if (item.type == CombosInfo.Type.single)
+    if (item.type == CombosInfo.Item.Type.Once)
     {
       return;
     }

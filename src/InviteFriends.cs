@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using ServerCommon;
+using static ServerCommon;
 
 public class InviteFriends : MonoBehaviourExt
 {

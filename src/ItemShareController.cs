@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ServerCommon;
+using static ServerCommon;
 
 public class ItemShareController : MonoBehaviourExt
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using ServerCommon;
+using static ServerCommon;
 
 public class Main : MonoBehaviourExt
 {

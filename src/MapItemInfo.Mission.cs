@@ -24,7 +24,7 @@ public partial class MapItemInfo
 			return item;
 		}
 
-		public bool IsCompleted(int complexity, int stars)
+		public bool IsCompleted(int complexity = 0, int stars = 1)
 		{
 			bool completed = false;
 			switch(complexity)

@@ -3,7 +3,7 @@ using System.Linq;
 
 using UnityEngine;
 
-using ServerCommon;
+using static ServerCommon;
 
 public class Maps : MonoBehaviourExt
 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using ServerCommon;
+using static ServerCommon;
 
 
 public class Missions : MonoBehaviourExt
@@ -143,7 +143,8 @@ public class Missions : MonoBehaviourExt
             ProfileStatistic.AddValue(ProfileStatisticInfo.Key.CampaignRaceSuccessCount, 1);
 
             ME.SocialService.SubmitScore(RaceController.RaceType.Missions, mapInfo.id, results.points);
-            Leaderboard.PostResults(TopsController.GetKey(RaceController.RaceType.Missions, mapInfo.id, itemInfo.id), results.points);
+            var topsKey = TopsController.GetKey(RaceController.RaceType.Missions, mapInfo.id, itemInfo.id);
+            Leaderboard.PostResults(topsKey, results.points, true, UserData.GetTopsLeagueIndex(topsKey));
         }
         else if (endType == RaceController.EndType.MissionFailed)
         {

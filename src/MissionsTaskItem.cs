@@ -149,7 +149,7 @@ public class MissionsTaskItem : MonoBehaviourExt
 		else 
 		{
 			var info = Combo.GetIdInfo(this.taskInfo.id);
-			if (info == null || info.type != CombosInfo.Item.Type.Action) return;
+			if (info == null || info.type != CombosInfo.Item.Type.Once) return;
 
 			this.taskInfo.AddProgress(count);
 		}
@@ -173,7 +173,7 @@ public class MissionsTaskItem : MonoBehaviourExt
 	public bool RegisterTimeStart()
 	{
 		var info = Combo.GetIdInfo(this.taskInfo.id);
-		if (info.type == CombosInfo.Item.Type.Action) return false;
+		if (info.type == CombosInfo.Item.Type.Once) return false;
 
 		this.timeStarted = true;
 		this.startTime = Time.time - this.allTime;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ServerCommon;
+using static ServerCommon;
 
 public class MultiplayerUserCar : MonoBehaviourExt 
 {

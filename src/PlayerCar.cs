@@ -51,7 +51,7 @@ public class PlayerCar : MonoBehaviour
     {
         var info = Combo.GetIdInfo(id);
         if (info == null) return;
-        if (info.type != CombosInfo.Type.SpeedChangeByNumber)
+        if (info.type != CombosInfo.Item.Type.Once)
         {
             RegisterId_INTERNAL(info);
         }
@@ -62,7 +62,7 @@ public class PlayerCar : MonoBehaviour
         var info = Combo.GetIdInfo(id);
         if (info == null) return;
 
-        if (info.type == CombosInfo.Type.SpeedChangeByNumber)
+        if (info.type == CombosInfo.Item.Type.Once)
         {
             RegisterId_INTERNAL(info);
         }

@@ -162,7 +162,7 @@ public class ProfileStatistic : MonoBehaviourExt
         return instance.info.items;
     }
 
-    public static void AddValue(ProfileStatisticInfo.Key key, int value)
+    public static void AddValue(ProfileStatisticInfo.Key key, int value = 1)
     {
         foreach(var item in instance.info.items)
         {

@@ -9,7 +9,8 @@ public class RaceController : MonoBehaviourExt {
 		MissionSuccess,
 		MissionFailed,
 		SuccessFreeRideOrMultiplayer,
-		MultiplayerDisconnected
+		MultiplayerDisconnected,
+		TimeOut
 	}
 
 	public enum RaceType {
@@ -897,7 +898,7 @@ public class RaceController : MonoBehaviourExt {
 	}
 
 	private IEnumerator EndRace_INTERNAL(EndType endType) {
-		Services.AdsSdkController.PrepareFullscreen();
+		Services.AdsSdkController.PrepareFullScreen();
 
 		yield return Resources.UnloadUnusedAssets();
 

@@ -111,7 +111,7 @@ public class ShopGridItems : GridController {
 
             this.shopWindow.OnBuy();
             
-        }, onCancel: () => {
+        }, onFail: () => {
             
             this.shopWindow.OnCancel();
             

@@ -46,6 +46,7 @@ public class TaskInfo : TaskBase
     public RespawnType canRespawn;
     public enum RespawnType
     {
+        None = -0x01,
         GoldAndFree = 0x00,
         FreeOnly = 0x01,
         NoRespawn = 0x02,

@@ -1,5 +1,5 @@
-using Leaderboard;
-using ServerCommon;
+using static Leaderboard;
+using static ServerCommon;
 using UnityEngine;
 
 public class TopsExamWindowEvent : WindowEvent

@@ -1,4 +1,4 @@
-using Leaderboard;
+using static Leaderboard;
 using UnityEngine;
 
 public class TopsWindowEvent : WindowEvent

@@ -1018,8 +1018,8 @@ namespace ME
 								photoUrl = data.ToString("url");
 						}
 						var item = Bots.GetRandomItem();
-						var ct = item.avatar;
-						var playerInfo = new ServerCommon.PlayerInfo(name, ct, ServerCommon.Player.Mech.Attack, int.MaxValue, 0, 0, 0, 0, false);
+						var ct = item.GetAvatarSmall();
+						var playerInfo = new ServerCommon.PlayerInfo(name, ct, Cars.GetRandomId(), 0, 0, 0, 0, 0, false);
 						var friend = new ServerCommon.FriendInfo();
 						friend.info = playerInfo;
 						friend.type = appInstalled ? ServerCommon.FriendInfo.Type.FacebookInGame : ServerCommon.FriendInfo.Type.FacebookOther;

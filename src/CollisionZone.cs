@@ -1,0 +1,7 @@
+// Where a car was hit
+public enum CollisionZone
+{
+    Front,
+    Back,
+    Side
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+// One of the current car's vinyls in the garage tab.
+public class GridItemVinyl : GarageGridItem<VinylsInfo.Item>
+{
+    public override int GetId()
+    {
+        return info.id;
+    }
+
+    protected override Cost GetCost()
+    {
+        return info.cost;
+    }
+
+    protected override void Show()
+    {
+        UITexture.SetTexture(icon, info.GetIcon());
+    }
+}
