@@ -7,7 +7,6 @@ public class GameUIWindowEvent : WindowEvent
     public OpponentPanel opponentPanel;
     public GameObject bossContainer;
     public UISprite bossLifes;
-    public GameObject skipTutorialButton;
 
     bool opponentRegistered;
 
@@ -38,18 +37,8 @@ public class GameUIWindowEvent : WindowEvent
         opponentRegistered = true;
     }
 
-    public void SkipTutorial()
-    {
-        if (currentTaskInfo != null)
-        {
-            currentTaskInfo.SetProgress(currentTaskInfo.neededCount);
-        }
-    }
-
     public void Update()
     {
-        if (skipTutorialButton != null) skipTutorialButton.SetActive(currentTaskInfo != null);
-
         if (opponentRegistered == false || bossContainer == null) return;
 
         var car = TrafficGenerator.GetOpponentCar();
