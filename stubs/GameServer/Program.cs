@@ -1,13 +1,27 @@
-// Stand-in for Road Smash's game server: a console program on 127.0.0.1 (filled in by the game-server issue).
+// Stand-in for Road Smash's game server: the console program; usage: GameServer [port] [--state FILE] [--news FILE]
 using System;
+using System.Threading;
 
-namespace GameServer
+namespace GameServer;
+
+public static class Program
 {
-	public static class Program
-	{
-		public static void Main(string[] args)
-		{
-			Console.WriteLine("GameServer stand-in");
-		}
-	}
+    public static void Main(string[] args)
+    {
+        int port = 0;
+        string stateFile = null;
+        string newsFile = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--state" && i + 1 < args.Length) stateFile = args[++i];
+            else if (args[i] == "--news" && i + 1 < args.Length) newsFile = args[++i];
+            else int.TryParse(args[i], out port);
+        }
+
+        Server.Log = Console.WriteLine;
+        port = Server.Start(port, stateFile, newsFile);
+        Console.WriteLine("GameServer listening on http://127.0.0.1:" + port);
+
+        Thread.Sleep(Timeout.Infinite);
+    }
 }
