@@ -679,7 +679,7 @@ public class NSController : MonoBehaviour
     
     private static void wThread()
     {
-        while(true)
+        while(webThread == Thread.CurrentThread)
         {
             if(requestCallback == null && requests.Count > 0)
             {
@@ -1129,8 +1129,7 @@ public class NSController : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        if (webThread != null)
-            webThread.Abort();
+        // .NET has no Thread.Abort: the worker ends when it is no longer the current one
         webThread = null;
     }
 

@@ -74,9 +74,11 @@ namespace UnityEngine
 				var json = JObject.Parse(File.ReadAllText(file));
 				if (json["$type"] != null)
 				{
-					var asset = Blank(FindType((string)json["$type"], typeof(Object)), Path.GetFileName(path));
+					var type = FindType((string)json["$type"], typeof(Object));
+					var asset = type == typeof(TextAsset) ? new TextAsset(json["text"] is JArray lines ? string.Join("\n", lines) : (string)json["text"]) { name = Path.GetFileName(path) } : Blank(type, Path.GetFileName(path));
 					cache[path] = asset;
-					Populate(asset, json, null);
+					if (!(asset is TextAsset)) Populate(asset, json, null);
+					FillSerializable(asset, 0);
 					return asset;
 				}
 				var prefab = new Prefab();
@@ -217,9 +219,36 @@ namespace UnityEngine
 			throw new FormatException("$ref to a " + type.Name);
 		}
 
+		// Unity's serializer never leaves a string, array, list or [Serializable] object field null
+		static void FillSerializable(object target, int depth)
+		{
+			if (depth > 7) return;
+			foreach (var f in Serialization.Fields(target.GetType()))
+			{
+				var ft = f.FieldType;
+				if (typeof(Object).IsAssignableFrom(ft) || ft.IsValueType) continue;
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+				var value = f.GetValue(target);
+				if (value == null)
+				{
+					if (ft == typeof(string)) value = "";
+					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+					else if (ft.IsClass) value = Serialization.CreateInstance(ft);
+					else continue;
+					f.SetValue(target, value);
+				}
+				if (value is IList list)
+				{
+					foreach (var item in list) if (item != null && !(item is Object) && !(item is string) && !item.GetType().IsPrimitive) FillSerializable(item, depth + 1);
+				}
+				else if (!(value is string)) FillSerializable(value, depth + 1);
+			}
+		}
+
 		static void FillPlaceholders(Component component, int depth)
 		{
 			if (depth > placeholderDepth) return;
+			FillSerializable(component, 0);
 			foreach (var f in Serialization.Fields(component.GetType()))
 			{
 				var ft = f.FieldType;

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests take turns
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RoadSmash.Tests
+{
+    // The start as a player meets it: the player program's own boot, the garage, quitting and starting again
+    public class StartTests
+    {
+        static string NewDataFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        static void Start(string dataFolder)
+        {
+            Environment.SetEnvironmentVariable("ROADSMASH_DATA", dataFolder);
+            Engine.Reset();
+            Player.Boot.Start();
+            Assert.Contains("[Loader]", Player.Boot.Screen());
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+        }
+
+        [Fact]
+        public void FirstStartGrantsTheNewUserGiftsAndOpensTheGarage()
+        {
+            Start(NewDataFolder());
+
+            Assert.True(NSController.instance.IsInited());
+            Assert.NotNull(Main.GetGameInstance());
+            Assert.Equal(1, UserData.GetStartCount());
+            Assert.Equal(1, UserData.GetCurrentCar());
+            Assert.True(Cars.IsBought(1));
+            Assert.Equal(3000, UserData.GetCash());
+            Assert.Equal(16, UserData.GetGold());
+            Assert.Equal(10, UserData.GetFuel());
+            Assert.Equal(10, Fuel.GetFuelMax());
+
+            Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
+            Assert.NotNull(Windows.GetWindow(Windows.Type.NewUser));
+            string screen = Player.Boot.Screen();
+            Assert.Contains("cash: 3000", screen);
+            Assert.Contains("fuel: 10/10", screen);
+        }
+
+        [Fact]
+        public void SecondStartKeepsTheProgress()
+        {
+            string dataFolder = NewDataFolder();
+            Start(dataFolder);
+            Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
+            Player.Boot.Command("send NewUserWindowEvent.OnSaveUserInfo");
+            Player.Boot.Command("wait 6");
+            Player.Boot.Command("key Escape");
+            Assert.NotNull(Windows.GetWindow(Windows.Type.QuitMessage));
+            Player.Boot.Command("send MessageWindowEvent.OnYes");
+            Assert.True(Engine.quitRequested);
+
+            Start(dataFolder);
+
+            Assert.Equal(2, UserData.GetStartCount());
+            Assert.Equal("Alex", UserData.GetUserName());
+            Assert.Equal(1, UserData.GetCurrentCar());
+            Assert.Equal(3000, UserData.GetCash());
+            Assert.Equal(16, UserData.GetGold());
+            Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
+            Assert.Null(Windows.GetWindow(Windows.Type.NewUser));
+        }
+    }
+}
