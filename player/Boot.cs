@@ -88,13 +88,23 @@ namespace Player
                 case "send": Send(arg); break;
                 case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                 case "steer": Steer(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-                case "wait": Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return Screen();
+                case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return Screen();
                 case "show": return Screen();
                 case "quit": Engine.Quit(); return string.Empty;
                 default: return "unknown command: " + parts[0] + "\n";
             }
             Engine.Run(1f);
             return Engine.quitRequested ? string.Empty : Screen();
+        }
+
+        // Game time, with a moment of real time each frame: the server answers on NSController's own thread
+        static void Wait(float seconds)
+        {
+            for (float t = 0f; t < seconds && !Engine.quitRequested; t += Engine.frameTime)
+            {
+                Engine.Step(1);
+                Thread.Sleep(2);
+            }
         }
 
         // The open windows, bottom first, with the text of their active labels
@@ -166,11 +176,13 @@ namespace Player
             for (Type t = target.GetType(); method == null && t != null; t = t.BaseType)
             {
                 method = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+                    .Where(m => m.Name == methodName && m.GetParameters().Length >= (parts.Length > 1 ? 1 : 0) && m.GetParameters().Count(p => !p.IsOptional) <= (parts.Length > 1 ? 1 : 0))
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
             }
             if (method == null) throw new ArgumentException(typeName + " has no " + methodName);
 
-            object[] args = parts.Length > 1 ? new[] { Convert(parts[1].Trim(), method.GetParameters()[0].ParameterType) } : null;
+            // parameters left out take their defaults
+            object[] args = method.GetParameters().Select((p, i) => i == 0 && parts.Length > 1 ? Convert(parts[1].Trim(), p.ParameterType) : p.DefaultValue).ToArray();
             object result = method.Invoke(target, args);
             if (result is System.Collections.IEnumerator routine) target.StartCoroutine(routine);
         }

@@ -21,6 +21,7 @@ public class CarTurnListener : MonoBehaviour
     void Update()
     {
         RoadBlock rB = playerCar.roadBlock;
+        if (rB == null) return;
         Quaternion q = rB.CalculateRotationByDistance(playerCar.distance + epsilon);
         float dist = Vector3.Dot(q * Vector3.left, playerCar.transform.forward);
 

@@ -32,6 +32,7 @@ public static class InviteCode
     {
         GoogleAnalytics.SocialEvents.OnEnterInviteCode(UserData.GetInviteCode());
         UserData.UseInviteCode();
+        GetAward();
     }
 
     public static void GetAward()

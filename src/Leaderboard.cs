@@ -235,8 +235,8 @@ public class Leaderboard {
 			Leaderboard.lastMyInfo = null;
 			foreach( TopPeriod pd in pds ) {
 				string keyWithPeriod = key + "." + ( (int)pd ) + "." + TopsWindowEvent.GetCurrentLeague();
-				leaderBoardsCache.ResetByKey( key );
-				leaderBoardsCacheMy.ResetByKey( key );
+				leaderBoardsCache.ResetByKey( keyWithPeriod );
+				leaderBoardsCacheMy.ResetByKey( keyWithPeriod );
 			}
 		}, ( err ) => {
 			global::SendagainManager.Add(err);

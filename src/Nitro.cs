@@ -132,6 +132,7 @@ public class Nitro : MonoBehaviourExt
         if (state == State.Pressed)
         {
             GameEventsController.RegisterTimeStart(TaskInfo.Id.Nitro);
+            PlayerCar.GetCar().EnableNitro();
             if (onStart != null)
             {
                 onStart();
@@ -140,6 +141,7 @@ public class Nitro : MonoBehaviourExt
         else
         {
             GameEventsController.RegisterTimeEnd(TaskInfo.Id.Nitro);
+            PlayerCar.GetCar().DisableNitro();
             if (onEnd != null)
             {
                 onEnd();

@@ -71,7 +71,8 @@ public class ObjectPool : MonoBehaviour
         }
     }
 
-    // A free instance of prefab; when there is none, a new one if create is set, else null
+    // A free instance of prefab; when there is none, a new one if create is set, else null.
+    // Without create the instance stays inactive: the caller places it and then activates it (RoadBlockSpawner)
     public T Instantiate<T>(T prefab, bool create) where T : Component
     {
         if (prefab == null) return null;
@@ -82,7 +83,8 @@ public class ObjectPool : MonoBehaviour
             {
                 var component = item.instance.GetComponent<T>();
                 if (component == null) continue;
-                Take(item);
+                item.busy = true;
+                if (create) item.instance.SetActive(true);
                 return component;
             }
         }

@@ -24,6 +24,8 @@ public class PlayerCar : MonoBehaviour
         GlobalEvents.OnPlayerCarSpawn.Register(this, OnPlayerCarSpawn);
         GlobalEvents.OnGameRestart.Register(this, OnGameRestart);
 
+        InputController.onInputUpdate += OnInputUpdate;
+
         RaceController.onEnd += OnEndRace;
 
         GameEventsController.onRegisterId += OnRegisterId;
@@ -96,6 +98,13 @@ public class PlayerCar : MonoBehaviour
 
     void OnEndRace()
     {
+    }
+
+    // the wheel and the tilt give -1..1; Car.Turn takes 0..1 with 0.5 straight ahead
+    void OnInputUpdate(float value)
+    {
+        if (car != null)
+            car.Turn(value * 0.5f + 0.5f);
     }
 
     void OnGameRestart()

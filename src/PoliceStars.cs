@@ -147,7 +147,7 @@ public class PoliceStars : MonoBehaviourExt
             if (oldStarIndex < currentStarsIndex)
             {
                 if (onFilledStar != null)
-                    onFilledStar(oldStarIndex);
+                    onFilledStar(currentStarsIndex);
             }
 
             oldStarIndex = currentStarsIndex;

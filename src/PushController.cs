@@ -23,17 +23,26 @@ public class PushController : MonoBehaviourExt
 
     public void OnLoaded()
     {
-        UpdateFuelPush(UserData.GetFuel(), Fuel.GetFuelMax());
-        
         PushService.Local.CancelAllNotifications();
 
         foreach(var notification in instance.info.onStartNotifications)
         {
             PushService.Local.Register(notification);
         }
+
+        UpdateFuelPush(UserData.GetFuel(), Fuel.GetFuelMax());
     }
 
+    // the tank is full after one respawn time a missing unit
     public static void UpdateFuelPush(int current, int max)
     {
+        if (current < max)
+        {
+            PushService.Local.RegisterSeconds((max - current) * Fuel.GetRespawnTime(), instance.info.fuelNotification);
+        }
+        else
+        {
+            PushService.Local.Cancel(instance.info.fuelNotification.id);
+        }
     }
 }

@@ -160,7 +160,7 @@ public class PushService : MonoBehaviourExt
 
         public void Destroy()
         {
-            
+            EtceteraAndroid.cancelNotification(id);
         }
     }
 
@@ -177,6 +177,12 @@ public class PushService : MonoBehaviourExt
             EtceteraAndroid.cancelAllNotifications();
 
             notifications.StopAll();
+            Save();
+        }
+
+        public static void Cancel(int id)
+        {
+            notifications.Stop(id);
             Save();
         }
 
@@ -254,7 +260,7 @@ public class PushService : MonoBehaviourExt
          */
         static void Register_INTERNAL(PushService.Notification notification)
         {
-            EtceteraAndroid.scheduleNotification(notification.GetSecondsFromNow(), Localization.Localize(notification.title), Localization.Localize(notification.text), Localization.Localize(notification.text), string.Empty, -1);
+            EtceteraAndroid.scheduleNotification(notification.GetSecondsFromNow(), Localization.Localize(notification.title), Localization.Localize(notification.text), Localization.Localize(notification.text), string.Empty, notification.id);
 
             notifications.Add(notification);
             Save();

@@ -82,7 +82,7 @@ public class RoadBlockSpawner : MonoBehaviour {
             obj.requireNext             = prefab.requireNext;
         });
         Destroy(proto.gameObject);
-        onProgressReport.Invoke(index++ / totalCount);
+        onProgressReport.Invoke(++index / totalCount);
     }
 
     private IEnumerator LoadCurrentRoadBlocks(System.Action<float> onProgressReport) {

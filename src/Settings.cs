@@ -126,7 +126,7 @@ public class Settings : MonoBehaviourExt {
     }
 
     public static bool IsShowDialogs() {
-        return true;
+        return PlayerPrefs.GetInt("Settings.ShowDialogs", 0) == 1;
     }
     public static void SetShowDialogs(bool state) {
         PlayerPrefs.SetInt("Settings.ShowDialogs", (state == true ? 1 : 0));

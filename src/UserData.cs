@@ -1458,6 +1458,9 @@ public class UserData : MonoBehaviourExt
 	
 	private static void SetDirty()
 	{
+		if (NSController.instance == null) return;
+		NSController.instance.StartBlock();
+		NSController.instance.EndBlock();
 	}
 	
 	[System.Serializable()]

@@ -78,6 +78,10 @@ public class UserObserver : MonoBehaviourExt
 		{
 			this.badge.gameObject.SetActive(false);
 		}
+		else
+		{
+			this.badge.gameObject.SetActive(true);
+		}
 	}
 
 	private IEnumerator UpdateCountYield()

@@ -9,7 +9,7 @@ public class WindowEvent : MonoBehaviourExt
 
     public Window GetWindow()
     {
-        if (window == null) window = Window.Of(transform);
+        if ((object)window == null) window = Window.Of(transform);
         return window;
     }
 

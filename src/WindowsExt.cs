@@ -139,8 +139,9 @@ public static class WindowsExt
             return null;
         }
 
+        // shown before it opens: its awards change the money, which asks the dialogs again
+        dialog.RegisterShown();
         Window window = Windows.Show(Windows.Type.Dialog, dialog);
-        if (window != null) dialog.RegisterShown();
         RegisterPause(window, pause, onClose);
         return window;
     }

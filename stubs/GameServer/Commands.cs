@@ -78,6 +78,7 @@ public static partial class Server
     {
         Account acc = state.ByUid(uid);
         var setter = req["setter"] as JsonObject ?? new JsonObject();
+        bool joined = false;
         foreach (KeyValuePair<string, JsonNode> sn in setter)
         {
             string id = S(sn.Value);
@@ -86,6 +87,7 @@ public static partial class Server
             if (acc != null) acc.uids.Remove(uid);
             owner.uids.Add(uid);
             acc = owner;
+            joined = true;
         }
         if (acc == null) acc = state.Create(uid, now);
         foreach (KeyValuePair<string, JsonNode> sn in setter)
@@ -97,8 +99,8 @@ public static partial class Server
         data["userId"] = acc.id;
         data["invite"] = acc.invite;
         data["collected"] = acc.collected;
-        // A device that has never synced (dsync) is offered what this account saved
-        if (S(req["dsync"]) == "1" && acc.intKeys.Count + acc.strKeys.Count > 0)
+        // A device that has never synced (dsync), or has just signed in to this account, is offered what it saved
+        if ((S(req["dsync"]) == "1" || joined) && acc.intKeys.Count + acc.strKeys.Count > 0)
         {
             var ints = new JsonObject();
             foreach (KeyValuePair<string, int> kv in acc.intKeys) ints[kv.Key] = kv.Value;

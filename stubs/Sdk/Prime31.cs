@@ -35,6 +35,10 @@ public static class EtceteraAndroid
     {
     }
 
+    public static void cancelNotification(int requestCode)
+    {
+    }
+
     public static void cancelAllNotifications()
     {
     }

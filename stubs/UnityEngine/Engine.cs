@@ -72,6 +72,12 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// the old world ends as a quitting player's does: OnDisable and OnDestroy, so static events let go of it
+			foreach (var go in roots)
+			{
+				try { Object.DestroyImmediate(go); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
 			foreach (var go in objects.ToArray())
 			{
 				foreach (var c in go.components) c.destroyed = true;

@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Player.Boot;
+
+namespace RoadSmash.Tests
+{
+    // The race as a player meets it: race menu, a free ride down the road, crash and continue, pause, finish and fuel
+    public class RaceTests
+    {
+        static void Boot()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
+            Engine.Reset();
+            Start();
+            Command("send LoaderWindowEvent.OnContinue");
+        }
+
+        static void OpenFreeRide()
+        {
+            Command("send CarShopGoButton.OnClick");
+            Command("send RaceMenuWindowEvent.SelectFreeRide");
+        }
+
+        static void StartFreeRide()
+        {
+            OpenFreeRide();
+            Command("send FreeRideController.StartRaceFreeRide");
+            Command("wait 2");
+            Command("send LoaderWindowEvent.OnContinue");
+        }
+
+        static void Crash(float wait)
+        {
+            GlobalEvents.OnPlayerCarCrash.Call(PlayerCar.GetCar());
+            Command("wait " + wait);
+        }
+
+        static void QuitFromPause()
+        {
+            Command("send ShowSettingsAndPauseGameOnClick.OnClick");
+            Command("send Window.Hide");
+            Command("send PauseGameWindowEvent.OnQuit");
+            Command("wait 4");
+        }
+
+        [Fact]
+        public void RaceMenuRemembersTheTabAndLocksMapsByLevel()
+        {
+            Boot();
+            OpenFreeRide();
+            Assert.Equal(2, PlayerPrefs.GetInt("RaceMenu.selectedIndex", 1));
+            string screen = Screen();
+            Assert.Contains("Tabs/FreeRide/Selected: [Free Ride]", screen);
+            Assert.Contains("Header: Downtown", screen);
+            Assert.Contains("Content/Start: Start", screen);
+
+            Command("send FreeRideController.MoveNext");
+            screen = Screen();
+            Assert.Contains("Header: Highway", screen);
+            Assert.Contains("Locked/Level: Opens at level 3", screen);
+            Assert.DoesNotContain("Content/Start", screen);
+
+            Command("send Window.Hide");
+            Command("send CarShopGoButton.OnClick");
+            Assert.Contains("[Free Ride]", Screen());
+        }
+
+        [Fact]
+        public void FreeRideDrivesDownTheRoadAmongTrafficAndSteers()
+        {
+            Boot();
+            OpenFreeRide();
+            Command("send FreeRideController.StartRaceFreeRide");
+            Assert.Equal(9, UserData.GetFuel());
+            LoaderWindowEvent loader = Windows.GetWindow(Windows.Type.Loader).GetComponent<LoaderWindowEvent>();
+            Command("wait 2");
+            Assert.Equal(1f, loader.fillSprite.fillAmount);
+            Command("send LoaderWindowEvent.OnContinue");
+            Assert.Contains("FreeRideModule/Opponent/Name:", Screen());
+
+            Command("wait 16");
+            Car car = PlayerCar.GetCar();
+            Assert.True(RaceController.IsStarted());
+            Assert.Equal(50f, car.speed, 1);
+            Assert.True(car.transform.position.z > 400f);
+            // the road goes on ahead and the blocks left behind went back to the pool
+            RoadBlock[] blocks = UnityEngine.Object.FindObjectsOfType<RoadBlock>();
+            Assert.True(blocks.Length <= 3);
+            Assert.Contains(blocks, b => b.transform.position.z > car.transform.position.z);
+            Assert.True(TrafficGenerator.instance.instances.Count > 0);
+            float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
+            Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
+
+            Command("steer 1");
+            Assert.True(car.shift > 2f);
+            Command("steer -1");
+            Command("wait 0.5");
+            Assert.True(car.targetShift < car.shift);
+        }
+
+        [Fact]
+        public void CrashContinuesFreeThenForGoldAndGivingUpEndsTheRace()
+        {
+            Boot();
+            StartFreeRide();
+            Command("wait 4");
+
+            // the car's one bonus life: no window, the race goes on
+            Crash(3);
+            Assert.Null(Windows.GetWindow(Windows.Type.ContinueRace));
+            Assert.Equal(1, RaceController.GetCurrentRaceTry());
+            Assert.True(PlayerCar.GetCar().enabled);
+            Assert.Contains("LifesModule/Lifes: 0/1", Screen());
+
+            Command("wait 2");
+            Crash(2);
+            Assert.Contains("Buttons/Pay/Cost: 1", Screen());
+            float crashedAt = PlayerCar.GetCar().transform.position.z;
+            Command("send ContinueRaceWindowEvent.OnContinue");
+            Command("wait 1");
+            Assert.Equal(15, UserData.GetGold());
+            Assert.True(PlayerCar.GetCar().enabled);
+            Assert.True(PlayerCar.GetCar().transform.position.z < crashedAt);
+            Assert.True(RaceController.IsStarted() && !RaceController.IsPaused());
+
+            Command("wait 2");
+            Crash(2);
+            Assert.Contains("Buttons/Pay/Cost: 2", Screen());
+            Command("wait 6");
+            Assert.True(RaceController.IsStopped());
+            Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
+            Assert.Contains("Lost: You lost", Screen());
+        }
+
+        [Fact]
+        public void PauseStopsTheRaceAndQuitEndsIt()
+        {
+            Boot();
+            StartFreeRide();
+            Command("send ShowSettingsAndPauseGameOnClick.OnClick");
+            Assert.Equal(0f, Time.timeScale);
+            float z = PlayerCar.GetCar().transform.position.z;
+            Command("wait 1");
+            Assert.Equal(z, PlayerCar.GetCar().transform.position.z);
+            Command("send Window.Hide");
+            Command("send Window.Hide");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(PlayerCar.GetCar().transform.position.z > z);
+
+            QuitFromPause();
+            Assert.True(RaceController.IsStopped());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.NotNull(Windows.GetWindow(Windows.Type.FinishScreenFreeRide));
+        }
+
+        [Fact]
+        public void AWinPaysThePointsAsCashAndBringsANewOpponent()
+        {
+            Boot();
+            StartFreeRide();
+            ServerCommon.PlayerInfo beaten = FreeRide.opponent;
+            GameEventsController.AddPoints(2000);
+            int cash = UserData.GetCash();
+            QuitFromPause();
+
+            Assert.Contains("Won: You won!", Screen());
+            Assert.Equal(cash + 2000 / 20 + beaten.points / 20, UserData.GetCash());
+            Command("tap Next");
+            string screen = Screen();
+            Assert.Contains("LastGames/Grid/Item0001/My: " + Strings.FormatCost(2000), screen);
+            Assert.Contains("LastGames/Grid/Item0001/Points: " + Strings.FormatCost(beaten.points), screen);
+            Assert.NotSame(beaten, FreeRide.opponent);
+            Assert.Equal(FreeRide.opponent.ToString(), UserData.GetFreeRideOpponent(1, 1).ToString());
+        }
+
+        [Fact]
+        public void WithoutFuelTheFuelWindowOpensAndRefillsForGold()
+        {
+            Boot();
+            UserData.SubFuel(10);
+            OpenFreeRide();
+            Command("send FreeRideController.StartRaceFreeRide");
+            Assert.True(RaceController.IsStopped());
+            Assert.Contains("Tankage: 0/10", Screen());
+            Assert.Contains("NotFull/Refill: Refill for 10 gold", Screen());
+
+            Command("send FuelWindowEvent.OnRefillForGold");
+            Assert.Equal(10, UserData.GetFuel());
+            Assert.Equal(6, UserData.GetGold());
+            Assert.Contains("Full: The tank is full", Screen());
+
+            // short of gold: the shop for the rest
+            UserData.SubFuel(10);
+            Command("send FuelWindowEvent.OnRefillForGold");
+            Assert.Equal(0, UserData.GetFuel());
+            Assert.NotNull(Windows.GetWindow(Windows.Type.ShopItem));
+        }
+
+        [Fact]
+        public void FuelComesBackOnePerPeriodUpToTheMaximum()
+        {
+            Boot();
+            Fuel fuel = UnityEngine.Object.FindObjectOfType<Fuel>();
+            UserData.SubFuel(5);
+            long now = fuel.GetEpochTime();
+            UserData.SetFuelRespawnTime(now - Fuel.GetRespawnTime() - 10);
+            Command("wait 2");
+            Assert.Equal(7, UserData.GetFuel());
+
+            UserData.SetFuelRespawnTime(now - 100 * Fuel.GetRespawnTime());
+            Command("wait 2");
+            Assert.Equal(10, UserData.GetFuel());
+            Assert.True(UserData.GetFuelRespawnTime() >= now + Fuel.GetRespawnTime());
+        }
+    }
+}

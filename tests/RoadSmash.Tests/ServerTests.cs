@@ -1,0 +1,291 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace RoadSmash.Tests
+{
+    // The game server as the game meets it: registration, invite codes, cloud save, news, tops and leagues, offline
+    public class ServerTests
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        static ServerTests()
+        {
+            if (Server.Port == 0) Environment.SetEnvironmentVariable("ROADSMASH_SERVER", "http://127.0.0.1:" + Server.Start());
+        }
+
+        static string Boot(string data = null)
+        {
+            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Engine.Quit();
+            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
+            Engine.Reset();
+            Player.Boot.Start();
+            return data;
+        }
+
+        // the server answers in real time on the game's own network thread
+        static void Until(Func<bool> done)
+        {
+            var start = DateTime.Now;
+            while (!done())
+            {
+                Assert.True((DateTime.Now - start).TotalSeconds < 20, "timed out");
+                Engine.Step(3);
+                Thread.Sleep(3);
+            }
+        }
+
+        static string Post(string path, string body)
+        {
+            var r = http.PostAsync(Server.Url + path, new StringContent(body)).Result;
+            return (int)r.StatusCode + " " + r.Content.ReadAsStringAsync().Result;
+        }
+
+        static JsonNode Account(string uid)
+        {
+            return JsonNode.Parse(Post("/admin/state", "{}").Substring(4))["accounts"].AsArray().First(a => a["uids"].AsArray().Any(u => (string)u == uid));
+        }
+
+        static JsonArray Top(string key, int league = 10)
+        {
+            return JsonNode.Parse(http.GetStringAsync(Server.Url + "/cache/leaderboard/tops/" + key + "/" + league).Result).AsArray();
+        }
+
+        static string Screen => Player.Boot.Screen();
+
+        [Fact]
+        public void RegistrationGivesTheCodeTheCheaterFlagAndTheServerAwards()
+        {
+            string data = Boot();
+            Until(() => UserData.GetInviteCode().Length > 0);
+            string uid = UserInfo.GetDeviceID();
+            Assert.Equal((string)Account(uid)["invite"], UserData.GetInviteCode());
+            Assert.False(UserData.IsCheater());
+
+            Server.GrantAward(uid, 0, 500);
+            Server.GrantAward(uid, 1, 7);
+            Server.GrantAward(uid, 2, 2);
+            Server.SetCheater(uid, true);
+            Boot(data);
+            Until(() => Screen.Contains("Car/Value: Muscle V8"));
+            Assert.Contains("Cash/Value: 500", Screen);
+            Assert.Contains("Gold/Value: 7", Screen);
+            Assert.Equal(3500, UserData.GetCash());
+            Assert.Equal(23, UserData.GetGold());
+            Assert.True(Cars.IsBought(2));
+            Assert.True(UserData.IsCheater());
+
+            // taken once: the next start brings none
+            Boot(data);
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Assert.Null(Windows.GetWindow(Windows.Type.ServerAward));
+            Assert.Equal(3500, UserData.GetCash());
+            Player.Boot.Command("tap TopPanel/Profile");
+            Assert.Contains("Invite/Code: " + UserData.GetInviteCode(), Screen);
+        }
+
+        static void EnterCode(string code)
+        {
+            Windows.GetWindow(Windows.Type.InviteCode).GetComponentInChildren<ProfileInviteCodeAccept>().input.text = code;
+            Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
+            Until(() => Screen.Contains("Incorrect") || Windows.GetWindow(Windows.Type.InviteCode) == null);
+        }
+
+        [Fact]
+        public void AFriendJoinsThroughTheInviteCodeAndAWrongCodeIsRefused()
+        {
+            string inviter = Boot();
+            Until(() => UserData.GetInviteCode().Length > 0);
+            string code = UserData.GetInviteCode();
+
+            Boot();
+            Until(() => UserData.GetInviteCode().Length > 0);
+            InviteCode.ShowInviteCodeInput(false);
+            foreach (string wrong in new[] { "ZZZZZZ", UserData.GetInviteCode() })
+            {
+                EnterCode(wrong);
+                Assert.Contains("Incorrect: Wrong invite code", Screen);
+            }
+            EnterCode(code.ToLower());
+            Assert.Null(Windows.GetWindow(Windows.Type.InviteCode));
+            Assert.Equal(6000, UserData.GetCash());
+            Assert.Equal(21, UserData.GetGold());
+
+            // the inviter learns of the friend at his next start, and the gift ladder fills
+            Boot(inviter);
+            Until(() => UserData.GetFriendsCount() == 1);
+            Assert.True(InviteFriends.GetCurrentStack().HasNewAward());
+        }
+
+        // a fresh install signs in to Facebook; at its next start the server offers the account's progress
+        static void SignInOnANewDevice()
+        {
+            FB.Logout();
+            string data = Boot();
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
+            Until(() => PlayerPrefs.HasKey("dsync"));
+            Boot(data);
+            Until(() => Windows.GetWindow(Windows.Type.ServerProgress) != null);
+        }
+
+        [Fact]
+        public void CloudSaveIsOfferedOnASecondDeviceAndDecliningReplacesTheServerCopy()
+        {
+            FB.Logout();
+            string first = Boot();
+            string uid = UserInfo.GetDeviceID();
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
+            Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
+            Until(() => Account(uid)["strKeys"]["UserData#user#name"] != null);
+            Boot(first);
+            Until(() => Account(uid)["social"]["sn1"] != null);
+
+            // a second device signs in to the same account and takes the saved progress
+            SignInOnANewDevice();
+            Assert.Contains("Level 1, cash 3000, gold 16, cars 1", Screen);
+            Player.Boot.Command("send ServerProgressWindowEvent.OnLoad");
+            Assert.Equal("Alex", UserData.GetUserName());
+            Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
+
+            // a third declines: his next save replaces the server's copy instead of merging into it
+            SignInOnANewDevice();
+            Player.Boot.Command("send ServerProgressWindowEvent.OnCancel");
+            Assert.Equal("Player", UserData.GetUserName());
+            UserData.SetUserName("Carl");
+            string carl = Convert.ToBase64String(Encoding.UTF8.GetBytes("Carl"));
+            Until(() => Account(uid)["intKeys"]["UserData#cash"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);
+        }
+
+        [Fact]
+        public void NewsComeFromTheServerAndAreReadInTheirWindow()
+        {
+            Server.AddNews("Road trip", "Two new cars", "Look", "http://news.example/cars");
+            Boot();
+            Until(() => News.GetItems().Length > 0);
+            int count = News.GetItems().Length;
+            Assert.Equal(count, News.GetUnreadCount());
+
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Player.Boot.Command("wait 4");
+            Assert.Contains("NewsButton/Badge: " + count, Screen);
+            Player.Boot.Command("tap NewsButton");
+            Assert.Contains("header: Road trip", Screen);
+            Assert.Contains("text: Two new cars", Screen);
+            Assert.Equal(0, News.GetUnreadCount());
+            Assert.DoesNotContain("NewsButton/Badge", Screen);
+
+            Player.Boot.Command("tap Content/Item" + count.ToString("00000"));
+            Assert.Contains("http://news.example/cars", Engine.openedUrls);
+        }
+
+        [Fact]
+        public void TopsShowTheLeadersAndMyPlaceByPeriod()
+        {
+            string key = TopsController.GetKey(RaceController.RaceType.FreeRide, 41);
+            Boot();
+            Leaderboard.PostResults(key, 900, true, 10);
+            Until(() => Top(key).Count == 1);
+            Boot();
+            Leaderboard.PostResults(key, 500, false, 10);
+            Until(() => Top(key).Count == 2);
+
+            WindowsExt.ShowTops(RaceController.RaceType.FreeRide, 41);
+            Until(() => TopsWindowEvent.GetMyInfo() != null);
+            Assert.Equal(2, TopsWindowEvent.GetMyInfo().place);
+            Assert.Contains("Item0002/points: 500", Screen);
+            Assert.Contains("ChangeLeague", Screen);
+
+            // yesterday's results are not in today's top
+            Server.Clock = () => DateTime.UtcNow.AddDays(1);
+            try
+            {
+                Player.Boot.Command("send TopsFilters.SelectDay");
+                Until(() => TopsWindowEvent.GetMyInfo() != null);
+                Assert.DoesNotContain("Content/Item0001", Screen);
+                Assert.Equal(1, TopsController.GetFilterIndex(key));
+            }
+            finally
+            {
+                Server.Clock = () => DateTime.UtcNow;
+            }
+        }
+
+        [Fact]
+        public void TheLeagueExamMovesTheWinnerUpOnceADay()
+        {
+            string key = TopsController.GetKey(RaceController.RaceType.FreeRide, 42);
+            Boot();
+            WindowsExt.ShowTops(RaceController.RaceType.FreeRide, 42);
+            Until(() => TopsWindowEvent.GetMyInfo() != null);
+
+            foreach (int opponentPoints in new[] { 800, 100 })
+            {
+                TopsController.RegisterFreeRideExam();
+                var me = UserData.GetPlayerInfo();
+                me.points = 300;
+                FreeRide.roomInfo = new ServerCommon.RoomItem(me, new ServerCommon.PlayerInfo("Bot", null, 1, 0, 0, 0, 0, opponentPoints, true)) { completed = true };
+                RaceController.onEndShow();
+                Player.Boot.Command("wait 1");
+            }
+            Assert.Contains("Failed: Exam failed", Screen);
+            Assert.Contains("Success: Exam passed", Screen);
+            Assert.Equal(9, UserData.GetTopsLeagueIndex(key));
+            Until(() => Top(key, 9).Count == 1);
+
+            Player.Boot.Command("send TopsWindowEvent.TryToChangeLeague");
+            Assert.Null(Windows.GetWindow(Windows.Type.TopsExam));
+            Player.Boot.Command("send TopsLeaguesTabsGrid.Select 9");
+            Player.Boot.Command("send TopsWindowEvent.TryToChangeLeague");
+            Assert.Contains("ExamWasToday: One exam a day", Screen);
+        }
+
+        [Fact]
+        public void OfflineTheGamePlaysAndQueuedRequestsAreSentLater()
+        {
+            Boot();
+            int port = Server.Port;
+            Server.Stop();
+            try
+            {
+                string key = TopsController.GetKey(RaceController.RaceType.Missions, 43, 1);
+                Boot();
+                Assert.False(NSController.instance.IsInited());
+                Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+                Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
+                Leaderboard.PostResults(key, 700, true, 10);
+                Until(() => PlayerPrefs.HasKey("SendagainManager.queue"));
+
+                Server.Start(port);
+                Until(() => NSController.instance.IsInited() && Top(key).Count == 1);
+                Assert.Equal(700, (int)Top(key)[0]["points"]);
+            }
+            finally
+            {
+                Server.Start(port);
+            }
+        }
+
+        [Fact]
+        public void TheEnvelopeIsSignedAndTheServerRefusesABadHash()
+        {
+            string b64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"cmd\": \"register\", \"uid\": \"envelope\", \"v\": \"100\"}"));
+            string hash = Crypto.GetMd5(b64 + "REQUEST_SIGN_SALT");
+            Assert.Equal(Server.Md5(b64 + "REQUEST_SIGN_SALT"), hash);
+            Assert.StartsWith("403", Post("/data", new string('0', 32) + "\n100\n" + b64));
+
+            var reply = JsonNode.Parse(Post("/data", hash + "\n100\n" + b64).Substring(4));
+            Assert.Equal((string)reply["hash"], Crypto.GetMd5((string)reply["data"] + "RESPONSE_HASH_SALT"));
+        }
+    }
+}
