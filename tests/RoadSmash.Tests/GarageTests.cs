@@ -18,7 +18,7 @@ namespace RoadSmash.Tests
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
             ForgetPurchases();
-            Engine.Reset();
+            App.Reset();
             Player.Boot.Start();
             Do("send LoaderWindowEvent.OnContinue", "send ProfileUserControl.OnSaveName Alex", "send NewUserWindowEvent.OnSaveUserInfo", "wait 6");
         }

@@ -15,7 +15,7 @@ namespace RoadSmash.Tests
             string data = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            Engine.Reset();
+            App.Reset();
             Start();
             Command("send LoaderWindowEvent.OnContinue");
         }

@@ -27,7 +27,7 @@ namespace RoadSmash.Tests
             Directory.CreateDirectory(data);
             Engine.Quit();
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            Engine.Reset();
+            App.Reset();
             Player.Boot.Start();
             return data;
         }

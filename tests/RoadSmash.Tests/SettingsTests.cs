@@ -14,7 +14,7 @@ namespace RoadSmash.Tests
             data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            Engine.Reset();
+            App.Reset();
             Player.Boot.Start();
             Cmd("send LoaderWindowEvent.OnContinue");
             if (Windows.GetWindow(Windows.Type.NewUser) != null)
@@ -233,7 +233,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void MenuHelpersAskBeforeQuittingAndGoBackOnEscape()
         {
-            Engine.Reset();
+            App.Reset();
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N")));
             Player.Boot.Start();
             Assert.Contains(": Are you sure?", Cmd("key Escape"));

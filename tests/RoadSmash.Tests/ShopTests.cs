@@ -15,7 +15,7 @@ namespace RoadSmash.Tests
             data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            Engine.Reset();
+            App.Reset();
             NewProcess();
             Player.Boot.Start();
             Cmd("send LoaderWindowEvent.OnContinue");

@@ -18,7 +18,7 @@ namespace RoadSmash.Tests
             data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            Engine.Reset();
+            App.Reset();
             FB.Logout();
             Player.Boot.Start();
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");

@@ -21,7 +21,7 @@ namespace RoadSmash.Tests
         static void Start(string dataFolder)
         {
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", dataFolder);
-            Engine.Reset();
+            App.Reset();
             Player.Boot.Start();
             Assert.Contains("[Loader]", Player.Boot.Screen());
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");

@@ -1,0 +1,49 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+
+namespace RoadSmash.Tests
+{
+    // A new run of the app in the same test process: the engine's world and the static state of the game and its libraries start over
+    static class App
+    {
+        static List<KeyValuePair<FieldInfo, Func<object>>> initial;
+
+        public static void Reset()
+        {
+            Engine.Reset();
+            // the old NSController worker finishes the request it is sending, then sees it is no longer the worker
+            Thread.Sleep(250);
+            if (initial == null) Record();
+            foreach (var field in initial) field.Key.SetValue(null, field.Value());
+        }
+
+        // The statics as a new process has them: fresh empty collections, plain values, no handlers
+        static void Record()
+        {
+            initial = new List<KeyValuePair<FieldInfo, Func<object>>>();
+            foreach (Assembly assembly in new[] { typeof(Main).Assembly, typeof(UILabel).Assembly, typeof(Unibiller).Assembly })
+            {
+                foreach (Type type in assembly.GetTypes())
+                {
+                    if (type.IsGenericTypeDefinition) continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        object value = field.GetValue(null);
+                        Type valueType = value == null ? null : value.GetType();
+                        if (value is ICollection && valueType.GetConstructor(Type.EmptyTypes) != null)
+                            initial.Add(new KeyValuePair<FieldInfo, Func<object>>(field, () => Activator.CreateInstance(valueType)));
+                        else
+                            initial.Add(new KeyValuePair<FieldInfo, Func<object>>(field, () => value));
+                    }
+                }
+            }
+        }
+    }
+}
