@@ -186,13 +186,6 @@ public static class ServerCommon
         private static float nextSend;
         private static bool sending;
 
-        // A new room posts at once, whatever an earlier one waited for
-        public static void Reset()
-        {
-            sending = false;
-            nextSend = 0f;
-        }
-
         public static void RegisterRoom(RaceController.RaceType raceType, MapItemInfo mapInfo, RoomItem room, MultiplayerController.Type type)
         {
             switch (raceType)
@@ -558,7 +551,6 @@ public static class ServerCommon
 
         room.roomId = matchedRoomId;
         matchedRoomId = null;
-        Rooms.Reset();
         Rooms.Post(Multiplayer.mapInfo, room, Multiplayer.type, data => {
             Rooms.RegisterRoom(RaceController.RaceType.Multiplayer, Multiplayer.mapInfo, room, Multiplayer.type);
             Multiplayer.SetMultiplayerState(Multiplayer.MultiplayerState.InGame);

@@ -96,6 +96,9 @@ namespace UnityEngine
 			Time.Reset();
 			PlayerPrefs.Reset();
 			Resources.Reset();
+			UnityEngine.Random.seed = 0;
+			Input.acceleration = new Vector3(0f, 0f, -1f);
+			Input.touches = new Touch[0];
 		}
 
 		static void Frame()

@@ -15,9 +15,10 @@ namespace RoadSmash.Tests
 
         public static void Reset()
         {
+            var worker = (Thread)typeof(NSController).GetField("webThread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Engine.Reset();
             // the old NSController worker finishes the request it is sending, then sees it is no longer the worker
-            Thread.Sleep(250);
+            if (worker != null) worker.Join(10000);
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());
         }

@@ -82,6 +82,9 @@ namespace RoadSmash.Tests
             Assert.Equal(1f, loader.fillSprite.fillAmount);
             Command("send LoaderWindowEvent.OnContinue");
             Assert.Contains("FreeRideModule/Opponent/Name:", Screen());
+            Assert.True(TrafficGenerator.instance.instances.Count > 0);
+            float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
+            Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
 
             Command("wait 16");
             Car car = PlayerCar.GetCar();
@@ -92,9 +95,6 @@ namespace RoadSmash.Tests
             RoadBlock[] blocks = UnityEngine.Object.FindObjectsOfType<RoadBlock>();
             Assert.True(blocks.Length <= 3);
             Assert.Contains(blocks, b => b.transform.position.z > car.transform.position.z);
-            Assert.True(TrafficGenerator.instance.instances.Count > 0);
-            float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
-            Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
 
             Command("steer 1");
             Assert.True(car.shift > 2f);

@@ -26,6 +26,8 @@ namespace RoadSmash.Tests
             Command("wait 2");
             Command("send LoaderWindowEvent.OnContinue");
             car = PlayerCar.GetCar();
+            // only the tests' own cars on the road
+            TrafficGenerator.DespawnAll(false);
             MoveTo(3.5f);
         }
 
