@@ -15,10 +15,12 @@ namespace RoadSmash.Tests
 
         public static void Reset()
         {
-            var worker = (Thread)typeof(NSController).GetField("webThread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            FieldInfo webThread = typeof(NSController).GetField("webThread", BindingFlags.NonPublic | BindingFlags.Static);
+            var worker = (Thread)webThread.GetValue(null);
             Engine.Reset();
             // the old NSController worker finishes the request it is sending, then sees it is no longer the worker
-            if (worker != null) worker.Join(10000);
+            webThread.SetValue(null, null);
+            if (worker != null) worker.Join();
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());
         }
