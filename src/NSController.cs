@@ -1129,8 +1129,11 @@ public class NSController : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        // .NET has no Thread.Abort: the worker ends when it is no longer the current one
+        // .NET has no Thread.Abort: the worker ends after the request it is sending, once it is no longer the current one
+        Thread worker = webThread;
         webThread = null;
+        if (worker != null)
+            worker.Join();
     }
 
     private static Thread webThread = null;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 
 namespace RoadSmash.Tests
@@ -15,12 +14,7 @@ namespace RoadSmash.Tests
 
         public static void Reset()
         {
-            FieldInfo webThread = typeof(NSController).GetField("webThread", BindingFlags.NonPublic | BindingFlags.Static);
-            var worker = (Thread)webThread.GetValue(null);
             Engine.Reset();
-            // the old NSController worker finishes the request it is sending, then sees it is no longer the worker
-            webThread.SetValue(null, null);
-            if (worker != null) worker.Join();
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());
         }

@@ -47,8 +47,11 @@ namespace RoadSmash.Tests
         static void CareerRace(int points, int opponentPoints)
         {
             Command("send RaceMenuWindowEvent.SelectCareer");
-            Race("send CareerController.StartRaceCareer");
-            Assert.Contains("CareerModule/Opponent/Name: Mike", Screen());
+            // the loader's versus intro, then the boss on the road ahead
+            Command("send CareerController.StartRaceCareer");
+            Assert.Contains("OpponentCar/opponentCarCaption: Roadster GT", WaitFor("OpponentCar/opponentScores/username: Mike"));
+            Command("send MultiplayerOpponentCar.OnContinue");
+            Assert.Contains("CareerModule/Opponent/Name: Mike", WaitFor("CareerModule/Distance/Label"));
             Command("wait 3");
             GameEventsController.AddPoints(points);
             global::Career.roomInfo.opponent.points = opponentPoints;

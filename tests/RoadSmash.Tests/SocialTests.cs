@@ -66,6 +66,35 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void AFacebookFriendOnTheServerJoinsTheTrafficWithHisPanel()
+        {
+            // a friend logs in with Facebook, his progress is saved, and his next start tells the server his id
+            string alex = Start(NewPlayer("Alex"));
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => Screen.Contains("Graph/Me: Alex"));
+            var friend = new ServerCommon.FriendInfo { id = FB.UserId, type = SceneController.CurrentSocialNet };
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(alex);
+            Until(() => NSController.instance.IsInited());
+            UserData.AddGold(1);
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+
+            Start(NewPlayer("Bea"));
+            ServerCommon.RegisterSocialFriends(new System.Collections.Generic.List<ServerCommon.FriendInfo> { friend }, SceneController.CurrentSocialNet);
+            Player.Boot.Command("send CarShopGoButton.OnClick");
+            Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
+            Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
+            Player.Boot.Command("wait 2");
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Assert.DoesNotContain("opponentPanel", Player.Boot.Command("wait 30"));
+            // after 40 seconds on the road his car comes as the next traffic car
+            for (int i = 0; i < 150 && !Screen.Contains("opponentPanel/"); i++) Player.Boot.Command("wait 0.2");
+            Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", Screen.Replace("\r", ""));
+        }
+
+        [Fact]
         public void FindByCodeShowsTheFriendInTheGraphWithFiltersAndCard()
         {
             Start(NewPlayer("Alex"));
