@@ -1,4 +1,5 @@
-// Stands in for the Prime31 Android plugins (Etcetera, Twitter) and Prime31.Json (by Newtonsoft.Json): no camera, album or Twitter account on this machine.
+// Stands in for the Prime31 Android plugins (Etcetera, Twitter) and Prime31.Json (by Newtonsoft.Json): no camera or album on this machine;
+// the Twitter login signs in a local player, whose posts are accepted.
 using System;
 using System.IO;
 using Newtonsoft.Json;
@@ -54,30 +55,44 @@ public static class EtceteraAndroidManager
 
 public static class TwitterAndroid
 {
+    const string LocalUserName = "player";
+
+    static bool loggedIn;
+    static int lastPostId;
+
     public static void init(string consumerKey, string consumerSecret)
     {
     }
 
     public static bool isLoggedIn()
     {
-        return false;
+        return loggedIn;
     }
 
     public static void showLoginDialog()
     {
-        SdkDispatcher.Post(() => TwitterManager.loginFailedEvent?.Invoke("no Twitter account"));
+        loggedIn = true;
+        SdkDispatcher.Post(() => TwitterManager.loginSucceededEvent?.Invoke(LocalUserName));
     }
 
     public static void postStatusUpdate(string status)
     {
+        Answer(new System.Collections.Generic.Dictionary<string, object> { { "id", ++lastPostId }, { "text", status } });
     }
 
     public static void postStatusUpdate(string status, byte[] image)
     {
+        postStatusUpdate(status);
     }
 
     public static void performRequest(string methodType, string path, System.Collections.Generic.Dictionary<string, string> parameters)
     {
+        Answer(new System.Collections.Generic.Dictionary<string, object> { { "screen_name", LocalUserName } });
+    }
+
+    static void Answer(object response)
+    {
+        if (loggedIn) SdkDispatcher.Post(() => TwitterManager.requestDidFinishEvent?.Invoke(response));
     }
 }
 

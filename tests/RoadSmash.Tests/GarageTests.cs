@@ -137,7 +137,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void ItemsShortOfMoneyGoToTheShopAndSharedItemsToTheChooser()
+        public void ItemsShortOfMoneyGoToTheShopAndSharedItemsAreGivenForAShare()
         {
             Do("send GarageTopMenu.SelectItem 2", "tap Tabs/Colors/Grid/Item0003", "tap Go", "send ItemInfoWindowModule.OnBuy");
             Assert.Equal("50", ShopOffer()); // 20 gold, 16 had
@@ -148,8 +148,8 @@ namespace RoadSmash.Tests
             string screen = Do("send ItemInfoWindowModule.OnShare");
             Assert.Contains("Services/Twitter", screen);
             Assert.DoesNotContain("Services/Facebook", screen);
-            Do("send SocialChooserWindowEvent.SelectTwitter"); // no Twitter account here: not given
-            Assert.False(Colors.IsBought(1, 3));
+            Do("send SocialChooserWindowEvent.SelectTwitter");
+            Assert.True(Colors.IsBought(1, 3));
             Assert.Equal(16, UserData.GetGold());
         }
 
