@@ -86,9 +86,11 @@ namespace RoadSmash.Tests
         {
             string rival = Match();
             Command("send MultiplayerController.StartRaceMultiplayer");
-            Command("wait 2");
-            Windows.GetWindow(Windows.Type.Loader).GetComponent<LoaderWindowEvent>().OnContinue();
-            Assert.NotNull(Windows.GetWindow(Windows.Type.MultiplayerStarting));
+            // the versus intro shows the opponent's car from his profile
+            Until(() => Screen().Contains("OpponentCar/opponentScores/username: Rita"));
+            Assert.Contains("OpponentCar/opponentCarCaption: Muscle V8", Screen());
+            Command("send MultiplayerOpponentCar.OnContinue");
+            Until(() => Windows.GetWindow(Windows.Type.MultiplayerStarting) != null);
             Until(() => RaceController.IsStarted());
             Assert.Null(Windows.GetWindow(Windows.Type.MultiplayerStarting));
             return rival;
