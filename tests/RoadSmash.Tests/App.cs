@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -12,11 +13,16 @@ namespace RoadSmash.Tests
     {
         static List<KeyValuePair<FieldInfo, Func<object>>> initial;
 
-        public static void Reset()
+        // saved progress in the folder data, a new one when none is given
+        public static string Reset(string data = null)
         {
+            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
             Engine.Reset();
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());
+            return data;
         }
 
         // The statics as a new process has them: fresh empty collections, plain values, no handlers

@@ -11,14 +11,12 @@ namespace RoadSmash.Tests
     // The garage from the start: browsing, buying and unlocking cars, customising them, car info, combos, photo
     public class GarageTests : IDisposable
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
+        readonly string data;
 
         public GarageTests()
         {
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
             ForgetPurchases();
-            App.Reset();
+            data = App.Reset();
             Player.Boot.Start();
             Do("send LoaderWindowEvent.OnContinue", "send ProfileUserControl.OnSaveName Alex", "send NewUserWindowEvent.OnSaveUserInfo", "wait 6");
         }

@@ -25,11 +25,8 @@ namespace RoadSmash.Tests
         static string Boot(string data = null)
         {
             bool fresh = data == null;
-            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
             Engine.Quit();
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            App.Reset();
+            data = App.Reset(data);
             Start();
             Until(() => NSController.requests.Count == 0);
             if (fresh) Server.Start(Server.Port);

@@ -17,9 +17,6 @@ namespace RoadSmash.Tests
 
         static void Boot()
         {
-            string data = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
             App.Reset();
             Start();
             Command("send LoaderWindowEvent.OnContinue");

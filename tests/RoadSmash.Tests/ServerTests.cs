@@ -23,11 +23,8 @@ namespace RoadSmash.Tests
 
         static string Boot(string data = null)
         {
-            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
             Engine.Quit();
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            App.Reset();
+            data = App.Reset(data);
             Player.Boot.Start();
             return data;
         }

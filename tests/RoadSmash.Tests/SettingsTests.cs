@@ -11,10 +11,7 @@ namespace RoadSmash.Tests
     {
         static string Start(string data = null)
         {
-            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            App.Reset();
+            data = App.Reset(data);
             Player.Boot.Start();
             Cmd("send LoaderWindowEvent.OnContinue");
             if (Windows.GetWindow(Windows.Type.NewUser) != null)
@@ -234,7 +231,6 @@ namespace RoadSmash.Tests
         public void MenuHelpersAskBeforeQuittingAndGoBackOnEscape()
         {
             App.Reset();
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N")));
             Player.Boot.Start();
             Assert.Contains(": Are you sure?", Cmd("key Escape"));
             Assert.NotNull(Windows.GetWindow(Windows.Type.Question));

@@ -12,10 +12,7 @@ namespace RoadSmash.Tests
     {
         static string Start(string data = null)
         {
-            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            App.Reset();
+            data = App.Reset(data);
             NewProcess();
             Player.Boot.Start();
             Cmd("send LoaderWindowEvent.OnContinue");

@@ -15,10 +15,7 @@ namespace RoadSmash.Tests
     {
         static string Start(string data = null)
         {
-            data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
-            App.Reset();
+            data = App.Reset(data);
             FB.Logout();
             Player.Boot.Start();
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");

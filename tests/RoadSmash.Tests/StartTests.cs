@@ -11,26 +11,19 @@ namespace RoadSmash.Tests
     // The start as a player meets it: the player program's own boot, the garage, quitting and starting again
     public class StartTests
     {
-        static string NewDataFolder()
+        static string Start(string dataFolder = null)
         {
-            string path = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
-        }
-
-        static void Start(string dataFolder)
-        {
-            Environment.SetEnvironmentVariable("ROADSMASH_DATA", dataFolder);
-            App.Reset();
+            dataFolder = App.Reset(dataFolder);
             Player.Boot.Start();
             Assert.Contains("[Loader]", Player.Boot.Screen());
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            return dataFolder;
         }
 
         [Fact]
         public void FirstStartGrantsTheNewUserGiftsAndOpensTheGarage()
         {
-            Start(NewDataFolder());
+            Start();
 
             Assert.True(NSController.instance.IsInited());
             Assert.NotNull(Main.GetGameInstance());
@@ -52,8 +45,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void SecondStartKeepsTheProgress()
         {
-            string dataFolder = NewDataFolder();
-            Start(dataFolder);
+            string dataFolder = Start();
             Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
             Player.Boot.Command("send NewUserWindowEvent.OnSaveUserInfo");
             Player.Boot.Command("wait 6");
