@@ -135,6 +135,27 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void ShortOfGoldACrashContinuesForAShareThroughTheFacebookApp()
+        {
+            Boot();
+            ApplicationInstalled.installed.Add("com.facebook.katana");
+            UserData.SubGold(7);
+            StartFreeRide();
+            Command("wait 4");
+            Crash(3);
+            Command("wait 2");
+            Crash(2);
+            Assert.Contains("Buttons/Share: Share", Screen());
+            Command("send ContinueRaceWindowEvent.OnShare");
+            Assert.Contains("Services/Facebook: Facebook", Screen());
+            Command("send SocialChooserWindowEvent.SelectFacebookShare");
+            Command("wait 1");
+            Assert.True(PlayerCar.GetCar().enabled && RaceController.IsStarted() && !RaceController.IsPaused());
+            Assert.Equal(9, UserData.GetGold());
+            Assert.Equal(1, UserData.GetSocialCounter(ME.SocialService.Type.FacebookShare, "ContinueRaceCounter"));
+        }
+
+        [Fact]
         public void PauseStopsTheRaceAndQuitEndsIt()
         {
             Boot();
