@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine;
+using Xunit;
 
 namespace RoadSmash.Tests
 {
@@ -23,6 +25,18 @@ namespace RoadSmash.Tests
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());
             return data;
+        }
+
+        // the server answers in real time on the game's own network thread
+        public static void Until(Func<bool> done, double seconds = 20)
+        {
+            var start = DateTime.Now;
+            while (!done())
+            {
+                Assert.True((DateTime.Now - start).TotalSeconds < seconds, "timed out");
+                Engine.Step(1);
+                Thread.Sleep(3);
+            }
         }
 
         // The statics as a new process has them: fresh empty collections, plain values, no handlers

@@ -28,22 +28,10 @@ namespace RoadSmash.Tests
             Engine.Quit();
             data = App.Reset(data);
             Start();
-            Until(() => NSController.requests.Count == 0);
+            App.Until(() => NSController.requests.Count == 0);
             if (fresh) Server.Start(Server.Port);
             Command("send LoaderWindowEvent.OnContinue");
             return data;
-        }
-
-        // the server answers in real time on the game's own network thread
-        static void Until(Func<bool> done)
-        {
-            var start = DateTime.Now;
-            while (!done())
-            {
-                Assert.True((DateTime.Now - start).TotalSeconds < 20, "timed out");
-                Engine.Step(3);
-                Thread.Sleep(3);
-            }
         }
 
         // the rival's own signed request to the data server
@@ -59,7 +47,7 @@ namespace RoadSmash.Tests
         {
             Command("send CarShopGoButton.OnClick");
             Command("send RaceMenuWindowEvent.SelectMultiplayer");
-            Until(() => Screen().Contains("Players online") && Screen().Contains("Games online"));
+            App.Until(() => Screen().Contains("Players online") && Screen().Contains("Games online"));
             return Screen();
         }
 
@@ -68,8 +56,8 @@ namespace RoadSmash.Tests
         {
             string rival = "rival" + Guid.NewGuid().ToString("N");
             string profile = ", \"player\": {\"name\": \"Rita\", \"car\": 2, \"vip\": " + (vip ? "true" : "false") + "}";
-            Until(() => Rival("match", rival, profile)["roomId"] != null);
-            Until(() => Screen().Contains("Info/Name: Rita"));
+            App.Until(() => Rival("match", rival, profile)["roomId"] != null);
+            App.Until(() => Screen().Contains("Info/Name: Rita"));
             return rival;
         }
 
@@ -84,11 +72,11 @@ namespace RoadSmash.Tests
             string rival = Match();
             Command("send MultiplayerController.StartRaceMultiplayer");
             // the versus intro shows the opponent's car from his profile
-            Until(() => Screen().Contains("OpponentCar/opponentScores/username: Rita"));
+            App.Until(() => Screen().Contains("OpponentCar/opponentScores/username: Rita"));
             Assert.Contains("OpponentCar/opponentCarCaption: Muscle V8", Screen());
             Command("send MultiplayerOpponentCar.OnContinue");
-            Until(() => Windows.GetWindow(Windows.Type.MultiplayerStarting) != null);
-            Until(() => RaceController.IsStarted());
+            App.Until(() => Windows.GetWindow(Windows.Type.MultiplayerStarting) != null);
+            App.Until(() => RaceController.IsStarted());
             Assert.Null(Windows.GetWindow(Windows.Type.MultiplayerStarting));
             return rival;
         }
@@ -110,7 +98,7 @@ namespace RoadSmash.Tests
             string screen = OpenTab();
             Assert.Contains("Header: Downtown", screen);
             Assert.Contains("Stats/Games: Games online: 0", screen);
-            Until(() => Screen().Contains("Stats/Players: Players online: 1"));
+            App.Until(() => Screen().Contains("Stats/Players: Players online: 1"));
             Assert.Contains("Opponent/Fee/Cash: 100", Screen());
 
             Command("send MultiplayerController.MoveNext");
@@ -143,12 +131,12 @@ namespace RoadSmash.Tests
             Assert.Contains("Card/Searching", Screen());
             Command("send RaceMenuWindowEvent.SelectFreeRide");
             Assert.Equal(Multiplayer.MultiplayerState.None, Multiplayer.GetMultiplayerState());
-            Until(() => NSController.requests.Count == 0);
+            App.Until(() => NSController.requests.Count == 0);
             Server.Clock = () => DateTime.UtcNow.AddSeconds(10);
             try
             {
                 Command("wait 3");
-                Until(() => NSController.requests.Count == 0);
+                App.Until(() => NSController.requests.Count == 0);
                 Assert.Null(Rival("match", "late" + Guid.NewGuid().ToString("N"))["roomId"]);
             }
             finally
@@ -169,10 +157,10 @@ namespace RoadSmash.Tests
 
             string room = Multiplayer.roomInfo.roomId;
             Post(rival, room, 700, false);
-            Until(() => Screen().Contains("MultiplayerModule/Opponent/Score: 700"));
+            App.Until(() => Screen().Contains("MultiplayerModule/Opponent/Score: 700"));
             GameEventsController.AddPoints(2000);
             Post(rival, room, 900, true);
-            Until(() => Screen().Contains("Opponent/Finished: Finished"));
+            App.Until(() => Screen().Contains("Opponent/Finished: Finished"));
 
             Quit();
             int points = Multiplayer.roomInfo.my.points, cash = 2900 + points / 20 + 200;
@@ -203,13 +191,13 @@ namespace RoadSmash.Tests
             // a draw is lost
             int points = Multiplayer.roomInfo.my.points, cash = 2900 + points / 20;
             Post(rival, Multiplayer.roomInfo.roomId, points, true);
-            Until(() => Screen().Contains("Lost: You lost"));
+            App.Until(() => Screen().Contains("Lost: You lost"));
             Assert.Equal(cash, UserData.GetCash());
             Assert.Equal(1, Stat(ProfileStatisticInfo.Key.MultiplayerFailedCount));
 
             // a second duel: the player leaves the finish screen and the game; the rival finishes after
             Command("tap Next");
-            Until(() => Screen().Contains("Players online") && Screen().Contains("Games online"));
+            App.Until(() => Screen().Contains("Players online") && Screen().Contains("Games online"));
             rival = Race();
             string room = Multiplayer.roomInfo.roomId;
             GameEventsController.AddPoints(600);
@@ -220,7 +208,7 @@ namespace RoadSmash.Tests
             Engine.Quit();
             Post(rival, room, points - 1, true);
             Boot(data);
-            Until(() => Stat(ProfileStatisticInfo.Key.MultiplayerSuccessCount) == 1);
+            App.Until(() => Stat(ProfileStatisticInfo.Key.MultiplayerSuccessCount) == 1);
             Assert.Equal(cash, UserData.GetCash());
             Assert.Equal(1, Stat(ProfileStatisticInfo.Key.MultiplayerFailedCount));
         }

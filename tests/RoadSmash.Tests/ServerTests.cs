@@ -29,18 +29,6 @@ namespace RoadSmash.Tests
             return data;
         }
 
-        // the server answers in real time on the game's own network thread
-        static void Until(Func<bool> done)
-        {
-            var start = DateTime.Now;
-            while (!done())
-            {
-                Assert.True((DateTime.Now - start).TotalSeconds < 20, "timed out");
-                Engine.Step(3);
-                Thread.Sleep(3);
-            }
-        }
-
         static string Post(string path, string body)
         {
             var r = http.PostAsync(Server.Url + path, new StringContent(body)).Result;
@@ -63,7 +51,7 @@ namespace RoadSmash.Tests
         public void RegistrationGivesTheCodeTheCheaterFlagAndTheServerAwards()
         {
             string data = Boot();
-            Until(() => UserData.GetInviteCode().Length > 0);
+            App.Until(() => UserData.GetInviteCode().Length > 0);
             string uid = UserInfo.GetDeviceID();
             Assert.Equal((string)Account(uid)["invite"], UserData.GetInviteCode());
             Assert.False(UserData.IsCheater());
@@ -73,7 +61,7 @@ namespace RoadSmash.Tests
             Server.GrantAward(uid, 2, 2);
             Server.SetCheater(uid, true);
             Boot(data);
-            Until(() => Screen.Contains("Car/Value: Muscle V8"));
+            App.Until(() => Screen.Contains("Car/Value: Muscle V8"));
             Assert.Contains("Cash/Value: 500", Screen);
             Assert.Contains("Gold/Value: 7", Screen);
             Assert.Equal(3500, UserData.GetCash());
@@ -94,18 +82,18 @@ namespace RoadSmash.Tests
         {
             Windows.GetWindow(Windows.Type.InviteCode).GetComponentInChildren<ProfileInviteCodeAccept>().input.text = code;
             Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
-            Until(() => Screen.Contains("Incorrect") || Windows.GetWindow(Windows.Type.InviteCode) == null);
+            App.Until(() => Screen.Contains("Incorrect") || Windows.GetWindow(Windows.Type.InviteCode) == null);
         }
 
         [Fact]
         public void AFriendJoinsThroughTheInviteCodeAndAWrongCodeIsRefused()
         {
             string inviter = Boot();
-            Until(() => UserData.GetInviteCode().Length > 0);
+            App.Until(() => UserData.GetInviteCode().Length > 0);
             string code = UserData.GetInviteCode();
 
             Boot();
-            Until(() => UserData.GetInviteCode().Length > 0);
+            App.Until(() => UserData.GetInviteCode().Length > 0);
             InviteCode.ShowInviteCodeInput(false);
             foreach (string wrong in new[] { "ZZZZZZ", UserData.GetInviteCode() })
             {
@@ -119,7 +107,7 @@ namespace RoadSmash.Tests
 
             // the inviter learns of the friend at his next start, and the gift ladder fills
             Boot(inviter);
-            Until(() => UserData.GetFriendsCount() == 1);
+            App.Until(() => UserData.GetFriendsCount() == 1);
             Assert.True(InviteFriends.GetCurrentStack().HasNewAward());
         }
 
@@ -130,9 +118,9 @@ namespace RoadSmash.Tests
             string data = Boot();
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
-            Until(() => PlayerPrefs.HasKey("dsync"));
+            App.Until(() => PlayerPrefs.HasKey("dsync"));
             Boot(data);
-            Until(() => Windows.GetWindow(Windows.Type.ServerProgress) != null);
+            App.Until(() => Windows.GetWindow(Windows.Type.ServerProgress) != null);
         }
 
         [Fact]
@@ -144,9 +132,9 @@ namespace RoadSmash.Tests
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
             Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
-            Until(() => Account(uid)["strKeys"]["UserData#user#name"] != null);
+            App.Until(() => Account(uid)["strKeys"]["UserData#user#name"] != null);
             Boot(first);
-            Until(() => Account(uid)["social"]["sn1"] != null);
+            App.Until(() => Account(uid)["social"]["sn1"] != null);
 
             // a second device signs in to the same account and takes the saved progress
             SignInOnANewDevice();
@@ -161,7 +149,7 @@ namespace RoadSmash.Tests
             Assert.Equal("Player", UserData.GetUserName());
             UserData.SetUserName("Carl");
             string carl = Convert.ToBase64String(Encoding.UTF8.GetBytes("Carl"));
-            Until(() => Account(uid)["intKeys"]["UserData#cash"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);
+            App.Until(() => Account(uid)["intKeys"]["UserData#cash"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);
         }
 
         [Fact]
@@ -169,7 +157,7 @@ namespace RoadSmash.Tests
         {
             Server.AddNews("Road trip", "Two new cars", "Look", "http://news.example/cars");
             Boot();
-            Until(() => News.GetItems().Length > 0);
+            App.Until(() => News.GetItems().Length > 0);
             int count = News.GetItems().Length;
             Assert.Equal(count, News.GetUnreadCount());
 
@@ -192,13 +180,13 @@ namespace RoadSmash.Tests
             string key = TopsController.GetKey(RaceController.RaceType.FreeRide, 41);
             Boot();
             Leaderboard.PostResults(key, 900, true, 10);
-            Until(() => Top(key).Count == 1);
+            App.Until(() => Top(key).Count == 1);
             Boot();
             Leaderboard.PostResults(key, 500, false, 10);
-            Until(() => Top(key).Count == 2);
+            App.Until(() => Top(key).Count == 2);
 
             WindowsExt.ShowTops(RaceController.RaceType.FreeRide, 41);
-            Until(() => TopsWindowEvent.GetMyInfo() != null);
+            App.Until(() => TopsWindowEvent.GetMyInfo() != null);
             Assert.Equal(2, TopsWindowEvent.GetMyInfo().place);
             Assert.Contains("Item0002/points: 500", Screen);
             Assert.Contains("ChangeLeague", Screen);
@@ -208,7 +196,7 @@ namespace RoadSmash.Tests
             try
             {
                 Player.Boot.Command("send TopsFilters.SelectDay");
-                Until(() => TopsWindowEvent.GetMyInfo() != null);
+                App.Until(() => TopsWindowEvent.GetMyInfo() != null);
                 Assert.DoesNotContain("Content/Item0001", Screen);
                 Assert.Equal(1, TopsController.GetFilterIndex(key));
             }
@@ -224,7 +212,7 @@ namespace RoadSmash.Tests
             string key = TopsController.GetKey(RaceController.RaceType.FreeRide, 42);
             Boot();
             WindowsExt.ShowTops(RaceController.RaceType.FreeRide, 42);
-            Until(() => TopsWindowEvent.GetMyInfo() != null);
+            App.Until(() => TopsWindowEvent.GetMyInfo() != null);
 
             foreach (int opponentPoints in new[] { 800, 100 })
             {
@@ -238,7 +226,7 @@ namespace RoadSmash.Tests
             Assert.Contains("Failed: Exam failed", Screen);
             Assert.Contains("Success: Exam passed", Screen);
             Assert.Equal(9, UserData.GetTopsLeagueIndex(key));
-            Until(() => Top(key, 9).Count == 1);
+            App.Until(() => Top(key, 9).Count == 1);
 
             Player.Boot.Command("send TopsWindowEvent.TryToChangeLeague");
             Assert.Null(Windows.GetWindow(Windows.Type.TopsExam));
@@ -261,10 +249,10 @@ namespace RoadSmash.Tests
                 Player.Boot.Command("send LoaderWindowEvent.OnContinue");
                 Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
                 Leaderboard.PostResults(key, 700, true, 10);
-                Until(() => PlayerPrefs.HasKey("SendagainManager.queue"));
+                App.Until(() => PlayerPrefs.HasKey("SendagainManager.queue"));
 
                 Server.Start(port);
-                Until(() => NSController.instance.IsInited() && Top(key).Count == 1);
+                App.Until(() => NSController.instance.IsInited() && Top(key).Count == 1);
                 Assert.Equal(700, (int)Top(key)[0]["points"]);
             }
             finally

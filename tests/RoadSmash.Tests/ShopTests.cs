@@ -31,16 +31,7 @@ namespace RoadSmash.Tests
         static bool Open(Windows.Type type) => Windows.GetWindow(type) != null;
 
         // the receipt check is real HTTP, answered in real time
-        static void Until(Func<bool> done)
-        {
-            var started = DateTime.Now;
-            while (!done() && (DateTime.Now - started).TotalSeconds < 30)
-            {
-                Engine.Step(1);
-                Thread.Sleep(3);
-            }
-            Assert.True(done());
-        }
+        static void Until(Func<bool> done) => App.Until(done, 30);
 
         static void Paid(bool store, bool server)
         {

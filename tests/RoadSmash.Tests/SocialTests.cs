@@ -34,16 +34,7 @@ namespace RoadSmash.Tests
         }
 
         // the server answers in real time
-        static void Until(Func<bool> done)
-        {
-            var started = DateTime.Now;
-            while (!done() && (DateTime.Now - started).TotalSeconds < 15)
-            {
-                Engine.Step(1);
-                Thread.Sleep(3);
-            }
-            Assert.True(done());
-        }
+        static void Until(Func<bool> done) => App.Until(done, 15);
 
         static string Screen => Player.Boot.Screen();
 
