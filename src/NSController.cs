@@ -947,9 +947,9 @@ public class NSController : MonoBehaviour
                 if (ops.fields.ContainsKey("userData"))
                 {
                     if (onSetData != null) onSetUserData = onSetData;
-
-                    if (callback == null) instance.isSyncRequired = true;
                 }
+
+                if (callback == null) instance.isSyncRequired = true;
 
                 if (callback != null) callback();
             },
@@ -1114,6 +1114,9 @@ public class NSController : MonoBehaviour
 
                 instance.sentData = string.Empty;
                 instance.resetFlag = true;
+
+                if (data.fields.ContainsKey("nFriends")) ApplyFriends(data.ToArray<CustomDataTypes.JSON>("nFriends"));
+                if (data.fields.ContainsKey("awards")) ApplyAwards(data.ToArray<CustomDataTypes.JSON>("awards"));
 
                 instance.isRegistered = true;
                 instance.isSyncRequired = false;

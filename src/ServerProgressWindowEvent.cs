@@ -45,9 +45,9 @@ public class ServerProgressWindowEvent : WindowEvent {
 	public void OnLoad() {
 		Window win = GetWindow();
 
-		win.GetEvent("OnYes").Raise();
-
 		fired = true;
+
+		win.GetEvent("OnYes").Raise();
 
 		win.Hide();
 	}

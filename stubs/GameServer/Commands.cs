@@ -11,7 +11,7 @@ public static partial class Server
     private const double ONLINE_SECONDS = 60;
 
     private static readonly Dictionary<string, DateTime> seen = new Dictionary<string, DateTime>();
-    private static readonly Dictionary<string, (string pool, DateTime last)> waiting = new Dictionary<string, (string pool, DateTime last)>();
+    private static readonly Dictionary<string, (string pool, int asks, DateTime last)> waiting = new Dictionary<string, (string pool, int asks, DateTime last)>();
 
     private static JsonNode Command(string cmd, JsonObject req)
     {

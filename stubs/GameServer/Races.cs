@@ -1,4 +1,4 @@
-// Stand-in for Road Smash's game server: tops and leagues, and the multiplayer rooms (players matching at the same time).
+// Stand-in for Road Smash's game server: tops and leagues, and the multiplayer rooms (players matching at the same time, or a lone one against a past race).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -112,8 +112,9 @@ public static partial class Server
         return state.rooms.FindAll(r => r.pool == pool && (now - r.created).TotalMinutes < 10);
     }
 
-    // The room another player's match made with me, else one with a player matching in the pool now, else no
-    // opponent (the client asks again a second later); matching again drops the room offered and not raced
+    // The room another player's match made with me, else one with a player matching in the pool now, else, after five
+    // asks alone, one who finished this map before (raced against his posted points), else no opponent (the client
+    // asks again a second later); matching again drops the room offered and not raced
     private static JsonNode Match(Account acc, string uid, JsonObject req, DateTime now)
     {
         string pool = Pool(req);
@@ -123,19 +124,26 @@ public static partial class Server
         Room room = state.rooms.Find(r => r.pool == pool && r.players.Exists(p => p.uid == uid && !p.offered));
         if (room == null)
         {
-            waiting[uid] = (pool, now);
+            bool searching = waiting.TryGetValue(uid, out var was) && was.pool == pool && (now - was.last).TotalSeconds <= 5;
+            waiting[uid] = (pool, searching ? was.asks + 1 : 1, now);
             string other = null;
             foreach (var w in waiting)
             {
                 if (w.Key != uid && w.Value.pool == pool && (now - w.Value.last).TotalSeconds <= 5) other = w.Key;
             }
-            if (other == null) return new JsonObject();
+            RoomPlayer past = null;
+            if (other == null && waiting[uid].asks > 5)
+            {
+                foreach (Room r in state.rooms) foreach (RoomPlayer p in r.players) if (r.pool == pool && p.finished && state.ByUid(p.uid) != acc) past = p;
+            }
+            if (other == null && past == null) return new JsonObject();
 
             waiting.Remove(uid);
-            waiting.Remove(other);
+            if (other != null) waiting.Remove(other);
             room = new Room { id = Guid.NewGuid().ToString("N"), pool = pool, created = now };
             room.players.Add(new RoomPlayer { uid = uid, player = acc.player });
-            room.players.Add(new RoomPlayer { uid = other, player = state.ByUid(other)?.player });
+            room.players.Add(past != null ? new RoomPlayer { uid = past.uid, player = past.player, offered = true, posted = true, points = past.points, finished = true }
+                : new RoomPlayer { uid = other, player = state.ByUid(other)?.player });
             state.rooms.Add(room);
             if (state.rooms.Count > 500) state.rooms.RemoveAt(0);
         }

@@ -51,12 +51,13 @@ namespace RoadSmash.Tests
             return Screen();
         }
 
-        // the rival matches until the game's player is his opponent
+        static string Profile(bool vip = false) => ", \"player\": {\"name\": \"Rita\", \"car\": 2, \"vip\": " + (vip ? "true" : "false") + "}";
+
+        // the rival matches, once a second as the game does, until the game's player is his opponent
         static string Match(bool vip = false)
         {
             string rival = "rival" + Guid.NewGuid().ToString("N");
-            string profile = ", \"player\": {\"name\": \"Rita\", \"car\": 2, \"vip\": " + (vip ? "true" : "false") + "}";
-            App.Until(() => Rival("match", rival, profile)["roomId"] != null);
+            App.Until(() => { Command("wait 1"); return Rival("match", rival, Profile(vip))["roomId"] != null; });
             App.Until(() => Screen().Contains("Info/Name: Rita"));
             return rival;
         }
@@ -143,6 +144,24 @@ namespace RoadSmash.Tests
             {
                 Server.Clock = () => DateTime.UtcNow;
             }
+        }
+
+        [Fact]
+        public void ALonePlayerIsMatchedWithOneWhoFinishedTheMapBefore()
+        {
+            Boot();
+            // two rivals duel; Rita finishes with 800 points
+            string other = "rival" + Guid.NewGuid().ToString("N"), rita = "rival" + Guid.NewGuid().ToString("N");
+            Rival("match", other);
+            string room = (string)Rival("match", rita, Profile())["roomId"];
+            Post(rita, room, 800, true);
+
+            OpenTab();
+            App.Until(() => Screen().Contains("Info/Name: Rita"));
+            Command("send MultiplayerController.StartRaceMultiplayer");
+            App.Until(() => Screen().Contains("OpponentCar/opponentScores/username: Rita"));
+            Command("send MultiplayerOpponentCar.OnContinue");
+            App.Until(() => Screen().Contains("MultiplayerModule/Opponent/Score: 800") && Screen().Contains("Opponent/Finished: Finished"));
         }
 
         [Fact]

@@ -136,20 +136,24 @@ namespace RoadSmash.Tests
             Boot(first);
             App.Until(() => Account(uid)["social"]["sn1"] != null);
 
-            // a second device signs in to the same account and takes the saved progress
+            // a second device signs in to the same account and takes the saved progress, and the award that came with it once
+            Server.GrantAward(uid, 0, 500);
             SignInOnANewDevice();
             Assert.Contains("Level 1, cash 3000, gold 16, cars 1", Screen);
             Player.Boot.Command("send ServerProgressWindowEvent.OnLoad");
             Assert.Equal("Alex", UserData.GetUserName());
+            Assert.Equal(3500, UserData.GetCash());
             Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
 
-            // a third declines: his next save replaces the server's copy instead of merging into it
+            // a third declines: he keeps the award that came with the offer, and his next save replaces the server's copy
+            Server.GrantAward(uid, 0, 500);
             SignInOnANewDevice();
             Player.Boot.Command("send ServerProgressWindowEvent.OnCancel");
             Assert.Equal("Player", UserData.GetUserName());
+            Assert.Equal(3500, UserData.GetCash());
             UserData.SetUserName("Carl");
             string carl = Convert.ToBase64String(Encoding.UTF8.GetBytes("Carl"));
-            App.Until(() => Account(uid)["intKeys"]["UserData#cash"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);
+            App.Until(() => Account(uid)["intKeys"]["Car#1#colors#current"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);
         }
 
         [Fact]
@@ -238,22 +242,28 @@ namespace RoadSmash.Tests
         [Fact]
         public void OfflineTheGamePlaysAndQueuedRequestsAreSentLater()
         {
-            Boot();
             int port = Server.Port;
+            string state = Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N") + ".json");
+            Server.Start(port, state);
+            string data = Boot();
+            App.Until(() => UserData.GetInviteCode().Length > 0);
             Server.Stop();
             try
             {
                 string key = TopsController.GetKey(RaceController.RaceType.Missions, 43, 1);
-                Boot();
+                Server.GrantAward(UserInfo.GetDeviceID(), 0, 555);
+                Boot(data);
                 Assert.False(NSController.instance.IsInited());
                 Player.Boot.Command("send LoaderWindowEvent.OnContinue");
                 Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
                 Leaderboard.PostResults(key, 700, true, 10);
                 App.Until(() => PlayerPrefs.HasKey("SendagainManager.queue"));
 
-                Server.Start(port);
+                Server.Start(port, state);
                 App.Until(() => NSController.instance.IsInited() && Top(key).Count == 1);
                 Assert.Equal(700, (int)Top(key)[0]["points"]);
+                // the award granted while the game was offline comes with the late registration
+                App.Until(() => UserData.GetCash() == 3555);
             }
             finally
             {
