@@ -1,4 +1,5 @@
-// Stands in for the MoneyTapp ads SDK (AdsSdk component and its native bridge) and the game's Services ad layer: there is no ad to show.
+// Stands in for the MoneyTapp ads SDK (AdsSdk component and its native bridge) and the game's Services ad layer: a blank video
+// is always ready and is watched to the end; there is no banner to show.
 using System;
 using UnityEngine;
 
@@ -20,9 +21,11 @@ public class AdsSdk : MonoBehaviour
 {
     public Bridge sdk = new Bridge();
 
-    // The native bridge: every request is answered "no ad".
+    // The native bridge: a video loads and plays to its end; every banner request is answered "no ad".
     public class Bridge
     {
+        bool videoLoaded;
+
         public Action Video_OnBannerLoaded;
         public Action Video_OnBannerLoadError;
         public Action Video_OnBannerOpen;
@@ -52,16 +55,24 @@ public class AdsSdk : MonoBehaviour
 
         public void LoadVideo()
         {
-            SdkDispatcher.Post(() => Video_OnBannerLoadError?.Invoke());
+            SdkDispatcher.Post(() => {
+                videoLoaded = true;
+                Video_OnBannerLoaded?.Invoke();
+            });
         }
 
         public bool VideoIsReady()
         {
-            return false;
+            return videoLoaded;
         }
 
         public void ShowVideo()
         {
+            videoLoaded = false;
+            SdkDispatcher.Post(() => {
+                Video_OnVideoStarted?.Invoke();
+                Video_OnVideoCompleted?.Invoke();
+            });
         }
 
         public void LoadFullscreen()

@@ -101,7 +101,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void CrashContinuesFreeThenForGoldAndGivingUpEndsTheRace()
+        public void CrashContinuesFreeThenForGoldThenForAVideoAndGivingUpEndsTheRace()
         {
             Boot();
             StartFreeRide();
@@ -128,6 +128,14 @@ namespace RoadSmash.Tests
             Command("wait 2");
             Crash(2);
             Assert.Contains("Buttons/Pay/Cost: 2", Screen());
+            Command("send ContinueRaceWindowEvent.OnVideo");
+            Command("wait 1");
+            Assert.Equal(15, UserData.GetGold());
+            Assert.True(PlayerCar.GetCar().enabled && RaceController.IsStarted() && !RaceController.IsPaused());
+
+            Command("wait 2");
+            Crash(2);
+            Assert.Contains("Buttons/Pay/Cost: 3", Screen());
             Command("wait 6");
             Assert.True(RaceController.IsStopped());
             Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
@@ -177,7 +185,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void AWinPaysThePointsAsCashAndBringsANewOpponent()
+        public void AWinPaysThePointsAsCashTwiceForAVideoAndBringsANewOpponent()
         {
             Boot();
             StartFreeRide();
@@ -188,6 +196,10 @@ namespace RoadSmash.Tests
 
             Assert.Contains("Won: You won!", Screen());
             Assert.Equal(cash + 2000 / 20 + beaten.points / 20, UserData.GetCash());
+            Command("send FinishScreenFreeRideEvent.X2Cash");
+            Command("send FinishScreenFreeRideEvent.X2Cash");
+            Assert.Equal(cash + 2 * (2000 / 20 + beaten.points / 20), UserData.GetCash());
+            Assert.DoesNotContain("X2Cash", Screen());
             Command("tap Next");
             string screen = Screen();
             Assert.Contains("LastGames/Grid/Item0001/My: " + Strings.FormatCost(2000), screen);
@@ -197,7 +209,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void WithoutFuelTheFuelWindowOpensAndRefillsForGold()
+        public void WithoutFuelTheFuelWindowOpensAndRefillsForGoldOrGivesThreeForAVideo()
         {
             Boot();
             UserData.SubFuel(10);
@@ -217,6 +229,9 @@ namespace RoadSmash.Tests
             Command("send FuelWindowEvent.OnRefillForGold");
             Assert.Equal(0, UserData.GetFuel());
             Assert.NotNull(Windows.GetWindow(Windows.Type.ShopItem));
+
+            Command("send FuelWindowEvent.OnWatchVideo");
+            Assert.Equal(3, UserData.GetFuel());
         }
 
         [Fact]

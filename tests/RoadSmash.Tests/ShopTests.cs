@@ -209,7 +209,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void LikeOfferIsGrantedOnceWithTheAward()
+        public void LikeOfferIsGrantedOnceWithTheAwardAndTheVideoOfferPays()
         {
             Start();
             Cmd("wait 3");
@@ -227,6 +227,9 @@ namespace RoadSmash.Tests
             Cmd("send Main.OnApplicationFocus true");
             Assert.Equal(21, UserData.GetGold());
             Assert.DoesNotContain("Like us on Facebook", Cmd("tap FreeStuffButton"));
+
+            Assert.Contains("[AwardInfo]", Cmd("tap Grid/Item0003"));
+            Assert.Equal(3500, UserData.GetCash());
         }
 
         [Fact]
@@ -254,7 +257,6 @@ namespace RoadSmash.Tests
             Start();
             Cmd("tap FreeStuffButton");
             Cmd("tap Grid/Item0003");
-            Cmd("tap Grid/Item0004");
             Cmd("tap Grid/Item0005");
             Assert.Contains("market://details?id=com.example.smashracer", Engine.openedUrls);
             Cmd("send Main.OnApplicationFocus true");
