@@ -14,6 +14,7 @@ namespace Player
         const float realTimeout = 20f;
 
         static bool ready;
+        static Wheel wheel;
 
         // Builds the menu scene and boots the game up to its first loader, ready to continue
         public static void Start()
@@ -28,6 +29,7 @@ namespace Player
 
             ready = false;
             LoadScene("Menu");
+            wheel = new GameObject("TouchWheel").AddComponent<Wheel>();
             string gameScene = Object.FindObjectOfType<Main>().gameScene;
             Engine.RegisterLevel(gameScene, () => LoadScene(gameScene));
             Engine.Step(1);
@@ -202,12 +204,23 @@ namespace Player
             Engine.Step(1);
         }
 
-        // the tilt of the device, and the touch wheel when the game scene listens to it
+        // the tilt of the device, and the touch wheel held there
         static void Steer(float x)
         {
             Vector3 tilt = Input.acceleration;
             Input.acceleration = new Vector3(Mathf.Clamp(x, -1f, 1f), tilt.y, tilt.z);
-            if (Object.FindObjectOfType<InputController>() != null) InputController.OnWheelChange(Mathf.Clamp(x, -1f, 1f));
+            wheel.value = Mathf.Clamp(x, -1f, 1f);
+        }
+
+        // A held touch wheel hands its value on every frame, when the game scene listens to it
+        class Wheel : MonoBehaviour
+        {
+            public float value;
+
+            public void Update()
+            {
+                if (FindObjectOfType<InputController>() != null) InputController.OnWheelChange(value);
+            }
         }
     }
 }

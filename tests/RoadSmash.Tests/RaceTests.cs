@@ -68,7 +68,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void FreeRideDrivesDownTheRoadAmongTrafficAndSteers()
+        public void FreeRideDrivesDownTheRoadAmongTrafficAndSteersByTiltOrTouchWheel()
         {
             Boot();
             OpenFreeRide();
@@ -98,6 +98,15 @@ namespace RoadSmash.Tests
             Command("steer -1");
             Command("wait 0.5");
             Assert.True(car.targetShift < car.shift);
+
+            // the touch wheel, chosen in the settings, is held where it is steered
+            Command("send ShowSettingsAndPauseGameOnClick.OnClick");
+            Command("tap ControlType");
+            Command("send Window.Hide");
+            Command("send Window.Hide");
+            float shift = car.shift;
+            Command("steer 1");
+            Assert.True(car.shift > shift + 2f);
         }
 
         [Fact]
