@@ -191,6 +191,7 @@ namespace Player
 
         static object Convert(string value, Type type)
         {
+            if (value == "\"\"") value = string.Empty;
             if (type.IsEnum) return Enum.Parse(type, value, true);
             return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -40,6 +40,11 @@ namespace RoadSmash.Tests
             string screen = Player.Boot.Screen();
             Assert.Contains("cash: 3000", screen);
             Assert.Contains("fuel: 10/10", screen);
+
+            // an empty name becomes the default one
+            Player.Boot.Command("send ProfileUserControl.OnSaveName \"\"");
+            Player.Boot.Command("send NewUserWindowEvent.OnSaveUserInfo");
+            Assert.Equal("Player", UserData.GetUserName());
         }
 
         [Fact]
