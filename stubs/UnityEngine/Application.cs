@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (URLs and quitting are recorded on the driver) and Debug (to stderr).
+// Stand-in for the Unity engine: Application (URLs, also logged, and quitting are recorded on the driver) and Debug (to stderr).
 using System;
 using System.IO;
 
@@ -24,6 +24,7 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Engine.openedUrls.Add(url);
+			Debug.Log("OpenURL: " + url);
 		}
 
 		public static void Quit()
