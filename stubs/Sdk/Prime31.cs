@@ -1,7 +1,8 @@
-// Stands in for the Prime31 Android plugins (Etcetera, Twitter) and Prime31.Json (by Newtonsoft.Json): no camera or album on this machine;
-// the Twitter login signs in a local player, whose posts are accepted.
+// Stands in for the Prime31 Android plugins (Etcetera, Twitter) and Prime31.Json (by Newtonsoft.Json): no camera on this machine, and
+// the album is the data folder's Gallery; the Twitter login signs in a local player, whose posts are accepted.
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -16,9 +17,13 @@ public static class EtceteraAndroid
         SdkDispatcher.Post(() => EtceteraAndroidManager.photoChooserCancelledEvent?.Invoke());
     }
 
+    // the newest picture of the album is picked
     public static void promptForPictureFromAlbum(string name)
     {
-        SdkDispatcher.Post(() => EtceteraAndroidManager.albumChooserCancelledEvent?.Invoke());
+        var gallery = new DirectoryInfo(Path.Combine(Application.persistentDataPath, "Gallery"));
+        FileInfo newest = gallery.Exists ? gallery.GetFiles().OrderBy(f => f.LastWriteTimeUtc).LastOrDefault() : null;
+        if (newest != null) SdkDispatcher.Post(() => EtceteraAndroidManager.albumChooserSucceededEvent?.Invoke(newest.FullName));
+        else SdkDispatcher.Post(() => EtceteraAndroidManager.albumChooserCancelledEvent?.Invoke());
     }
 
     public static Texture2D textureFromFileAtPath(string path)

@@ -180,7 +180,7 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void APhotoOfABoughtCarIsSharedToTheAlbum()
+        public void APhotoOfABoughtCarIsSharedToTheAlbumAndTakenFromItForTheProfile()
         {
             Do("send CarViewController.ShowCar 2", "send GarageWindowEvent.TakePhotoAndShare");
             Assert.Null(Windows.GetWindow(Windows.Type.SocialChooser));
@@ -189,6 +189,10 @@ namespace RoadSmash.Tests
             Assert.Contains("Services/PhotoAlbum", Do("send GarageWindowEvent.TakePhotoAndShare"));
             Do("send SocialChooserWindowEvent.SelectChoosePhotoFromAlbum");
             Assert.Single(Directory.GetFiles(Path.Combine(data, "Gallery"), "*.png"));
+
+            // the profile photo from the album: the newest picture there
+            Do("tap TopPanel/Profile", "send ProfileUserControl.TakePhoto", "send SocialChooserWindowEvent.SelectChoosePhotoFromAlbum");
+            Assert.Equal(256, UserData.GetUserAvatarLarge().width);
         }
 
         [Fact]
