@@ -1,18 +1,22 @@
-// Stands in for the native installed-applications query: no other application is installed, unless a test's own call installs it.
-using System.Collections.Generic;
+// Stands in for the native installed-applications query: the applications installed on this device are the package names
+// ROADSMASH_INSTALLED_APPS lists (comma-separated); with none, none.
+using System;
+using System.Linq;
 
 public static class ApplicationInstalled
 {
-    // the package names a test has installed
-    public static List<string> installed = new List<string>();
-
     public static bool IsInstalled(string packageName)
     {
-        return installed.Contains(packageName);
+        return Installed().Contains(packageName);
     }
 
     public static bool CheckInstalledPackage(string packageName)
     {
-        return installed.Contains(packageName);
+        return Installed().Contains(packageName);
+    }
+
+    static string[] Installed()
+    {
+        return (Environment.GetEnvironmentVariable("ROADSMASH_INSTALLED_APPS") ?? string.Empty).Split(',').Select(p => p.Trim()).ToArray();
     }
 }

@@ -21,6 +21,8 @@ namespace RoadSmash.Tests
             data = data ?? Path.Combine(Path.GetTempPath(), "roadsmash-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("ROADSMASH_DATA", data);
+            // the device's own settings: none unless the test sets them
+            foreach (string setting in new[] { "ROADSMASH_INSTALLED_APPS", "ROADSMASH_FACEBOOK_FRIENDS", "ROADSMASH_FACEBOOK_INVITABLE" }) Environment.SetEnvironmentVariable(setting, null);
             Engine.Reset();
             if (initial == null) Record();
             foreach (var field in initial) field.Key.SetValue(null, field.Value());

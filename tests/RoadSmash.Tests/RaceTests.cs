@@ -155,7 +155,7 @@ namespace RoadSmash.Tests
         public void ShortOfGoldACrashContinuesForAShareThroughTheFacebookApp()
         {
             Boot();
-            ApplicationInstalled.installed.Add("com.facebook.katana");
+            Environment.SetEnvironmentVariable("ROADSMASH_INSTALLED_APPS", "com.facebook.katana");
             UserData.SubGold(7);
             StartFreeRide();
             Command("wait 4");
