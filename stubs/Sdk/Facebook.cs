@@ -1,6 +1,9 @@
-// Stands in for the Facebook Unity SDK (FB): login signs in a local player who has no friends; the graph answers for that user.
+// Stands in for the Facebook Unity SDK (FB): login signs in the local user of this device (Facebook/user.json in the data
+// folder), whose friends ROADSMASH_FACEBOOK_FRIENDS (ids of friends who play) and ROADSMASH_FACEBOOK_INVITABLE (names of
+// friends who do not) name; the graph answers for that user, and every user's picture is a file in Facebook/.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Facebook;
@@ -35,11 +38,9 @@ public class FBResult
 
 public static class FB
 {
-    const string LocalUserId = "1";
-    const string LocalUserName = "Player";
-
     static readonly List<string> permissions = new List<string>();
     static int lastPostId;
+    static Dictionary<string, string> localUser;
 
     public static bool IsInitialized { get; private set; }
 
@@ -56,7 +57,7 @@ public static class FB
     public static void Login(string scope, FacebookDelegate callback)
     {
         IsLoggedIn = true;
-        UserId = LocalUserId;
+        UserId = LocalUser()["id"];
         permissions.Clear();
         permissions.AddRange(scope.Split(',').Select(p => p.Trim()).Where(p => p.Length > 0));
         Answer(callback, new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", UserId } });
@@ -79,7 +80,7 @@ public static class FB
         string[] path = query.Split('?')[0].Trim('/').Split('/');
         string node = path[0] == "me" ? UserId : path[0];
         string edge = path.Length > 1 ? path[1] : string.Empty;
-        if (node != UserId)
+        if (node != UserId && edge != "picture")
         {
             callback?.Invoke(new FBResult(string.Empty, "unknown object " + path[0]));
             return;
@@ -94,21 +95,28 @@ public static class FB
         }
         else if (edge == string.Empty)
         {
-            Answer(callback, new Dictionary<string, object> { { "id", UserId }, { "name", LocalUserName } });
+            Answer(callback, new Dictionary<string, object> { { "id", UserId }, { "name", LocalUser()["name"] } });
         }
         else if (edge == "permissions")
         {
             var data = permissions.Select(p => (object)new Dictionary<string, object> { { "permission", p }, { "status", "granted" } }).ToList();
             Answer(callback, new Dictionary<string, object> { { "data", data } });
         }
-        else if (edge == "friends" || edge == "invitable_friends")
+        else if (edge == "friends")
         {
-            Answer(callback, new Dictionary<string, object> { { "data", new List<object>() } });
+            var data = Setting("ROADSMASH_FACEBOOK_FRIENDS").Select(id => (object)new Dictionary<string, object> { { "id", id }, { "name", NameOf(id) }, { "installed", true } }).ToList();
+            Answer(callback, new Dictionary<string, object> { { "data", data } });
+        }
+        else if (edge == "invitable_friends")
+        {
+            // an invitable friend's id is a token for the invite
+            var data = Setting("ROADSMASH_FACEBOOK_INVITABLE").Select(name => (object)new Dictionary<string, object> { { "id", "invite_" + name }, { "name", name },
+                { "picture", new Dictionary<string, object> { { "data", Picture("invite_" + name) } } } }).ToList();
+            Answer(callback, new Dictionary<string, object> { { "data", data } });
         }
         else if (edge == "picture")
         {
-            var picture = new Dictionary<string, object> { { "is_silhouette", true }, { "url", string.Empty } };
-            Answer(callback, new Dictionary<string, object> { { "data", picture } });
+            Answer(callback, new Dictionary<string, object> { { "data", Picture(node) } });
         }
         else
         {
@@ -138,13 +146,47 @@ public static class FB
             callback?.Invoke(new FBResult(string.Empty, "not logged in"));
             return;
         }
-        // Without recipients the friend picker opens, and the local player has no friends to pick.
+        // Without recipients the friend picker opens, and nobody picks in it.
         if (to == null || to.Length == 0)
         {
             Answer(callback, new Dictionary<string, object> { { "cancelled", true } });
             return;
         }
         Answer(callback, new Dictionary<string, object> { { "request", (++lastPostId).ToString() }, { "to", to.ToList() } });
+    }
+
+    // The user of this device: made at the first login, kept in the data folder
+    static Dictionary<string, string> LocalUser()
+    {
+        string file = Path.Combine(Application.persistentDataPath, "Facebook", "user.json");
+        if (localUser == null && File.Exists(file)) localUser = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file));
+        if (localUser == null)
+        {
+            string id = "1000" + new System.Random().Next(100000000, 999999999);
+            localUser = new Dictionary<string, string> { { "id", id }, { "name", NameOf(id) } };
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonConvert.SerializeObject(localUser));
+        }
+        return localUser;
+    }
+
+    static string NameOf(string id)
+    {
+        return "FB User " + id.Substring(Math.Max(0, id.Length - 4));
+    }
+
+    static string[] Setting(string name)
+    {
+        return (Environment.GetEnvironmentVariable(name) ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
+    }
+
+    // A user's picture: a blank image written to a file, which the WWW reads as Unity's does
+    static Dictionary<string, object> Picture(string id)
+    {
+        string file = Path.Combine(Application.persistentDataPath, "Facebook", id + ".png");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        if (!File.Exists(file)) File.WriteAllBytes(file, new Texture2D(256, 256).EncodeToPNG());
+        return new Dictionary<string, object> { { "is_silhouette", false }, { "url", new Uri(file).AbsoluteUri } };
     }
 
     static void Answer(FacebookDelegate callback, Dictionary<string, object> answer)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW does real HTTP with HttpClient in the background; WWWForm builds its body.
+// Stand-in for the Unity engine: WWW does real HTTP with HttpClient in the background, and reads file addresses; WWWForm builds its body.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +37,15 @@ namespace UnityEngine
 		{
 			this.url = url;
 			HttpRequestMessage request;
+			// a file address is read from the disk, as Unity's WWW does
+			if (url.StartsWith("file://"))
+			{
+				string path = new Uri(url).LocalPath;
+				error = File.Exists(path) ? null : "file not found";
+				data = error == null ? File.ReadAllBytes(path) : new byte[0];
+				done = true;
+				return;
+			}
 			try
 			{
 				request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);

@@ -111,11 +111,13 @@ namespace RoadSmash.Tests
             Assert.True(InviteFriends.GetCurrentStack().HasNewAward());
         }
 
-        // a fresh install signs in to Facebook; at its next start the server offers the account's progress
-        static void SignInOnANewDevice()
+        // a fresh install signs in to Facebook as the first device's user; at its next start the server offers the account's progress
+        static void SignInOnANewDevice(string first)
         {
             FB.Logout();
             string data = Boot();
+            Directory.CreateDirectory(Path.Combine(data, "Facebook"));
+            File.Copy(Path.Combine(first, "Facebook", "user.json"), Path.Combine(data, "Facebook", "user.json"));
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
             App.Until(() => PlayerPrefs.HasKey("dsync"));
@@ -131,22 +133,25 @@ namespace RoadSmash.Tests
             string uid = UserInfo.GetDeviceID();
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Player.Boot.Command("send NewUserWindowEvent.FacebookLogin");
+            // the Facebook user's name comes in
+            string name = (string)JsonNode.Parse(File.ReadAllText(Path.Combine(first, "Facebook", "user.json")))["name"];
+            Assert.Equal(name, UserData.GetUserName());
             Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
-            App.Until(() => Account(uid)["strKeys"]["UserData#user#name"] != null);
+            App.Until(() => (string)Account(uid)["strKeys"]["UserData#user#name"] == Convert.ToBase64String(Encoding.UTF8.GetBytes("Alex")));
             Boot(first);
             App.Until(() => Account(uid)["social"]["sn1"] != null);
 
             // a second device signs in to the same account and takes the saved progress
-            SignInOnANewDevice();
+            SignInOnANewDevice(first);
             Assert.Contains("Level 1, cash 3000, gold 16, cars 1", Screen);
             Player.Boot.Command("send ServerProgressWindowEvent.OnLoad");
             Assert.Equal("Alex", UserData.GetUserName());
             Assert.NotNull(Windows.GetWindow(Windows.Type.CarShop));
 
             // a third declines: his next save replaces the server's copy instead of merging into it
-            SignInOnANewDevice();
+            SignInOnANewDevice(first);
             Player.Boot.Command("send ServerProgressWindowEvent.OnCancel");
-            Assert.Equal("Player", UserData.GetUserName());
+            Assert.Equal(name, UserData.GetUserName());
             UserData.SetUserName("Carl");
             string carl = Convert.ToBase64String(Encoding.UTF8.GetBytes("Carl"));
             App.Until(() => Account(uid)["intKeys"]["UserData#cash"] == null && (string)Account(uid)["strKeys"]["UserData#user#name"] == carl);

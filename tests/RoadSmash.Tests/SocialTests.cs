@@ -33,6 +33,21 @@ namespace RoadSmash.Tests
             return data;
         }
 
+        // a player who logs in with Facebook: his next start tells the server his id, and his progress is saved
+        static string FacebookPlayer(string name)
+        {
+            string data = Start(NewPlayer(name));
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(data);
+            Until(() => NSController.instance.IsInited());
+            UserData.AddGold(1);
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            return data;
+        }
+
         // the server answers in real time
         static void Until(Func<bool> done) => App.Until(done, 15);
 
@@ -54,23 +69,19 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void AFacebookFriendOnTheServerJoinsTheTrafficWithHisPanel()
+        public void AFacebookFriendIsListedAndJoinsTheTrafficWithHisPanelAndTheOthersAreInvited()
         {
-            // a friend logs in with Facebook, his progress is saved, and his next start tells the server his id
-            string alex = Start(NewPlayer("Alex"));
-            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
-            Until(() => Screen.Contains("Graph/Me: Alex"));
-            var friend = new ServerCommon.FriendInfo { id = FB.UserId, type = SceneController.CurrentSocialNet };
-            Until(() => NSController.requests.Count == 0);
-            Engine.Quit();
-            Start(alex);
-            Until(() => NSController.instance.IsInited());
-            UserData.AddGold(1);
-            Until(() => NSController.requests.Count == 0);
-            Engine.Quit();
+            FacebookPlayer("Alex");
+            string id = FB.UserId;
 
+            // she has him and Carol, who does not play yet, as Facebook friends on her device
             Start(NewPlayer("Bea"));
-            ServerCommon.RegisterSocialFriends(new System.Collections.Generic.List<ServerCommon.FriendInfo> { friend }, SceneController.CurrentSocialNet);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_FRIENDS", id);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", "Carol");
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
+            Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
+            Assert.Contains("Your friends are invited!", Screen);
             Player.Boot.Command("send CarShopGoButton.OnClick");
             Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
             Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
