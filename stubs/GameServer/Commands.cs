@@ -215,7 +215,8 @@ public static partial class Server
         foreach (string id in ids)
         {
             Account acc = state.ById(id);
-            if (acc != null) list.Add(Friend(acc, 0, null));
+            // an account whose devices all moved to another has no player left
+            if (acc != null && acc.uids.Count > 0) list.Add(Friend(acc, 0, null));
         }
         return list;
     }
@@ -245,7 +246,7 @@ public static partial class Server
                 {
                     string id = S(idNode);
                     Account acc = state.accounts.Find(x => x.social.TryGetValue(sn.Key, out string s) && s == id);
-                    if (acc != null) result.Add((sn.Key, id, acc));
+                    if (acc != null && acc.uids.Count > 0) result.Add((sn.Key, id, acc));
                 }
             }
         }

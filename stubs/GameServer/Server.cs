@@ -14,7 +14,7 @@ namespace GameServer;
 
 public static partial class Server
 {
-    // checktrans answers true only while a test (or POST /admin/paid) says purchases are paid; Start clears it
+    // checktrans answers true only while a test says purchases are paid; Start clears it
     public static bool Paid = false;
 
     // The server's clock (UTC): tests may move it to reach another day or week
@@ -267,7 +267,6 @@ public static partial class Server
         else if (name == "offer") state.offers.Add(a);
         else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = I(a["atype"]), ["value"] = I(a["value"]) });
         else if (name == "cheater" && acc != null) acc.cheater = B(a["cheater"]);
-        else if (name == "paid") Paid = B(a["paid"]);
         else return null;
         return new JsonObject { ["result"] = true };
     }

@@ -94,6 +94,32 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void AFriendWhoseDeviceMovedToAnotherAccountLeavesTheGraphWhichStillOpens()
+        {
+            string alex = FacebookPlayer("Alex");
+            string code = UserData.GetInviteCode();
+
+            // Bea joins him by his code, then her device signs in as his Facebook user and moves to his account
+            string bea = NewPlayer("Bea");
+            Directory.CreateDirectory(Path.Combine(bea, "Facebook"));
+            File.Copy(Path.Combine(alex, "Facebook", "user.json"), Path.Combine(bea, "Facebook", "user.json"));
+            Start(bea);
+            InviteCode.ShowInviteCodeInput(false);
+            Player.Boot.Command("send UIInput.set_text " + code);
+            Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
+            Until(() => Windows.GetWindow(Windows.Type.InviteCode) == null);
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(bea);
+            Until(() => Windows.GetWindow(Windows.Type.ServerProgress) != null);
+
+            Player.Boot.Command("tap Friends");
+            Until(() => Screen.Contains("Find: Find by invite code"));
+            Assert.DoesNotContain("No internet connection", Screen);
+        }
+
+        [Fact]
         public void FindByCodeShowsTheFriendInTheGraphWithFiltersAndCard()
         {
             Start(NewPlayer("Alex"));
