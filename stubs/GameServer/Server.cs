@@ -211,7 +211,8 @@ public static partial class Server
             }
             response.StatusCode = status;
             response.ContentType = "application/json; charset=utf-8";
-            response.Close(Encoding.UTF8.GetBytes(reply == null ? string.Empty : reply.ToJsonString(output)), false);
+            string text = reply is JsonValue value ? value.GetValue<string>() : reply?.ToJsonString(output);
+            response.Close(Encoding.UTF8.GetBytes(text ?? string.Empty), false);
         }
         catch (Exception e)
         {
@@ -229,6 +230,8 @@ public static partial class Server
             string key = Uri.UnescapeDataString(string.Join("/", parts, 3, parts.Length - 4));
             return CacheTops(key, period, League(parts[parts.Length - 1]));
         }
+        // the studio's site: the new-user window offers its invite code part while this answers OK
+        if (path == "rs2/invitecode") return JsonValue.Create("OK");
         if (parts[0] == "admin" && parts.Length == 2)
         {
             JsonNode done = Admin(parts[1], Parse(body) ?? new JsonObject());

@@ -46,6 +46,9 @@ namespace UnityEngine
 				done = true;
 				return;
 			}
+			// the studio's site is the game server on this machine (ROADSMASH_SERVER), as a hosts entry would make it
+			string server = Environment.GetEnvironmentVariable("ROADSMASH_SERVER");
+			if (url.StartsWith("http://studio.example/") && !string.IsNullOrEmpty(server)) url = server.TrimEnd('/') + url.Substring("http://studio.example".Length);
 			try
 			{
 				request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);

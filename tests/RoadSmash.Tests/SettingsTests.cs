@@ -17,6 +17,7 @@ namespace RoadSmash.Tests
             if (Windows.GetWindow(Windows.Type.NewUser) != null)
             {
                 Cmd("send NewUserWindowEvent.OnSaveUserInfo");
+                Cmd("send NewUserWindowEvent.OnSkipInviteCode");
                 Cmd("wait 5");
             }
             return data;

@@ -48,11 +48,31 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void TheNewUserWindowTakesAFriendsInviteCodeAndRefusesAWrongOne()
+        {
+            Start();
+            App.Until(() => UserData.GetInviteCode().Length > 0);
+            string code = UserData.GetInviteCode();
+            Engine.Quit();
+
+            Start();
+            Assert.Contains("InviteInfo/Title: Have an invite code?", Player.Boot.Command("send NewUserWindowEvent.OnSaveUserInfo"));
+            Player.Boot.Command("send UIInput.set_text ZZZZZZ");
+            Player.Boot.Command("send NewUserWindowEvent.OnSaveInviteCode");
+            App.Until(() => Player.Boot.Screen().Contains("InviteInfo/Incorrect: Wrong code"));
+            Player.Boot.Command("send UIInput.set_text " + code);
+            Player.Boot.Command("send NewUserWindowEvent.OnSaveInviteCode");
+            App.Until(() => UserData.GetCash() == 6000);
+            Assert.Equal(21, UserData.GetGold());
+        }
+
+        [Fact]
         public void SecondStartKeepsTheProgress()
         {
             string dataFolder = Start();
             Player.Boot.Command("send ProfileUserControl.OnSaveName Alex");
             Player.Boot.Command("send NewUserWindowEvent.OnSaveUserInfo");
+            Player.Boot.Command("send NewUserWindowEvent.OnSkipInviteCode");
             Player.Boot.Command("wait 6");
             Player.Boot.Command("key Escape");
             Assert.NotNull(Windows.GetWindow(Windows.Type.QuitMessage));
