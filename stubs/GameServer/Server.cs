@@ -14,7 +14,7 @@ namespace GameServer;
 
 public static partial class Server
 {
-    // checktrans answers true only while a test (or POST /admin/paid) says purchases are paid; Start clears it
+    // checktrans answers true only while a test says purchases are paid; Start clears it
     public static bool Paid = false;
 
     // The server's clock (UTC): tests may move it to reach another day or week
@@ -211,7 +211,8 @@ public static partial class Server
             }
             response.StatusCode = status;
             response.ContentType = "application/json; charset=utf-8";
-            response.Close(Encoding.UTF8.GetBytes(reply == null ? string.Empty : reply.ToJsonString(output)), false);
+            string text = reply is JsonValue value ? value.GetValue<string>() : reply?.ToJsonString(output);
+            response.Close(Encoding.UTF8.GetBytes(text ?? string.Empty), false);
         }
         catch (Exception e)
         {
@@ -229,6 +230,8 @@ public static partial class Server
             string key = Uri.UnescapeDataString(string.Join("/", parts, 3, parts.Length - 4));
             return CacheTops(key, period, League(parts[parts.Length - 1]));
         }
+        // the studio's site: the new-user window offers its invite code part while this answers OK
+        if (path == "rs2/invitecode") return JsonValue.Create("OK");
         if (parts[0] == "admin" && parts.Length == 2)
         {
             JsonNode done = Admin(parts[1], Parse(body) ?? new JsonObject());
@@ -267,7 +270,6 @@ public static partial class Server
         else if (name == "offer") state.offers.Add(a);
         else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = I(a["atype"]), ["value"] = I(a["value"]) });
         else if (name == "cheater" && acc != null) acc.cheater = B(a["cheater"]);
-        else if (name == "paid") Paid = B(a["paid"]);
         else return null;
         return new JsonObject { ["result"] = true };
     }

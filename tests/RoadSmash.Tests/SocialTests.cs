@@ -33,6 +33,21 @@ namespace RoadSmash.Tests
             return data;
         }
 
+        // a player who logs in with Facebook: his next start tells the server his id, and his progress is saved
+        static string FacebookPlayer(string name)
+        {
+            string data = Start(NewPlayer(name));
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(data);
+            Until(() => NSController.instance.IsInited());
+            UserData.AddGold(1);
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            return data;
+        }
+
         // the server answers in real time
         static void Until(Func<bool> done) => App.Until(done, 15);
 
@@ -54,23 +69,19 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
-        public void AFacebookFriendOnTheServerJoinsTheTrafficWithHisPanel()
+        public void AFacebookFriendIsListedAndJoinsTheTrafficWithHisPanelAndTheOthersAreInvited()
         {
-            // a friend logs in with Facebook, his progress is saved, and his next start tells the server his id
-            string alex = Start(NewPlayer("Alex"));
-            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
-            Until(() => Screen.Contains("Graph/Me: Alex"));
-            var friend = new ServerCommon.FriendInfo { id = FB.UserId, type = SceneController.CurrentSocialNet };
-            Until(() => NSController.requests.Count == 0);
-            Engine.Quit();
-            Start(alex);
-            Until(() => NSController.instance.IsInited());
-            UserData.AddGold(1);
-            Until(() => NSController.requests.Count == 0);
-            Engine.Quit();
+            FacebookPlayer("Alex");
+            string id = FB.UserId;
 
+            // she has him and Carol, who does not play yet, as Facebook friends on her device
             Start(NewPlayer("Bea"));
-            ServerCommon.RegisterSocialFriends(new System.Collections.Generic.List<ServerCommon.FriendInfo> { friend }, SceneController.CurrentSocialNet);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_FRIENDS", id);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", "Carol");
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
+            Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
+            Assert.Contains("Your friends are invited!", Screen);
             Player.Boot.Command("send CarShopGoButton.OnClick");
             Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
             Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
@@ -80,6 +91,32 @@ namespace RoadSmash.Tests
             // after 40 seconds on the road his car comes as the next traffic car
             for (int i = 0; i < 150 && !Screen.Contains("opponentPanel/"); i++) Player.Boot.Command("wait 0.2");
             Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", Screen.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void AFriendWhoseDeviceMovedToAnotherAccountLeavesTheGraphWhichStillOpens()
+        {
+            string alex = FacebookPlayer("Alex");
+            string code = UserData.GetInviteCode();
+
+            // Bea joins him by his code, then her device signs in as his Facebook user and moves to his account
+            string bea = NewPlayer("Bea");
+            Directory.CreateDirectory(Path.Combine(bea, "Facebook"));
+            File.Copy(Path.Combine(alex, "Facebook", "user.json"), Path.Combine(bea, "Facebook", "user.json"));
+            Start(bea);
+            InviteCode.ShowInviteCodeInput(false);
+            Player.Boot.Command("send UIInput.set_text " + code);
+            Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
+            Until(() => Windows.GetWindow(Windows.Type.InviteCode) == null);
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(bea);
+            Until(() => Windows.GetWindow(Windows.Type.ServerProgress) != null);
+
+            Player.Boot.Command("tap Friends");
+            Until(() => Screen.Contains("Find: Find by invite code"));
+            Assert.DoesNotContain("No internet connection", Screen);
         }
 
         [Fact]
