@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -162,7 +163,7 @@ public class Window : MonoBehaviourExt
 
         if (immediately || settings.hideSpeed <= 0f)
         {
-            HideEnd();
+            StartCoroutine(HideAtEndOfFrame());
         }
         else
         {
@@ -250,6 +251,13 @@ public class Window : MonoBehaviourExt
 
         Windows.Remove(this);
         Destroy(gameObject);
+    }
+
+    // an immediate hide ends with the frame, as a destroy does: the caller's frame goes on with the window as it was
+    private IEnumerator HideAtEndOfFrame()
+    {
+        yield return new WaitForEndOfFrame();
+        HideEnd();
     }
 
     private WindowModule[] GetModules()

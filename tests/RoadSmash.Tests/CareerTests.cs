@@ -172,6 +172,22 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void AMissionDrivenToTheFinishWithItsTasksUndoneGetsTwoStars()
+        {
+            Boot();
+            UserData.SetMissionCompleted(1, 1);
+            Command("send RaceMenuWindowEvent.SelectFreeRide");
+            Command("send RaceMenuWindowEvent.SelectMissions");
+            Command("tap " + Missions + "Item0002");
+            int cash = UserData.GetCash();
+            Race("send MissionInfoWindowEvent.StartRace");
+            WaitFor("Title: Mission complete!");
+            Assert.Equal(cash + 400, UserData.GetCash());
+            Assert.True(UserData.IsMissionCompleted(2, 2));
+            Assert.False(UserData.IsMissionCompleted(2, 3));
+        }
+
+        [Fact]
         public void CrashingOutOfAMissionShowsTheFailedScreenWithoutStars()
         {
             Boot();
