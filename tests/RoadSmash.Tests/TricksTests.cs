@@ -55,6 +55,22 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void HittingAConeScoresItsPointsTimesTheCarsPoints()
+        {
+            StartFreeRide();
+            Command("wait 1");
+            HitableEntity cone = UnityEngine.Object.FindObjectsOfType<HitableEntity>().Where(p => p.propsType == TaskInfo.Id.PropsDestroyConus && p.transform.position.z > car.transform.position.z + 20f).OrderBy(p => p.transform.position.z).First();
+            int points = RaceController.GetPoints(), hits = 0;
+            GameEventsController.onRegisterId += (id, value) => hits += id == TaskInfo.Id.PropsDestroyConus ? 1 : 0;
+            MoveTo(cone.transform.position.x);
+            for (int i = 0; i < 40 && cone.transform.position.z > car.transform.position.z - 10f; i++) Command("wait 0.5");
+
+            // each frame of the hit counts a cone: 10 points, the Roadster's points multiplier is 3
+            Assert.True(hits > 0);
+            Assert.Equal(points + 30 * hits, RaceController.GetPoints());
+        }
+
+        [Fact]
         public void OffRoadScoresByTimeAndAFullMeterCrashesTheCar()
         {
             StartFreeRide();
@@ -191,6 +207,8 @@ namespace RoadSmash.Tests
             Command("wait 0.3");
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<VFXBump>(), v => v.gameObject.activeSelf && v.particles.isPlaying);
             Assert.Contains("Sparks", Sounds());
+            EffectsManager.PlayPropsRoadBlock(car.transform, TaskInfo.Id.PropsDestroyRoadBlock);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<VFXPropsRoadBlock>(), v => v.gameObject.activeSelf);
         }
     }
 }
