@@ -62,7 +62,7 @@ public class Cars : MonoBehaviourExt
         }
         else
         {
-            carId = Cars.GetRandomId();
+            carId = playerInfo.carId = Cars.GetRandomId();
         }
 
         var carView = CreateInstance(carId, vinylId, colorId, wheelId, neonId);

@@ -53,10 +53,24 @@ namespace RoadSmash.Tests
             Assert.DoesNotContain("FacebookLogin: Log in", Screen);
         }
 
+        // a free ride of the player with a friend: after 40 seconds on the road the friend's car comes as the next traffic car
+        static string FriendDrivesBy(ServerCommon.FriendInfo friend)
+        {
+            ServerCommon.RegisterSocialFriends(new System.Collections.Generic.List<ServerCommon.FriendInfo> { friend }, SceneController.CurrentSocialNet);
+            Player.Boot.Command("send CarShopGoButton.OnClick");
+            Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
+            Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
+            Player.Boot.Command("wait 2");
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
+            Assert.DoesNotContain("opponentPanel", Player.Boot.Command("wait 30"));
+            for (int i = 0; i < 150 && !Screen.Contains("opponentPanel/"); i++) Player.Boot.Command("wait 0.2");
+            return Screen.Replace("\r", "");
+        }
+
         [Fact]
         public void AFacebookFriendOnTheServerJoinsTheTrafficWithHisPanel()
         {
-            // a friend logs in with Facebook, his progress is saved, and his next start tells the server his id
+            // a friend logs in with Facebook, and his next start tells the server his id before any save of his
             string alex = Start(NewPlayer("Alex"));
             Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
             Until(() => Screen.Contains("Graph/Me: Alex"));
@@ -65,21 +79,22 @@ namespace RoadSmash.Tests
             Engine.Quit();
             Start(alex);
             Until(() => NSController.instance.IsInited());
-            UserData.AddGold(1);
             Until(() => NSController.requests.Count == 0);
             Engine.Quit();
 
-            Start(NewPlayer("Bea"));
-            ServerCommon.RegisterSocialFriends(new System.Collections.Generic.List<ServerCommon.FriendInfo> { friend }, SceneController.CurrentSocialNet);
-            Player.Boot.Command("send CarShopGoButton.OnClick");
-            Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
-            Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
-            Player.Boot.Command("wait 2");
-            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
-            Assert.DoesNotContain("opponentPanel", Player.Boot.Command("wait 30"));
-            // after 40 seconds on the road his car comes as the next traffic car
-            for (int i = 0; i < 150 && !Screen.Contains("opponentPanel/"); i++) Player.Boot.Command("wait 0.2");
-            Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", Screen.Replace("\r", ""));
+            // car 0 on the server: the game chooses his car, which comes set up and with his panel
+            string bea = Start(NewPlayer("Bea"));
+            Assert.Matches(@"opponentPanel/username: Player\n  opponentPanel/car: \S", FriendDrivesBy(friend));
+            Engine.Quit();
+
+            // his progress is saved: his own car and name
+            Start(alex);
+            Until(() => NSController.instance.IsInited());
+            UserData.AddGold(1);
+            Until(() => NSController.requests.Count == 0);
+            Engine.Quit();
+            Start(bea);
+            Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", FriendDrivesBy(friend));
         }
 
         [Fact]
