@@ -66,11 +66,13 @@ public class GameStarter : MonoBehaviourExt
         GlobalEvents.OnGameRestart.Call();
     }
 
-    // The race is over: reset while the race objects still exist, then let them go
+    // The race is over: reset while the race objects still exist, then let them go; the player car, enabled again by
+    // the reset, stays still until it is destroyed at the end of the frame, so that nothing drives it without lanes
     private void OnRaceEnd()
     {
         GlobalEvents.OnReset.Call();
         GlobalEvents.OnFinalize.Call();
+        PlayerCar.GetCar().enabled = false;
     }
 
     public static void SetCameraZDamping(float value)

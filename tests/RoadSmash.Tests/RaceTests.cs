@@ -170,7 +170,11 @@ namespace RoadSmash.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.True(PlayerCar.GetCar().transform.position.z > z);
 
-            QuitFromPause();
+            // nothing of the ended race runs on: no exception in the game's log
+            TextWriter stderr = Console.Error, log = new StringWriter();
+            Console.SetError(log);
+            try { QuitFromPause(); } finally { Console.SetError(stderr); }
+            Assert.DoesNotContain("Exception:", log.ToString());
             Assert.True(RaceController.IsStopped());
             Assert.Equal(1f, Time.timeScale);
             Assert.NotNull(Windows.GetWindow(Windows.Type.FinishScreenFreeRide));
