@@ -13,9 +13,12 @@ namespace RoadSmash.Tests
     // Facebook, friends, sharing, push and the outside links, from the start with the stand-ins
     public class SocialTests
     {
-        static string Start(string data = null)
+        // friends: the Facebook ids of this device's friends who play (Carol, who does not yet, comes with them)
+        static string Start(string data = null, string friends = null)
         {
             data = App.Reset(data);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_FRIENDS", friends);
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", friends != null ? "Carol" : null);
             FB.Logout();
             Player.Boot.Start();
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
@@ -33,19 +36,25 @@ namespace RoadSmash.Tests
             return data;
         }
 
-        // a player who logs in with Facebook: his next start tells the server his id, and his progress is saved
-        static string FacebookPlayer(string name)
+        // a player who logs in with Facebook: his next start tells the server his id, and his progress is saved (when save)
+        static string FacebookPlayer(string name, bool save = true)
         {
             string data = Start(NewPlayer(name));
             Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
             Until(() => NSController.requests.Count == 0);
             Engine.Quit();
+            NextStart(data, save);
+            return data;
+        }
+
+        // a start that registers with the server, and saves a change of his progress there when save
+        static void NextStart(string data, bool save)
+        {
             Start(data);
             Until(() => NSController.instance.IsInited());
-            UserData.AddGold(1);
+            if (save) UserData.AddGold(1);
             Until(() => NSController.requests.Count == 0);
             Engine.Quit();
-            return data;
         }
 
         // the server answers in real time
@@ -68,29 +77,40 @@ namespace RoadSmash.Tests
             Assert.DoesNotContain("FacebookLogin: Log in", Screen);
         }
 
-        [Fact]
-        public void AFacebookFriendIsListedAndJoinsTheTrafficWithHisPanelAndTheOthersAreInvited()
+        // a free ride: after 40 seconds on the road the friend's car comes as the next traffic car
+        static string FriendDrivesBy()
         {
-            FacebookPlayer("Alex");
-            string id = FB.UserId;
-
-            // she has him and Carol, who does not play yet, as Facebook friends on her device
-            Start(NewPlayer("Bea"));
-            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_FRIENDS", id);
-            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", "Carol");
-            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
-            Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
-            Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
-            Assert.Contains("Your friends are invited!", Screen);
             Player.Boot.Command("send CarShopGoButton.OnClick");
             Player.Boot.Command("send RaceMenuWindowEvent.SelectFreeRide");
             Player.Boot.Command("send FreeRideController.StartRaceFreeRide");
             Player.Boot.Command("wait 2");
             Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Assert.DoesNotContain("opponentPanel", Player.Boot.Command("wait 30"));
-            // after 40 seconds on the road his car comes as the next traffic car
             for (int i = 0; i < 150 && !Screen.Contains("opponentPanel/"); i++) Player.Boot.Command("wait 0.2");
-            Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", Screen.Replace("\r", ""));
+            return Screen.Replace("\r", "");
+        }
+
+        [Fact]
+        public void AFacebookFriendIsListedAndJoinsTheTrafficWithHisPanelAndTheOthersAreInvited()
+        {
+            // he logs in with Facebook and quits before any save of his reaches the server
+            string alex = FacebookPlayer("Alex", false);
+            string id = FB.UserId;
+
+            // she has him and Carol as Facebook friends on her device
+            string bea = Start(NewPlayer("Bea"), id);
+            Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
+            Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
+            Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
+            Assert.Contains("Your friends are invited!", Screen);
+            // car 0 on the server: the game chooses his car, which comes set up and with his panel
+            Assert.Matches(@"opponentPanel/username: Player\n  opponentPanel/car: \S", FriendDrivesBy());
+            Engine.Quit();
+
+            // his progress is saved: his own car and name
+            NextStart(alex, true);
+            Start(bea, id);
+            Assert.Contains("opponentPanel/username: Alex\n  opponentPanel/car: Roadster GT", FriendDrivesBy());
         }
 
         [Fact]
