@@ -105,10 +105,19 @@ namespace RoadSmash.Tests
             Assert.Equal(6000, UserData.GetCash());
             Assert.Equal(21, UserData.GetGold());
 
-            // the inviter learns of the friend at his next start, and the gift ladder fills
+            // a second friend joins; the inviter's next start gives the ladder's gifts once and saves to the server
+            Boot();
+            App.Until(() => UserData.GetInviteCode().Length > 0);
+            InviteCode.ShowInviteCodeInput(false);
+            EnterCode(code);
             Boot(inviter);
-            App.Until(() => UserData.GetFriendsCount() == 1);
-            Assert.True(InviteFriends.GetCurrentStack().HasNewAward());
+            App.Until(() => UserData.GetFriendsCount() == 2);
+            Assert.False(InviteFriends.GetCurrentStack().HasNewAward());
+            Assert.Equal(5000, UserData.GetCash());
+            App.Until(() => (int?)Account(UserInfo.GetDeviceID())["intKeys"]["UserData#cash"] == 5000);
+            Boot(inviter);
+            App.Until(() => NSController.instance.IsInited());
+            Assert.Equal(5000, UserData.GetCash());
         }
 
         // a fresh install signs in to Facebook; at its next start the server offers the account's progress
