@@ -133,7 +133,8 @@ public static class WindowsExt
 
     public static Window ShowDialog(TaskDialog dialog, bool pause, Action onClose)
     {
-        if (dialog == null || !dialog.IsValid())
+        // one dialog window at a time
+        if (dialog == null || !dialog.IsValid() || Windows.GetWindow(Windows.Type.Dialog) != null)
         {
             if (onClose != null) onClose();
             return null;

@@ -140,6 +140,30 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void WithShowDialogsOnADialogOpensAloneAndPaysOncePerShowing()
+        {
+            Start();
+            Cmd("tap TopPanel/Settings");
+            Cmd("send ControlShowDialogs.OnToggle");
+            Cmd("send Window.Hide");
+            int cash = UserData.GetCash();
+            UserData.AddExperience(45);
+            Cmd("send DialogWindowEvent.OnTap");
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Single(Windows.instance.GetComponentsInChildren<DialogWindowEvent>());
+            Assert.Equal(cash + 500, UserData.GetCash());
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Null(Windows.GetWindow(Windows.Type.Dialog));
+
+            // shown again with the next change of money, and paid again
+            UserData.AddCash(100);
+            Assert.NotNull(Windows.GetWindow(Windows.Type.Dialog));
+            Cmd("send DialogWindowEvent.OnTap");
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Equal(cash + 1100, UserData.GetCash());
+        }
+
+        [Fact]
         public void LevelUpAwardsRefillsFuelAndShowsRateUsAndNewItems()
         {
             string data = Start();
