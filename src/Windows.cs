@@ -187,6 +187,11 @@ public class Windows : MonoBehaviourExt
 
         Window last = GetLastWindow();
         windows.Add(window);
+        // popups stay drawn above the windows opened after them
+        foreach (Window popup in windows)
+        {
+            if (popup.type == Type.NewItemInfo) popup.transform.SetAsLastSibling();
+        }
         if (last != null) last.SetLayerActive(false);
 
         copy.SetActive(true);

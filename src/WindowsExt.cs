@@ -186,9 +186,12 @@ public static class WindowsExt
         return Windows.Show(Windows.Type.NewLevel, info);
     }
 
+    // a touch on the popup closes it
     public static Window ShowNewItem(INewItem item)
     {
-        return Windows.Show(Windows.Type.NewItemInfo, item);
+        Window window = Windows.Show(Windows.Type.NewItemInfo, item);
+        if (window != null) window.OnEvent += (Window w, GameObject target) => w.Hide();
+        return window;
     }
 
     #endregion

@@ -91,6 +91,13 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) => children[index];
 
+		public void SetAsLastSibling()
+		{
+			if ((object)parentValue == null) return;
+			parentValue.children.Remove(this);
+			parentValue.children.Add(this);
+		}
+
 		public void SetParent(Transform newParent)
 		{
 			SetParent(newParent, true);

@@ -185,6 +185,12 @@ namespace RoadSmash.Tests
             Assert.Single(Engine.openedUrls);
             Assert.Null(Windows.GetWindow(Windows.Type.NewLevel));
             Assert.Contains("New car: Muscle V8", Player.Boot.Screen());
+            // the popup stays above a window opened after it, and a touch closes it
+            screen = Cmd("tap TopPanel/Settings");
+            Assert.True(screen.IndexOf("[NewItemInfo]") > screen.IndexOf("[Settings]"));
+            screen = Cmd("tap Windows/NewItemInfo");
+            Assert.DoesNotContain("Muscle V8", screen);
+            Assert.EndsWith("[NewItemInfo]\n  NewItem/Caption: New campaign map: Highway\n  TapToClose: Tap to close\n", screen);
         }
 
         [Fact]
