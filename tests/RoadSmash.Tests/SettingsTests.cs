@@ -52,6 +52,7 @@ namespace RoadSmash.Tests
 
             Restart(data);
             Assert.Contains("levelObserver/level: Уровень 1", Player.Boot.Screen());
+            Assert.Contains("CarView/Bonuses/Lifes: +1 жизнь", Player.Boot.Screen());
             screen = Cmd("tap TopPanel/Settings");
             Assert.Contains("ControlType/caption: Руль на экране", screen);
             Assert.Contains("Acceleration/caption: Автогаз", screen);
