@@ -155,6 +155,12 @@ public class Windows : MonoBehaviourExt
 
     private static Window Show_INTERNAL(Type type, object parameter, bool hasParameter)
     {
+        // a window is not opened over itself: asked again while it is the top open one (a back to it), it stays;
+        // nor is the garage opened over a race: a back to it there returns to the window under
+        Prune();
+        Window top = windows.FindLast(open => !open.IsHiding());
+        if (!hasParameter && top != null && (top.type == type || type == Type.CarShop && RaceController.IsStarted())) return top;
+
         GameObject view = Resources.Load("Windows/" + type.ToString()) as GameObject;
         if (view == null)
         {

@@ -284,6 +284,12 @@ namespace RoadSmash.Tests
             }
             Assert.Contains("FreeRideTip/Label: Try Free Ride!", Player.Boot.Screen());
             Assert.DoesNotContain("Try Free Ride!", Cmd("wait 6"));
+
+            // the race menu and the settings go back to the garage under them on Escape
+            Cmd("send CarShopGoButton.OnClick");
+            Cmd("key Escape");
+            Cmd("tap TopPanel/Settings");
+            Assert.Equal("[CarShop]", Cmd("key Escape").Split('\n').Single(line => line.StartsWith("[")));
         }
     }
 }

@@ -178,13 +178,14 @@ namespace RoadSmash.Tests
             Assert.Contains("Tabs/Cash/On: [Cash]", Player.Boot.Screen());
         }
 
-        // a free ride given up from the pause
+        // a free ride given up from the pause, its settings left through Escape
         static void Race()
         {
             foreach (string line in new[] { "send CarShopGoButton.OnClick", "send RaceMenuWindowEvent.SelectFreeRide", "send FreeRideController.StartRaceFreeRide", "wait 2",
-                "send LoaderWindowEvent.OnContinue", "send ShowSettingsAndPauseGameOnClick.OnClick", "send Window.Hide", "send PauseGameWindowEvent.OnQuit", "wait 4" })
+                "send LoaderWindowEvent.OnContinue", "send ShowSettingsAndPauseGameOnClick.OnClick", "key Escape", "send PauseGameWindowEvent.OnQuit", "wait 4" })
             {
                 Cmd(line);
+                if (line == "key Escape") Assert.Equal(Windows.Type.GamePause, Windows.GetLastWindow().type);
             }
         }
 
