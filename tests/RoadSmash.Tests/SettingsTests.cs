@@ -90,10 +90,15 @@ namespace RoadSmash.Tests
         public void ProfileChangesNameAndAvatarAndShowsVipAndStatistics()
         {
             string data = Start();
+            Achievements.GetItem(AchievementsInfo.Key.Nearmiss).SubmitProgress(5);
             string screen = Cmd("tap TopPanel/Profile");
+            Assert.Contains("Achievements/Award/Cash: 500", screen);
             // earlier boots of this test run still count too: their scripts never got OnDisable
             Assert.Matches("label: Cash earned\n  Statistic/grid/Item\\d+/value: " + Strings.FormatCost(UserData.GetProfileStatistic(ProfileStatisticInfo.Key.CashEarned), false), screen);
             Assert.DoesNotContain("VIP", screen);
+            int cash = UserData.GetCash();
+            Assert.DoesNotContain("Award/", Cmd("send GridAchievements.TakeAward"));
+            Assert.Equal(cash + 500, UserData.GetCash());
             Texture avatar = UserData.GetUserAvatar();
             Cmd("send ProfileUserControl.ChangeAvatarNext");
             Assert.NotSame(avatar, UserData.GetUserAvatar());
