@@ -133,7 +133,8 @@ public static class WindowsExt
 
     public static Window ShowDialog(TaskDialog dialog, bool pause, Action onClose)
     {
-        if (dialog == null || !dialog.IsValid())
+        // one dialog window at a time
+        if (dialog == null || !dialog.IsValid() || Windows.GetWindow(Windows.Type.Dialog) != null)
         {
             if (onClose != null) onClose();
             return null;
@@ -185,9 +186,12 @@ public static class WindowsExt
         return Windows.Show(Windows.Type.NewLevel, info);
     }
 
+    // a touch on the popup closes it
     public static Window ShowNewItem(INewItem item)
     {
-        return Windows.Show(Windows.Type.NewItemInfo, item);
+        Window window = Windows.Show(Windows.Type.NewItemInfo, item);
+        if (window != null) window.OnEvent += (Window w, GameObject target) => w.Hide();
+        return window;
     }
 
     #endregion

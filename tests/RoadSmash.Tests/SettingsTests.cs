@@ -53,6 +53,7 @@ namespace RoadSmash.Tests
 
             Restart(data);
             Assert.Contains("levelObserver/level: Уровень 1", Player.Boot.Screen());
+            Assert.Contains("CarView/Bonuses/Lifes: +1 жизнь", Player.Boot.Screen());
             screen = Cmd("tap TopPanel/Settings");
             Assert.Contains("ControlType/caption: Руль на экране", screen);
             Assert.Contains("Acceleration/caption: Автогаз", screen);
@@ -90,10 +91,15 @@ namespace RoadSmash.Tests
         public void ProfileChangesNameAndAvatarAndShowsVipAndStatistics()
         {
             string data = Start();
+            Achievements.GetItem(AchievementsInfo.Key.Nearmiss).SubmitProgress(5);
             string screen = Cmd("tap TopPanel/Profile");
+            Assert.Contains("Achievements/Award/Cash: 500", screen);
             // earlier boots of this test run still count too: their scripts never got OnDisable
             Assert.Matches("label: Cash earned\n  Statistic/grid/Item\\d+/value: " + Strings.FormatCost(UserData.GetProfileStatistic(ProfileStatisticInfo.Key.CashEarned), false), screen);
             Assert.DoesNotContain("VIP", screen);
+            int cash = UserData.GetCash();
+            Assert.DoesNotContain("Award/", Cmd("send GridAchievements.TakeAward"));
+            Assert.Equal(cash + 500, UserData.GetCash());
             Texture avatar = UserData.GetUserAvatar();
             Cmd("send ProfileUserControl.ChangeAvatarNext");
             Assert.NotSame(avatar, UserData.GetUserAvatar());
@@ -141,6 +147,30 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void WithShowDialogsOnADialogOpensAloneAndPaysOncePerShowing()
+        {
+            Start();
+            Cmd("tap TopPanel/Settings");
+            Cmd("send ControlShowDialogs.OnToggle");
+            Cmd("send Window.Hide");
+            int cash = UserData.GetCash();
+            UserData.AddExperience(45);
+            Cmd("send DialogWindowEvent.OnTap");
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Single(Windows.instance.GetComponentsInChildren<DialogWindowEvent>());
+            Assert.Equal(cash + 500, UserData.GetCash());
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Null(Windows.GetWindow(Windows.Type.Dialog));
+
+            // shown again with the next change of money, and paid again
+            UserData.AddCash(100);
+            Assert.NotNull(Windows.GetWindow(Windows.Type.Dialog));
+            Cmd("send DialogWindowEvent.OnTap");
+            Cmd("send DialogWindowEvent.OnTap");
+            Assert.Equal(cash + 1100, UserData.GetCash());
+        }
+
+        [Fact]
         public void LevelUpAwardsRefillsFuelAndShowsRateUsAndNewItems()
         {
             string data = Start();
@@ -162,6 +192,12 @@ namespace RoadSmash.Tests
             Assert.Single(Engine.openedUrls);
             Assert.Null(Windows.GetWindow(Windows.Type.NewLevel));
             Assert.Contains("New car: Muscle V8", Player.Boot.Screen());
+            // the popup stays above a window opened after it, and a touch closes it
+            screen = Cmd("tap TopPanel/Settings");
+            Assert.True(screen.IndexOf("[NewItemInfo]") > screen.IndexOf("[Settings]"));
+            screen = Cmd("tap Windows/NewItemInfo");
+            Assert.DoesNotContain("Muscle V8", screen);
+            Assert.EndsWith("[NewItemInfo]\n  NewItem/Caption: New campaign map: Highway\n  TapToClose: Tap to close\n", screen);
         }
 
         [Fact]
@@ -254,6 +290,12 @@ namespace RoadSmash.Tests
             }
             Assert.Contains("FreeRideTip/Label: Try Free Ride!", Player.Boot.Screen());
             Assert.DoesNotContain("Try Free Ride!", Cmd("wait 6"));
+
+            // the race menu and the settings go back to the garage under them on Escape
+            Cmd("send CarShopGoButton.OnClick");
+            Cmd("key Escape");
+            Cmd("tap TopPanel/Settings");
+            Assert.Equal("[CarShop]", Cmd("key Escape").Split('\n').Single(line => line.StartsWith("[")));
         }
     }
 }
