@@ -171,16 +171,22 @@ namespace RoadSmash.Tests
             Assert.Contains(Missions + "Item0003/Locked: Locked", Screen());
         }
 
-        [Fact]
-        public void AMissionDrivenToTheFinishWithItsTasksUndoneGetsTwoStars()
+        // mission 2, open once mission 1 is done, started from its info window
+        static void StartSecondMission()
         {
             Boot();
             UserData.SetMissionCompleted(1, 1);
             Command("send RaceMenuWindowEvent.SelectFreeRide");
             Command("send RaceMenuWindowEvent.SelectMissions");
             Command("tap " + Missions + "Item0002");
-            int cash = UserData.GetCash();
             Race("send MissionInfoWindowEvent.StartRace");
+        }
+
+        [Fact]
+        public void AMissionDrivenToTheFinishWithItsTasksUndoneGetsTwoStars()
+        {
+            StartSecondMission();
+            int cash = UserData.GetCash();
             WaitFor("Title: Mission complete!");
             Assert.Equal(cash + 400, UserData.GetCash());
             Assert.True(UserData.IsMissionCompleted(2, 2));
@@ -190,12 +196,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void CrashingOutOfAMissionShowsTheFailedScreenWithoutStars()
         {
-            Boot();
-            UserData.SetMissionCompleted(1, 1);
-            Command("send RaceMenuWindowEvent.SelectFreeRide");
-            Command("send RaceMenuWindowEvent.SelectMissions");
-            Command("tap " + Missions + "Item0002");
-            Race("send MissionInfoWindowEvent.StartRace");
+            StartSecondMission();
             string screen = Screen();
             Assert.Contains("MissionsModule/Tasks/Item000001/Text: Make near misses", screen);
             Assert.Contains("MissionsModule/Tasks/Item000002/Text: Bump cars in time", screen);
