@@ -104,13 +104,13 @@ public static class FB
         }
         else if (edge == "friends")
         {
-            var data = Setting("ROADSMASH_FACEBOOK_FRIENDS").Select(id => (object)new Dictionary<string, object> { { "id", id }, { "name", NameOf(id) }, { "installed", true } }).ToList();
+            var data = SdkDispatcher.Setting("ROADSMASH_FACEBOOK_FRIENDS").Select(id => (object)new Dictionary<string, object> { { "id", id }, { "name", NameOf(id) }, { "installed", true } }).ToList();
             Answer(callback, new Dictionary<string, object> { { "data", data } });
         }
         else if (edge == "invitable_friends")
         {
             // an invitable friend's id is a token for the invite
-            var data = Setting("ROADSMASH_FACEBOOK_INVITABLE").Select(name => (object)new Dictionary<string, object> { { "id", "invite_" + name }, { "name", name },
+            var data = SdkDispatcher.Setting("ROADSMASH_FACEBOOK_INVITABLE").Select(name => (object)new Dictionary<string, object> { { "id", "invite_" + name }, { "name", name },
                 { "picture", new Dictionary<string, object> { { "data", Picture("invite_" + name) } } } }).ToList();
             Answer(callback, new Dictionary<string, object> { { "data", data } });
         }
@@ -173,11 +173,6 @@ public static class FB
     static string NameOf(string id)
     {
         return "FB User " + id.Substring(Math.Max(0, id.Length - 4));
-    }
-
-    static string[] Setting(string name)
-    {
-        return (Environment.GetEnvironmentVariable(name) ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
     }
 
     // A user's picture: a blank image written to a file, which the WWW reads as Unity's does
