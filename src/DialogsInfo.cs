@@ -30,7 +30,7 @@ public class DialogsInfo : ScriptableObject
                 return false;
             if (gold < minRequiredResources.goldValue)
                 return false;
-            if (Cars.IsBoughtOneOf(oneOfCarsRequired))
+            if (!Cars.IsBoughtOneOf(oneOfCarsRequired))
                 return false;
             WindowsExt.ShowDialog(dialog, false, null);
             return true;
