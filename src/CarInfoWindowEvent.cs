@@ -49,7 +49,7 @@ public class CarInfoWindowEvent : WindowEvent
 
 				HideHistory();
 				bool hasHistory = carItem.HasHistory();
-				historyButtonSelected.SetActive(hasHistory);
+				historyButtonSelected.SetActive(false);
 				historyButtonUnselected.SetActive(hasHistory);
 
 				if (hasHistory)

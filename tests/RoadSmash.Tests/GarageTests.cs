@@ -169,6 +169,8 @@ namespace RoadSmash.Tests
             string screen = Do("send CarViewController.ShowInfo");
             Assert.Contains("Title: Roadster GT", screen);
             Assert.Contains("Caption: Bump and run", screen);
+            Assert.Contains("HistoryButton/Unselected: History", screen);
+            Assert.DoesNotContain("HistoryButton/Selected", screen);
             Assert.Contains("History/Text: Built in a garage", Do("send CarInfoWindowEvent.ToggleHistory"));
             Windows.GetWindow(Windows.Type.CarInfo).Close();
 
