@@ -18,6 +18,7 @@ public class NewsButton : MonoBehaviourExt {
 
 		} else {
 
+			News.onNewsUpdated += this.OnNewsArrived;
 			this.gameObject.SetActive(false);
 
 		}
@@ -28,6 +29,19 @@ public class NewsButton : MonoBehaviourExt {
 
 		News.onNewsRead -= this.UpdateCount;
 		News.onNewsUpdated -= this.UpdateCount;
+
+	}
+
+	public override void OnDestroy() {
+
+		News.onNewsUpdated -= this.OnNewsArrived;
+
+	}
+
+	private void OnNewsArrived() {
+
+		News.onNewsUpdated -= this.OnNewsArrived;
+		this.gameObject.SetActive(true);
 
 	}
 

@@ -175,11 +175,11 @@ namespace RoadSmash.Tests
         {
             Server.AddNews("Road trip", "Two new cars", "Look", "http://news.example/cars");
             Boot();
+            // the garage opens before the news come: the button shows when they do
+            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             App.Until(() => News.GetItems().Length > 0);
             int count = News.GetItems().Length;
             Assert.Equal(count, News.GetUnreadCount());
-
-            Player.Boot.Command("send LoaderWindowEvent.OnContinue");
             Player.Boot.Command("wait 4");
             Assert.Contains("NewsButton/Badge: " + count, Screen);
             Player.Boot.Command("tap NewsButton");
