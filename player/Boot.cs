@@ -73,7 +73,7 @@ namespace Player
         static void LoadScene(string name)
         {
             var scene = Object.Instantiate(Resources.Load<GameObject>("Scenes/" + name));
-            foreach (Transform child in scene.transform) child.SetParent(null);
+            while (scene.transform.childCount > 0) scene.transform.GetChild(0).SetParent(null);
             Object.DestroyImmediate(scene);
         }
 
