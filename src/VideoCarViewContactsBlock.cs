@@ -140,12 +140,14 @@ public class VideoCarViewContactsBlock : VideoCarViewBaseBlock
 		bool empty = string.IsNullOrEmpty (number.Trim ());
 
 		phoneValid = true;
+		phone = string.Empty;
 
 		if (requirePhone || !empty) {
 			long phone_num = 0;
+			string digits = number.Trim ().TrimStart ('+').Replace (" ", string.Empty).Replace ("-", string.Empty);
 
-			if (!empty && long.TryParse (number.Trim (), out phone_num) == true) {
-				if (phone_num.ToString ().Trim () == number.Trim ()) {
+			if (!empty && long.TryParse (digits, out phone_num) == true) {
+				if (phone_num.ToString ().PadLeft (digits.Length, '0') == digits) {
 					phone = number.Trim ();
 					phoneValid = true;
 
