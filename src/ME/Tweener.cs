@@ -45,7 +45,7 @@ namespace ME
 
                 while (true)
                 {
-                    var seg = segments[segment];
+                    var seg = segments[Index(segment)];
                     if (time < seg.x)
                     {
                         Evaluate(seg, time / seg.x);
@@ -60,11 +60,17 @@ namespace ME
                     if (cycles > 0 && cycle >= cycles)
                     {
                         --cycle;
-                        Evaluate(segments[segments.Count - 1], 1f);
+                        Evaluate(segments[Index(segments.Count - 1)], 1f);
                         return true;
                     }
                     segment = 0;
                 }
+            }
+
+            // a reflected tween runs its backward cycles from the last segment to the first
+            private int Index(int segment)
+            {
+                return reflected && cycle % 2 == 1 ? segments.Count - 1 - segment : segment;
             }
 
             private void Evaluate(Vector3 seg, float progress)
