@@ -113,6 +113,8 @@ public class CarShopParametersSlider : MonoBehaviourExt
 
     void OnCarChanged(int carId)
     {
+        tweener.removeTweens(this);
+
         if (!Cars.IsBought(carId))
         {
             dontSave = true;
