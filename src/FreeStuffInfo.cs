@@ -63,6 +63,7 @@ public class FreeStuffInfo: ScriptableObject
                 return;
             }
             this.callback = callback;
+            Main.onApplicationFocus -= OnApplicationFocusAward;
             switch (type)
             {
                 case Type.InstallApplication:
