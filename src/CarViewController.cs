@@ -284,14 +284,14 @@ public class CarViewController : MonoBehaviourExt
 
     public void OnHideWindow()
     {
-        this.tweener.removeTweens((System.Object)this);
-        this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.endCameraView), Quaternion.Euler(this.startCameraView)).tag(this);
+        this.tweener.removeTweens((System.Object)"cameraView");
+        this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.endCameraView), Quaternion.Euler(this.startCameraView)).tag("cameraView");
     }
 
     public void OnShowWindow()
     {
-        this.tweener.removeTweens((System.Object)this);
-        this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.startCameraView), Quaternion.Euler(this.endCameraView)).tag(this);
+        this.tweener.removeTweens((System.Object)"cameraView");
+        this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.startCameraView), Quaternion.Euler(this.endCameraView)).tag("cameraView");
     }
 
     public void UnlockCarQuestion()
