@@ -193,6 +193,7 @@ public class DialogWindowEvent : WindowEvent
 		
 		int itemCarId = item.GetCarId();
 
+		carId = vinylId = wheelId = neonId = colorId = -1;
 		ShowHideCarId(itemCarId);
 		
 		if (itemCarId <= 0)
