@@ -131,9 +131,9 @@ public class ComboGrid : GridController
 						grid.HideGridItem(i, () => {UpdateContent();});
 					}
 				}
-			}
 
-			grid.maxPerLine = sequenceLength;
+				grid.maxPerLine = sequenceLength;
+			}
 			
 			UpdateContent();
 		}
