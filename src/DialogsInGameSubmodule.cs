@@ -37,6 +37,7 @@ public class DialogsInGameSubmodule : MonoBehaviourExt {
 		do {
 
 			item = this.CreateItem(dialogInfo);
+			if (item == null) break;
 
 			this.grid.UpdateGrid();
 			
