@@ -50,6 +50,7 @@ public class ColorsInfo : ScriptableObject
             if (tweener == null)
             {
                 Apply_INTERNAL(fromMaterial, material, 1f);
+                Destroy(fromMaterial);
             }
             else
             {
@@ -57,7 +58,7 @@ public class ColorsInfo : ScriptableObject
                 tweener.addTween(this, duration, 0f, 1f).tag(material).onUpdate((Item obj, float value) =>
                 {
                     Apply_INTERNAL(fromMaterial, material, value);
-                });
+                }).onComplete(obj => Destroy(fromMaterial));
             }
 		}
 
