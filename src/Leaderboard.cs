@@ -50,7 +50,7 @@ public class Leaderboard {
 	private static Dictionary<string, string> dic2 = new Dictionary<string, string>();
 
 	public static void GetLeadeboards( string key, Action<Leaderboard.LeaderboardItem[]> onSuccess, Action<Leaderboard.LeaderboardItem> onSuccessMyInfo, Action onError, Leaderboard.TopPeriod period = TopPeriod.AllTime, bool forced = false, bool friendsOnly = false, bool includeSocial = true, int limit = -1 ) {
-		var keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague();
+		var keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague() + ( friendsOnly ? ".friends" : string.Empty );
 		if( !forced && !friendsOnly && leaderBoardsCache.HasValidKey( keyWithPeriod ) ) {
 			if( onSuccess != null ) {
 				onSuccess(leaderBoardsCache.GetValue( keyWithPeriod ));
@@ -112,7 +112,7 @@ public class Leaderboard {
 				if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
 					li = Leaderboard.lastMyInfo;
 				} else {
-					var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "points" );
+					var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
 					Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 				}
 				
@@ -138,7 +138,7 @@ public class Leaderboard {
 			if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
 				li = Leaderboard.lastMyInfo;
 			} else {
-				var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "points" );
+				var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
 				Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 			}
 			
@@ -210,7 +210,7 @@ public class Leaderboard {
 			}
 			
 			if( !isIn ) {
-				if( leaders.Length < limit ) {
+				if( limit < 0 || leaders.Length < limit ) {
 					System.Array.Resize( ref leaders, leaders.Length + 1 );
 				}
 				leaders[leaders.Length - 1] = my;
