@@ -203,6 +203,8 @@ public class FacebookGraphWindowEvent : WindowEvent
 
 		}
 
+		Destroy(this.atlas);
+		Destroy(this.atlasMaterial);
 		this.atlas = new Texture2D(1024, 1024);
 		this.atlasRects = this.atlas.PackTextures(textures, 0, 1024, true);
 		
@@ -295,7 +297,7 @@ public class FacebookGraphWindowEvent : WindowEvent
 				ids.Add(friend.id);
 
 				counter++;
-				if (counter > maxCount) break;
+				if (counter >= maxCount) break;
 
 			}
 

@@ -148,10 +148,16 @@ namespace RoadSmash.Tests
 
             Player.Boot.Command("tap Friends");
             Until(() => Screen.Contains("FacebookLogin: Log in with Facebook"));
+            var graph = UnityEngine.Object.FindObjectOfType<FacebookGraphWindowEvent>();
+            var atlas = typeof(FacebookGraphWindowEvent).GetField("atlas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var first = (Texture2D)atlas.GetValue(graph);
+            Assert.True(first);
             Player.Boot.Command("send FacebookGraphWindowEvent.FindAction");
             Player.Boot.Command("send UIInput.set_text " + code);
             Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
             Until(() => Screen.Contains("InGameSource(Clone): "));
+            // the friends' pictures are packed again, and the first packing is released
+            Assert.False(first);
             // the server names the friend as his saved data does
             string name = GameObject.Find("InGameSource(Clone)").GetComponent<UILabel>().text;
 
