@@ -191,6 +191,7 @@ namespace ME
 			texture.Apply(false, false);
 			if (callback != null)
 				callback(texture.EncodeToPNG());
+			Destroy(texture);
 		}
 
 		#endregion
@@ -706,6 +707,7 @@ namespace ME
 			{
 				TwitterManager.loginSucceededEvent += TwitterLoginDidSucceedEvent;
 				TwitterManager.loginFailedEvent += TwitterLoginDidFailEvent;
+				TwitterManager.requestDidFailEvent += TwitterRequestFailedEvent;
 				TwitterAndroid.init("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
 			}
 			
@@ -713,13 +715,13 @@ namespace ME
 			{
 				TwitterManager.loginSucceededEvent -= TwitterLoginDidSucceedEvent;
 				TwitterManager.loginFailedEvent -= TwitterLoginDidFailEvent;
+				TwitterManager.requestDidFailEvent -= TwitterRequestFailedEvent;
 			}
 
 			public void Share(byte[] photo, string text, Action onSuccess, Action onFailed)
 			{
 				onSuccessTwitter = onSuccess;
 				onFailedTwitter = onFailed;
-				TwitterManager.requestDidFinishEvent += OnSuccessedPost;
 				if (text.Length > 140)
 					text = text.Substring(0, 140);
 				Authenticate(() => { TwitterManager.requestDidFinishEvent += OnSuccessedPost; TwitterAndroid.postStatusUpdate(text, photo); }, () => { if (onFailed != null) onFailed(); });
@@ -789,8 +791,7 @@ namespace ME
 					}
 				};
 				onFailedTwitter = onFailed;
-				TwitterManager.requestDidFinishEvent += OnGotUserInfo;
-				Authenticate(() => { TwitterAndroid.performRequest("GET", "/1.1/account/verify_credentials.json", null); }, () => { if (onFailed != null) onFailed(); });
+				Authenticate(() => { TwitterManager.requestDidFinishEvent += OnGotUserInfo; TwitterAndroid.performRequest("GET", "/1.1/account/verify_credentials.json", null); }, () => { if (onFailed != null) onFailed(); });
 			}
 
 			private void TwitterLoginDidSucceedEvent(string username)
@@ -802,8 +803,6 @@ namespace ME
 
 			private void TwitterLoginDidFailEvent(string error)
 			{
-				if (onFailedTwitter != null)
-					onFailedTwitter();
 				onFailedTwitter = null;
 			}
 
@@ -995,13 +994,19 @@ namespace ME
 					for (int i = 0; i < count; ++i)
 					{
 						string name = friends[i].ToString("name");
+						var excluded = false;
 						if (exclude != null)
 						{
 							foreach (var exc in exclude)
 							{
 								if (name == exc.info.username)
-									increaseAndCheck();
+									excluded = true;
 							}
+						}
+						if (excluded)
+						{
+							increaseAndCheck();
+							continue;
 						}
 						if (appInstalled && appInstalled != friends[i].ToBoolean("installed"))
 						{
@@ -1631,7 +1636,7 @@ namespace ME
 					{
 						service.Share(info.photo, info.text, () =>
 						{
-							GoogleAnalytics.SocialEvents.OnSendInvite(type);
+							GoogleAnalytics.SocialEvents.OnShareMessage(type);
 							UserData.AddSocialCounter(type, sharesCounterKey, 1, info.type);
                             if (onSuccess != null)
                                 onSuccess();

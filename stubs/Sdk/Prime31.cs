@@ -106,6 +106,7 @@ public static class TwitterManager
     public static Action<string> loginSucceededEvent;
     public static Action<string> loginFailedEvent;
     public static Action<object> requestDidFinishEvent;
+    public static Action<string> requestDidFailEvent;
 }
 
 namespace Prime31

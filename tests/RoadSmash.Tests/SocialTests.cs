@@ -97,10 +97,13 @@ namespace RoadSmash.Tests
             string alex = FacebookPlayer("Alex", false);
             string id = FB.UserId;
 
-            // she has him and Carol as Facebook friends on her device
+            // she has him and Carol as Facebook friends on her device; he plays, so he is not one to invite though her invitable list names him
             string bea = Start(NewPlayer("Bea"), id);
+            string his = (string)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(alex, "Facebook", "user.json")))["name"];
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", "Carol," + his);
             Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
             Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
+            Assert.Equal(new[] { "invite_Carol" }, ServerCommon.LoadFriends(ServerCommon.FriendInfo.Type.FacebookOther).Select(f => f.id));
             Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
             Assert.Contains("Your friends are invited!", Screen);
             // car 0 on the server: the game chooses his car, which comes set up and with his panel
