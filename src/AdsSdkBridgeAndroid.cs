@@ -63,6 +63,7 @@ public class AdsSdkBridgeAndroid : AdsSdkBridge, IDisposable {
     protected AndroidJavaObject GetCurrentActivity() {
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        unityPlayer.Dispose();
         return currentActivity;
     }
 
@@ -100,6 +101,8 @@ public class AdsSdkBridgeAndroid : AdsSdkBridge, IDisposable {
         {
         case AdsBannerSize.Size320x50:
             return "320";
+        case AdsBannerSize.Size468x60:
+            return "468";
         case AdsBannerSize.Size728x90:
             return "728";
         }
