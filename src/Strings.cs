@@ -69,10 +69,12 @@ public static class Strings
         {
             if (onSuccess != null) onSuccess(texture);
         }
-        else if (onFailed != null)
+        else
         {
-            onFailed();
+            UnityEngine.Object.Destroy(texture);
+            if (onFailed != null) onFailed();
         }
+        www.Dispose();
     }
 
     public static string Localize(this string key)

@@ -13,6 +13,11 @@ public class ToggleSocialButtons : MonoBehaviourExt
 	public void OnEnable()
 	{
 		grid.HideAllItems();
+		if (opened)
+		{
+			opened = false;
+			arrow.localRotation *= Quaternion.Euler(0f, 0f, 180f);
+		}
 	}
 
 	public void OnClick()
