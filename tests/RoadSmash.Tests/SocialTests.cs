@@ -97,10 +97,13 @@ namespace RoadSmash.Tests
             string alex = FacebookPlayer("Alex", false);
             string id = FB.UserId;
 
-            // she has him and Carol as Facebook friends on her device
+            // she has him and Carol as Facebook friends on her device; he plays, so he is not one to invite though her invitable list names him
             string bea = Start(NewPlayer("Bea"), id);
+            string his = (string)System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(alex, "Facebook", "user.json")))["name"];
+            Environment.SetEnvironmentVariable("ROADSMASH_FACEBOOK_INVITABLE", "Carol," + his);
             Player.Boot.Command("send FacebookLoginWindowEvent.OnLogin");
             Until(() => Screen.Contains("Graph/FacebookInGameSource(Clone): ") && Screen.Contains("InviteAll: Invite all"));
+            Assert.Equal(new[] { "invite_Carol" }, ServerCommon.LoadFriends(ServerCommon.FriendInfo.Type.FacebookOther).Select(f => f.id));
             Player.Boot.Command("send FacebookGraphWindowEvent.InviteAllAction");
             Assert.Contains("Your friends are invited!", Screen);
             // car 0 on the server: the game chooses his car, which comes set up and with his panel
@@ -148,10 +151,16 @@ namespace RoadSmash.Tests
 
             Player.Boot.Command("tap Friends");
             Until(() => Screen.Contains("FacebookLogin: Log in with Facebook"));
+            var graph = UnityEngine.Object.FindObjectOfType<FacebookGraphWindowEvent>();
+            var atlas = typeof(FacebookGraphWindowEvent).GetField("atlas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var first = (Texture2D)atlas.GetValue(graph);
+            Assert.True(first);
             Player.Boot.Command("send FacebookGraphWindowEvent.FindAction");
             Player.Boot.Command("send UIInput.set_text " + code);
             Player.Boot.Command("send InviteCodeWindowEvent.OnSave");
             Until(() => Screen.Contains("InGameSource(Clone): "));
+            // the friends' pictures are packed again, and the first packing is released
+            Assert.False(first);
             // the server names the friend as his saved data does
             string name = GameObject.Find("InGameSource(Clone)").GetComponent<UILabel>().text;
 
