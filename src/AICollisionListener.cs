@@ -42,6 +42,12 @@ public class AICollisionListener : MonoBehaviourExt
     public void OnDisable()
     {
         GlobalEvents.OnReset.Unregister(OnReset);
+    }
+
+    // the listener stays registered while collisions are off, so that turning them on again enables it
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
         GlobalEvents.OnSetCollisionsActive.Unregister(OnSetCollisionsActive);
     }
 

@@ -82,6 +82,10 @@ namespace RoadSmash.Tests
             Assert.True(TrafficGenerator.instance.instances.Count > 0);
             float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
             Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
+            // an in-race dialog turns the collisions off and on again
+            GlobalEvents.OnSetCollisionsActive.Call(false);
+            GlobalEvents.OnSetCollisionsActive.Call(true);
+            Assert.All(TrafficGenerator.instance.instances, t => Assert.True(t.GetCollisionListener().enabled));
 
             Command("wait 16");
             Car car = PlayerCar.GetCar();
