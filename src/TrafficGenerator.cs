@@ -200,7 +200,7 @@ public class TrafficGenerator : MonoBehaviour
 		for (int i = 0; i < lanes.Length; ++i)
 			lanes[i].shift = RaceController.GetLanesInfo().GetShift(i, true);
 			
-		for (int i = 1; i < lanes.Length - 1; ++i) {
+		for (int i = 1; i < lanes.Length; ++i) {
 			lanes[i].leftLane = lanes[i - 1];
 			lanes[i - 1].rightLane = lanes[i];
 		}

@@ -82,6 +82,9 @@ namespace RoadSmash.Tests
             Assert.True(TrafficGenerator.instance.instances.Count > 0);
             float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
             Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
+            // every lane knows its neighbours, the last one too
+            TrafficLanesInfo.TrafficLane[] road = RaceController.GetLanesInfo().lanes;
+            Assert.Same(road[road.Length - 2], road[road.Length - 1].leftLane);
             // an in-race dialog turns the collisions off and on again
             GlobalEvents.OnSetCollisionsActive.Call(false);
             GlobalEvents.OnSetCollisionsActive.Call(true);
