@@ -20,7 +20,7 @@ public class DynamicBatchingItem {
 
             var renderer = child.GetComponent<MeshRenderer>();
             if (mesh.vertexCount <= this.maxVertices && child.transform.localScale == Vector3.one) continue;
-            if (renderer.sharedMaterials.Length != 1) continue; // skip sub meshes
+            if (renderer == null || renderer.sharedMaterials.Length != 1) continue; // skip sub meshes and meshes not drawn
 
             result.AddRange(this.Split(child.gameObject, mesh, renderer.sharedMaterial, markAsStaticAfterBatch));
             Object.DestroyImmediate(child);
@@ -116,7 +116,7 @@ public class DynamicBatchingItem {
             var normals = (mask & AttributeMask.Normals) != 0 ? new Vector3[a] : null;
             var tangents = (mask & AttributeMask.Tangents) != 0 ? new Vector4[a] : null;
             var boneWeights = (mask & AttributeMask.BoneWeights) != 0 ? new BoneWeight[a] : null;
-            var bindposes = (mask & AttributeMask.Bindposes) != 0 ? new Matrix4x4[a] : null;
+            var bindposes = (mask & AttributeMask.Bindposes) != 0 ? mesh.bindposes : null; // one a bone, as the bone weights index them
             foreach (var map in newIndices) {
                 if ((mask & AttributeMask.Positions) != 0) {
                     var tmp = mesh.vertices[map.Key];
@@ -134,8 +134,6 @@ public class DynamicBatchingItem {
                     tangents[map.Value] = mesh.tangents[map.Key];
                 if ((mask & AttributeMask.BoneWeights) != 0)
                     boneWeights[map.Value] = mesh.boneWeights[map.Key];
-                if ((mask & AttributeMask.Bindposes) != 0)
-                    bindposes[map.Value] = mesh.bindposes[map.Key];
             }
             if ((mask & AttributeMask.Positions) != 0)
                 part.vertices = vertices;
