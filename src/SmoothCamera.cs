@@ -167,6 +167,9 @@ public class SmoothCamera : MonoBehaviourExt {
                     skipPositionUpdate  = false;
                     skipRotationUpdate  = false;
                 });
+        } else {
+            skipPositionUpdate  = false;
+            skipRotationUpdate  = false;
         }
     }
 
