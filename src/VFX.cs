@@ -58,6 +58,13 @@ public class VFX : MonoBehaviourExt
 
     // PRIVATE METHODS
 
+    // a deactivation ends the delayed stop's coroutine: the effect stops here, so that it plays again
+    void OnDisable()
+    {
+        if (isPlaying)
+            Stop(true);
+    }
+
     IEnumerator Stop_INTERNAL()
     {
         yield return new WaitForSeconds(stopTime);
