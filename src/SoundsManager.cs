@@ -55,6 +55,9 @@ public class SoundsManager : MonoBehaviourExt
     bool railStarted;
     bool nitroStarted;
     bool carStarted;
+    bool carCrashed;
+    bool policeCarStarted;
+    bool policeHelicopterStarted;
 
     float volume;
 
@@ -211,8 +214,15 @@ public class SoundsManager : MonoBehaviourExt
         policeCar.Reset();
         policeHelicopter.Reset();
 
+        playerCarEngineHigh.Stop();
+        policeCar.Stop();
+        policeHelicopter.Stop();
+
         railStarted = false;
         nitroStarted = false;
+        carCrashed = false;
+        policeCarStarted = false;
+        policeHelicopterStarted = false;
 
         Start();
     }
@@ -229,6 +239,9 @@ public class SoundsManager : MonoBehaviourExt
         railStarted = false;
         nitroStarted = false;
         carStarted = false;
+        carCrashed = false;
+        policeCarStarted = false;
+        policeHelicopterStarted = false;
     }
 
     public void OnCarHit(Car car)
@@ -298,12 +311,14 @@ public class SoundsManager : MonoBehaviourExt
         {
             policeCar.Play(PlayType.Start);
             policeCar.Play(PlayType.Repeat);
+            policeCarStarted = true;
         }
 
         if(entity is PoliceHelicopter)
         {
             policeHelicopter.Play(PlayType.Start);
             policeHelicopter.Play(PlayType.Repeat);
+            policeHelicopterStarted = true;
         }
     }
 
@@ -312,11 +327,13 @@ public class SoundsManager : MonoBehaviourExt
         if(entity is PoliceCar)
         {
             policeCar.Stop();
+            policeCarStarted = false;
         }
 
         if(entity is PoliceHelicopter)
         {
             policeHelicopter.Stop();
+            policeHelicopterStarted = false;
         }
     }
 
@@ -353,6 +370,7 @@ public class SoundsManager : MonoBehaviourExt
         playerCarEngineNormal.Stop();
         playerCarEngineHigh.Play(PlayType.Start);
         playerCarEngineHigh.Play(PlayType.Repeat);
+        carCrashed = true;
     }
 
     void OnCarSpawn(Car car)
@@ -360,6 +378,7 @@ public class SoundsManager : MonoBehaviourExt
         playerCarEngineHigh.Stop();
         playerCarEngineNormal.Play(PlayType.Start);
         carStarted = true;
+        carCrashed = false;
     }
 
     public void Update()
@@ -377,6 +396,22 @@ public class SoundsManager : MonoBehaviourExt
         if(nitroStarted == true)
         {
             playerCarNitro.Play(PlayType.Repeat);
+        }
+
+        // the loops after their start clips
+        if(carCrashed == true)
+        {
+            playerCarEngineHigh.Play(PlayType.Repeat);
+        }
+
+        if(policeCarStarted == true)
+        {
+            policeCar.Play(PlayType.Repeat);
+        }
+
+        if(policeHelicopterStarted == true)
+        {
+            policeHelicopter.Play(PlayType.Repeat);
         }
     }
 
