@@ -9,6 +9,7 @@ public class SceneEffect : MonoBehaviourExt
 	private float density;
 	private int maxParticles;
 	private int cameraParticleSystemMaxParticles;
+	private bool inited;
 
 	public void OnEnable()
 	{
@@ -21,10 +22,13 @@ public class SceneEffect : MonoBehaviourExt
 		Settings.onVisualEffectsChanged -= this.OnChanged;
 	}
 
+	// the systems' own counts, read once: SetDensity scales them from these
 	private void Init()
 	{
+		if (this.inited) return;
 		this.maxParticles = this.mainParticleSystem.maxParticles;
 		if (this.cameraParticleSystem != null) this.cameraParticleSystemMaxParticles = this.cameraParticleSystem.maxParticles;
+		this.inited = true;
 	}
 
 	private void OnChanged(float value)
