@@ -31,7 +31,7 @@ public class SunController : MonoBehaviourExt
 		    this.sunTransform == null) return;
 
 		var p = gameCamera.position;
-		p.x = offset.x;
+		p.x += offset.x;
 		p.y += offset.y;
 		p.z += offset.z;
 

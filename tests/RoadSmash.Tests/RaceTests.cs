@@ -102,6 +102,10 @@ namespace RoadSmash.Tests
 
             Command("steer 1");
             Assert.True(car.shift > 2f);
+            // the sun keeps its place beside the camera
+            SunController sun = UnityEngine.Object.FindObjectOfType<SunController>();
+            Assert.True(sun.gameCamera.position.x > 1f);
+            Assert.Equal(sun.gameCamera.position.x + sun.offset.x, sun.sunTransform.position.x, 3);
             Command("steer -1");
             Command("wait 0.5");
             Assert.True(car.targetShift < car.shift);
