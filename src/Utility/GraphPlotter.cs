@@ -52,6 +52,11 @@ namespace Utility
                 Vector3 point = transform != null ? transform(points[first + i]) : points[first + i];
                 Vector3 previous = points[first + Mathf.Max(i - 1, 0)];
                 Vector3 next = points[first + Mathf.Min(i + 1, count - 1)];
+                if (transform != null)
+                {
+                    previous = transform(previous);
+                    next = transform(next);
+                }
                 Vector3 direction = next - previous;
                 direction.y = 0f;
 
