@@ -33,7 +33,7 @@ public class HUDItem : MonoBehaviourExt
 
   public void Reposition()
   {
-    if (fixedToObject != null && alignToCamera != null)
+    if (fixedToObject != null && alignToCamera != null && hudCamera != null)
     {
       Vector3 oldPos = fixedToObject.position + offset;
 
@@ -54,6 +54,7 @@ public class HUDItem : MonoBehaviourExt
       newPos = transform.localPosition;
       newPos.z = 0.0f;
       transform.localPosition = newPos;
+      realPosition = newPos;
     }
   }
 
