@@ -9,7 +9,7 @@ public class FPSQualityChecker : MonoBehaviourExt
 	private bool started;
 	private int counter;
 	private int times;
-	private float timer = 1.0f;
+	private float timer = 0.0f;
 	public int checkTimes = 30;
 
 	public void Start()

@@ -78,7 +78,7 @@ namespace RoadSmash.Tests
             Cmd("wait 32");
             Assert.True(FPSQualityChecker.Checked());
             Assert.Equal(Settings.PhysicsQuality.High, Settings.GetPhysicsQuality());
-            Assert.Equal(0.9f, Settings.GetVisualEffects());
+            Assert.Equal(1f, Settings.GetVisualEffects());
 
             Cmd("tap TopPanel/Settings");
             Cmd("send ControlVisualEffects.OnValueChanged 0.2");
