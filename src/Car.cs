@@ -609,7 +609,7 @@ public class Car : MonoBehaviourExt
             var prev = roadBlock.GetPreviousRoadBlock();
             if (prev != null)
             {
-                distance = prev.length;
+                distance += prev.length;
                 roadBlock = prev;
             }
         }
