@@ -135,7 +135,7 @@ public class AIBotCar : MonoBehaviourExt, ITrafficCar
         }
         private void SortLines()
         {
-            avalibleLines.Sort(delegate (LineInfo p1, LineInfo p2) { return (int)(p1.end - p2.end); });
+            avalibleLines.Sort(delegate (LineInfo p1, LineInfo p2) { return p1.end.CompareTo(p2.end); });
         }
         public float GetMaxReachableFromStart()
         {
@@ -384,7 +384,7 @@ public class AIBotCar : MonoBehaviourExt, ITrafficCar
         }
         public void SortPathPoints()
         {
-            paths.Sort(delegate (PathPoint p1, PathPoint p2) { return (int)(p1.pos - p2.pos); });
+            paths.Sort(delegate (PathPoint p1, PathPoint p2) { return p1.pos.CompareTo(p2.pos); });
         }
         public float length() { return end - start; }
         public LineInfo Clone()
@@ -612,7 +612,7 @@ public class AIBotCar : MonoBehaviourExt, ITrafficCar
     }
     private void SortSensors()
     {
-        sensors.Sort(delegate (Sensor p1, Sensor p2) { return (int)(p1.shift - p2.shift); });
+        sensors.Sort(delegate (Sensor p1, Sensor p2) { return p1.shift.CompareTo(p2.shift); });
     }
 
     private void OnBlockedAreasChange(IEnumerable<BlockedArea> blockedAreas)
