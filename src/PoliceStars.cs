@@ -59,6 +59,8 @@ public class PoliceStars : MonoBehaviourExt
 
         if (oldValue != currentStarsIndex)
         {
+            currentBumpsCounter = 0;
+
             if (onFilledStar != null)
                 onFilledStar(currentStarsIndex);
 
