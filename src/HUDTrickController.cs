@@ -153,6 +153,7 @@ public class HUDTrickController : MonoBehaviourExt
 
       public void Init()
       {
+        info = null;
         panel.alpha = 0.0f;
         panel.gameObject.SetActive(false);
       }
