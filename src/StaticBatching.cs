@@ -70,9 +70,10 @@ public class StaticBatchingItem {
 
         }
 
-        foreach (var kv in this.batchItems) kv.Value.Batch(kv.Key);
+        var result = new List<Mesh>();
+        foreach (var kv in this.batchItems) result.AddRange(kv.Value.Batch(kv.Key));
 
-        return null;
+        return result;
 
     }
 

@@ -49,6 +49,7 @@ public class StaticBatchingLinker : MonoBehaviourExt {
             this.highQualityObjects.Add(static1.root);
 
         }
+        this.lastValue = -1f;
         this.OnVisualEffectsChanged(Settings.GetVisualEffects());
         this.data = null;
 
