@@ -82,6 +82,13 @@ namespace RoadSmash.Tests
             Assert.True(TrafficGenerator.instance.instances.Count > 0);
             float[] lanes = RaceController.GetLanesInfo().lanes.Select(l => l.shift).ToArray();
             Assert.All(TrafficGenerator.instance.instances, t => Assert.Contains(lanes, s => Mathf.Abs(s - t.GetCar().shift) < 0.5f));
+            // every lane knows its neighbours, the last one too
+            TrafficLanesInfo.TrafficLane[] road = RaceController.GetLanesInfo().lanes;
+            Assert.Same(road[road.Length - 2], road[road.Length - 1].leftLane);
+            // an in-race dialog turns the collisions off and on again
+            GlobalEvents.OnSetCollisionsActive.Call(false);
+            GlobalEvents.OnSetCollisionsActive.Call(true);
+            Assert.All(TrafficGenerator.instance.instances, t => Assert.True(t.GetCollisionListener().enabled));
 
             Command("wait 16");
             Car car = PlayerCar.GetCar();
@@ -95,6 +102,10 @@ namespace RoadSmash.Tests
 
             Command("steer 1");
             Assert.True(car.shift > 2f);
+            // the sun keeps its place beside the camera
+            SunController sun = UnityEngine.Object.FindObjectOfType<SunController>();
+            Assert.True(sun.gameCamera.position.x > 1f);
+            Assert.Equal(sun.gameCamera.position.x + sun.offset.x, sun.sunTransform.position.x, 3);
             Command("steer -1");
             Command("wait 0.5");
             Assert.True(car.targetShift < car.shift);
