@@ -160,7 +160,7 @@ public class AchievementsInfo : ScriptableObject
                     UserData.SetAchievementIndex(key, index);
                 }
                 if (submitToRemoteService && !string.IsNullOrEmpty(achievementId))
-                    ME.SocialService.SubmitAchievement(achievementId, (float)index / (float)count);
+                    ME.SocialService.SubmitAchievement(achievementId, IsCompleted() ? 1f : (float)index / (float)count);
                 return true;
             }
             return false;
@@ -182,7 +182,7 @@ public class AchievementsInfo : ScriptableObject
             int index = UserData.GetAchievementIndex(key);
             if (index >= items.Length)
                 index = items.Length - 1;
-            for (int i = 0; i < index; i++)
+            for (int i = 0; i < (IsCompleted() ? items.Length : index); i++)
             {
                 var item = items[i];
                 if (!item.IsCollected(key, i))
@@ -196,7 +196,7 @@ public class AchievementsInfo : ScriptableObject
             int index = UserData.GetAchievementIndex(key);
             if (index >= items.Length)
                 index = items.Length - 1;
-            for (int i = 0; i < index; i++)
+            for (int i = 0; i < (IsCompleted() ? items.Length : index); i++)
             {
                 var item = items[i];
                 item.SetCollected(key, i);
@@ -209,7 +209,7 @@ public class AchievementsInfo : ScriptableObject
             int index = UserData.GetAchievementIndex(key);
             if (index >= items.Length)
                 index = items.Length - 1;
-            for (int i = 0; i < index; i++)
+            for (int i = 0; i < (IsCompleted() ? items.Length : index); i++)
             {
                 var item = items[i];
                 if (!item.IsCollected(key, i))

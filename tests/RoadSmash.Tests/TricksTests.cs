@@ -192,6 +192,15 @@ namespace RoadSmash.Tests
             Achievements.CollectAll();
             Assert.Equal(cash + 500, UserData.GetCash());
             Assert.Equal(0, Achievements.GetUncollectedCount());
+
+            // the last tier: reported in full to the signed-in service, its award shown and paid
+            Social.Active.Authenticate(Social.localUser, null);
+            nearmiss.SubmitProgress(50);
+            Assert.Contains("ReportProgress nearmiss 100", Social.calls);
+            Assert.Equal(1, Achievements.GetUncollectedCount());
+            int gold = UserData.GetGold();
+            Achievements.CollectAll();
+            Assert.Equal(gold + 5, UserData.GetGold());
         }
 
         [Fact]
