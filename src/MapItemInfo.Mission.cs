@@ -286,6 +286,7 @@ public partial class MapItemInfo
 					case 2: coins += one.SetCompleted(id, 1); coins += two.SetCompleted(id, 2); break;
 					case 3: coins += one.SetCompleted(id, 1); coins += two.SetCompleted(id, 2); coins += three.SetCompleted(id, 3); break;
 					}
+					AddCurrentScore(id, points, maxPoints);
 					return coins;
 				}
 				

@@ -160,6 +160,7 @@ namespace RoadSmash.Tests
             Assert.Contains("Tip: Nitro gets you to the finish sooner", screen);
             Assert.Equal(cash + 400, UserData.GetCash());
             Assert.True(UserData.IsMissionCompleted(1, 3));
+            Assert.True(global::Missions.itemInfo.GetStarsCompletePercent() > 0f);
             // a replay pays only stars not won yet
             Assert.Equal(0, global::Missions.itemInfo.SetCompleted(3, 0));
 
