@@ -328,9 +328,7 @@ public class MissionsTasksModule : WindowModule {
 
 			}
 			
-			if (task.IsValid(id) == false) continue;
-			
-			if (taskAction != null) taskAction(task);
+			if (task.IsValid(id) == true && taskAction != null) taskAction(task);
 			
 			i++;
 			

@@ -172,21 +172,21 @@ namespace RoadSmash.Tests
             Assert.Contains(Missions + "Item0003/Locked: Locked", Screen());
         }
 
-        // mission 2, open once mission 1 is done, started from its info window
-        static void StartSecondMission()
+        // a mission, open once the one before is done, started from its info window
+        static void StartMission(int number)
         {
             Boot();
-            UserData.SetMissionCompleted(1, 1);
+            UserData.SetMissionCompleted(number - 1, 1);
             Command("send RaceMenuWindowEvent.SelectFreeRide");
             Command("send RaceMenuWindowEvent.SelectMissions");
-            Command("tap " + Missions + "Item0002");
+            Command("tap " + Missions + "Item000" + number);
             Race("send MissionInfoWindowEvent.StartRace");
         }
 
         [Fact]
         public void AMissionDrivenToTheFinishWithItsTasksUndoneGetsTwoStars()
         {
-            StartSecondMission();
+            StartMission(2);
             int cash = UserData.GetCash();
             WaitFor("Title: Mission complete!");
             Assert.Equal(cash + 400, UserData.GetCash());
@@ -197,7 +197,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void CrashingOutOfAMissionShowsTheFailedScreenWithoutStars()
         {
-            StartSecondMission();
+            StartMission(2);
             string screen = Screen();
             Assert.Contains("MissionsModule/Tasks/Item000001/Text: Make near misses", screen);
             Assert.Contains("MissionsModule/Tasks/Item000002/Text: Bump cars in time", screen);
@@ -208,6 +208,16 @@ namespace RoadSmash.Tests
             }
             WaitFor("Title: Mission failed");
             Assert.False(UserData.IsMissionCompleted(2, 1));
+        }
+
+        [Fact]
+        public void SuccessiveTasksTakeEventsOnlyForTheFirstUndoneTask()
+        {
+            StartMission(3);
+            Assert.Contains("MissionsModule/Tasks/Item000002/Text: Don't bump a car", Screen());
+            GlobalEvents.OnBump.Call(PlayerCar.GetCar());
+            Command("wait 1");
+            Assert.Contains("MissionsModule/Tasks/Item000002/Value: 0/1", Screen());
         }
 
         static TaskInfo Task(bool count = false, bool timed = false, bool dont = false, bool withoutBreak = false)
