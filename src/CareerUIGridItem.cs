@@ -16,7 +16,7 @@ public class CareerUIGridItem : GridItem
         UITexture.SetTexture(avatar, item.character.GetAvatarSmall());
         username.text = item.character.GetName();
 
-        var carInfo = Cars.GetCar(Cars.VerifyCarId(item.botInfo.carId));
+        var carInfo = Cars.GetCar(Cars.VerifyCarId(item.botInfo != null ? item.botInfo.carId : 1));
         car.text = carInfo != null ? carInfo.fullCaption : string.Empty;
 
         awardCash.text = Strings.FormatCost(item.award.cashValue);
