@@ -83,7 +83,7 @@ public class ContinueRaceWindowEvent : WindowEvent
 						continuePay.gameObject.SetActive (true);
 					} else if (validVideo) {
 						seconds = 5f;
-						continueVideo.gameObject.SetActive (false);
+						continueVideo.gameObject.SetActive (true);
 						continueShare.gameObject.SetActive (false);
 						continuePay.gameObject.SetActive (true);
 					} else {

@@ -124,12 +124,15 @@ namespace RoadSmash.Tests
             Assert.Contains("LifesModule/Lifes: 0/1", Screen());
 
             Command("wait 2");
+            UserData.SubGold(7);
             Crash(2);
+            // short of gold on an early try: the video is offered beside the gold
+            Assert.Contains("Buttons/Video: Watch a video", Screen());
             Assert.Contains("Buttons/Pay/Cost: 1", Screen());
             float crashedAt = PlayerCar.GetCar().transform.position.z;
             Command("send ContinueRaceWindowEvent.OnContinue");
             Command("wait 1");
-            Assert.Equal(15, UserData.GetGold());
+            Assert.Equal(8, UserData.GetGold());
             Assert.True(PlayerCar.GetCar().enabled);
             Assert.True(PlayerCar.GetCar().transform.position.z < crashedAt);
             Assert.True(RaceController.IsStarted() && !RaceController.IsPaused());
@@ -139,7 +142,7 @@ namespace RoadSmash.Tests
             Assert.Contains("Buttons/Pay/Cost: 2", Screen());
             Command("send ContinueRaceWindowEvent.OnVideo");
             Command("wait 1");
-            Assert.Equal(15, UserData.GetGold());
+            Assert.Equal(8, UserData.GetGold());
             Assert.True(PlayerCar.GetCar().enabled && RaceController.IsStarted() && !RaceController.IsPaused());
 
             Command("wait 2");
