@@ -567,7 +567,7 @@ public class TaskInfo : TaskBase
 
     public float GetTimeProgress()
     {
-        return maxTime / currentTime;
+        return currentTime / maxTime;
     }
 
     public int GetCurrentCount()

@@ -249,6 +249,7 @@ namespace RoadSmash.Tests
 
             var dont = Task(dont: true);
             dont.AddTime(5);
+            Assert.Equal(0.5f, dont.GetTimeProgress());
             Assert.False(dont.IsCompleted() || dont.IsFailed());
             dont.AddProgress(3);
             Assert.True(dont.IsFailed());
