@@ -367,7 +367,7 @@ public class TaskInfo : TaskBase
                 playerCar.turnDelta = playerCar.shift - startShift;
             }
 
-            if (timeChangeEnabled || timeX2)
+            if (timeChangeEnabled || timeX2 || Time.timeScale > 1.0f)
             {
                 float time = 1.0f;
                 if (timeChangeEnabled)

@@ -152,6 +152,12 @@ namespace RoadSmash.Tests
             Command("wait 2");
             Car car = PlayerCar.GetCar();
             Assert.True(car.shift < 0f);   // the tutorial curve drives the car
+            // double speed switched on and off again
+            Command("send VideoViewWindowEvent.ToggleTimeX2");
+            Command("wait 0.5");
+            Command("send VideoViewWindowEvent.ToggleTimeX2");
+            Command("wait 0.5");
+            Assert.Equal(1f, Time.timeScale);
             WaitFor("Tip: Now to the right");
             WaitFor("MissionsModule/Groups/Item000000/Tutorial/Done: Done");
             WaitFor("Title: Mission complete!");
