@@ -263,6 +263,8 @@ public class TaskInfo : TaskBase
                     {
                         if (deltaProgressDone && !taskInfo.IsCompleted())
                         {
+                            Nitro.SetActive(nitroState);
+                            playerCar.normalSpeed = startPlayerCarSpeed;
                             ApplyStart(playerCar, taskInfo, onSkip);
                         }
                     }
