@@ -24,6 +24,7 @@ public class GridMissionsList : MonoBehaviourExt {
 
     public void Init(bool showNextMap) {
 
+        this.showNextMap = false;
         this.selectedIndex = PlayerPrefs.GetInt("Missions.selectedIndex", 0);
         this.mapsCount = Maps.GetMissionsMapsCount();
         if (this.mapsCount == 0) return;
