@@ -79,7 +79,11 @@ public partial class MapItemInfo : ScriptableObject
 
 			public string GetLeaderboardId()
 			{
+#if UNITY_IPHONE
+				return leaderboardIdIOS;
+#else
 				return leaderboardIdAndroid;
+#endif
 			}
 
 			public SceneInfo GetSceneInfo()
