@@ -263,6 +263,8 @@ public class TaskInfo : TaskBase
                     {
                         if (deltaProgressDone && !taskInfo.IsCompleted())
                         {
+                            Nitro.SetActive(nitroState);
+                            playerCar.normalSpeed = startPlayerCarSpeed;
                             ApplyStart(playerCar, taskInfo, onSkip);
                         }
                     }
@@ -367,7 +369,7 @@ public class TaskInfo : TaskBase
                 playerCar.turnDelta = playerCar.shift - startShift;
             }
 
-            if (timeChangeEnabled || timeX2)
+            if (timeChangeEnabled || timeX2 || Time.timeScale > 1.0f)
             {
                 float time = 1.0f;
                 if (timeChangeEnabled)
@@ -567,7 +569,7 @@ public class TaskInfo : TaskBase
 
     public float GetTimeProgress()
     {
-        return maxTime / currentTime;
+        return currentTime / maxTime;
     }
 
     public int GetCurrentCount()

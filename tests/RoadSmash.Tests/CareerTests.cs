@@ -152,6 +152,12 @@ namespace RoadSmash.Tests
             Command("wait 2");
             Car car = PlayerCar.GetCar();
             Assert.True(car.shift < 0f);   // the tutorial curve drives the car
+            // double speed switched on and off again
+            Command("send VideoViewWindowEvent.ToggleTimeX2");
+            Command("wait 0.5");
+            Command("send VideoViewWindowEvent.ToggleTimeX2");
+            Command("wait 0.5");
+            Assert.Equal(1f, Time.timeScale);
             WaitFor("Tip: Now to the right");
             WaitFor("MissionsModule/Groups/Item000000/Tutorial/Done: Done");
             WaitFor("Title: Mission complete!");
@@ -160,6 +166,7 @@ namespace RoadSmash.Tests
             Assert.Contains("Tip: Nitro gets you to the finish sooner", screen);
             Assert.Equal(cash + 400, UserData.GetCash());
             Assert.True(UserData.IsMissionCompleted(1, 3));
+            Assert.True(global::Missions.itemInfo.GetStarsCompletePercent() > 0f);
             // a replay pays only stars not won yet
             Assert.Equal(0, global::Missions.itemInfo.SetCompleted(3, 0));
 
@@ -171,21 +178,21 @@ namespace RoadSmash.Tests
             Assert.Contains(Missions + "Item0003/Locked: Locked", Screen());
         }
 
-        // mission 2, open once mission 1 is done, started from its info window
-        static void StartSecondMission()
+        // a mission, open once the one before is done, started from its info window
+        static void StartMission(int number)
         {
             Boot();
-            UserData.SetMissionCompleted(1, 1);
+            UserData.SetMissionCompleted(number - 1, 1);
             Command("send RaceMenuWindowEvent.SelectFreeRide");
             Command("send RaceMenuWindowEvent.SelectMissions");
-            Command("tap " + Missions + "Item0002");
+            Command("tap " + Missions + "Item000" + number);
             Race("send MissionInfoWindowEvent.StartRace");
         }
 
         [Fact]
         public void AMissionDrivenToTheFinishWithItsTasksUndoneGetsTwoStars()
         {
-            StartSecondMission();
+            StartMission(2);
             int cash = UserData.GetCash();
             WaitFor("Title: Mission complete!");
             Assert.Equal(cash + 400, UserData.GetCash());
@@ -196,7 +203,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void CrashingOutOfAMissionShowsTheFailedScreenWithoutStars()
         {
-            StartSecondMission();
+            StartMission(2);
             string screen = Screen();
             Assert.Contains("MissionsModule/Tasks/Item000001/Text: Make near misses", screen);
             Assert.Contains("MissionsModule/Tasks/Item000002/Text: Bump cars in time", screen);
@@ -207,6 +214,16 @@ namespace RoadSmash.Tests
             }
             WaitFor("Title: Mission failed");
             Assert.False(UserData.IsMissionCompleted(2, 1));
+        }
+
+        [Fact]
+        public void SuccessiveTasksTakeEventsOnlyForTheFirstUndoneTask()
+        {
+            StartMission(3);
+            Assert.Contains("MissionsModule/Tasks/Item000002/Text: Don't bump a car", Screen());
+            GlobalEvents.OnBump.Call(PlayerCar.GetCar());
+            Command("wait 1");
+            Assert.Contains("MissionsModule/Tasks/Item000002/Value: 0/1", Screen());
         }
 
         static TaskInfo Task(bool count = false, bool timed = false, bool dont = false, bool withoutBreak = false)
@@ -238,6 +255,7 @@ namespace RoadSmash.Tests
 
             var dont = Task(dont: true);
             dont.AddTime(5);
+            Assert.Equal(0.5f, dont.GetTimeProgress());
             Assert.False(dont.IsCompleted() || dont.IsFailed());
             dont.AddProgress(3);
             Assert.True(dont.IsFailed());
