@@ -93,8 +93,14 @@ public class NSController : MonoBehaviour
 
         if (requestCallback != null)
         {
-            requestCallback();
-            requestCallback = null;
+            try
+            {
+                requestCallback();
+            }
+            finally
+            {
+                requestCallback = null;
+            }
         }
 
         MENetworkService.Update();
@@ -316,6 +322,10 @@ public class NSController : MonoBehaviour
                     {
                         CustomDataTypes.JSON[] sfriendsArray = data.ToArray<CustomDataTypes.JSON>("sfriends");
                         socialFriendList = new ServerCommon.FriendInfo[sfriendsArray.Length];
+                        for (int i = 0, limiter = sfriendsArray.Length; i < limiter; i++)
+                        {
+                            socialFriendList[i] = new ServerCommon.FriendInfo(sfriendsArray[i]);
+                        }
                     }
                 }
                 
@@ -528,6 +538,9 @@ public class NSController : MonoBehaviour
             {
                 if(string.IsNullOrEmpty(data.Trim()))
                 {
+                    isInited = false;
+                    tryingToInit = false;
+
                     if(onError != null) onError();
                     return;
                 }
@@ -578,7 +591,7 @@ public class NSController : MonoBehaviour
 
     public void SendWWW(SendagainManager.HttpArguments args, Action<string> callback, Action<SendagainManager.HttpArguments> onError, bool noSign = false)
     {
-        requests.Add(delegate () {
+        lock (requests) requests.Add(delegate () {
 
             string url = args.url;
 
@@ -683,8 +696,10 @@ public class NSController : MonoBehaviour
         {
             if(requestCallback == null && requests.Count > 0)
             {
-                if(requests[0] != null) requests[0]();
-                requests.RemoveAt(0);
+                Action request;
+                lock (requests) request = requests[0];
+                if(request != null) request();
+                lock (requests) requests.RemoveAt(0);
             }
             Thread.Sleep(100);
         }

@@ -190,6 +190,12 @@ namespace RoadSmash.Tests
 
             Player.Boot.Command("tap Content/Item" + count.ToString("00000"));
             Assert.Contains("http://news.example/cars", Engine.openedUrls);
+
+            // a handler that throws holds up no later answer
+            ServerCommon.GetNews(news => throw new InvalidOperationException("handler"));
+            NewsInfo[] later = null;
+            ServerCommon.GetNews(news => later = news);
+            App.Until(() => later != null);
         }
 
         [Fact]
@@ -283,6 +289,29 @@ namespace RoadSmash.Tests
             {
                 Server.Start(port);
             }
+        }
+
+        [Fact]
+        public void AnEmptyAnswerToTheFirstRequestIsAskedAgainLater()
+        {
+            int port = Server.Port;
+            Server.Stop();
+            // for a while the server's address answers every request with an empty body
+            var empty = new System.Net.HttpListener();
+            empty.Prefixes.Add(Server.Url + "/");
+            empty.Start();
+            new Thread(() => { try { while (true) empty.GetContext().Response.Close(); } catch (Exception) { } }) { IsBackground = true }.Start();
+            try
+            {
+                Boot();
+                Assert.False(NSController.instance.IsInited());
+            }
+            finally
+            {
+                empty.Close();
+                Server.Start(port);
+            }
+            App.Until(() => NSController.instance.IsInited());
         }
 
         [Fact]
