@@ -18,9 +18,11 @@ public class MultiplayerStats : MonoBehaviourExt {
 	private bool needRefreshGames;
 	private bool needRefreshPlayersSilent;
 	private bool needRefreshGamesSilent;
+	private int session;
 
 	public void UpdateContent(MultiplayerController.Type type, MapItemInfo mapInfo) {
 
+		++this.session;
 		this.needRefreshPlayers = false;
 		this.needRefreshGames = false;
 
@@ -76,9 +78,10 @@ public class MultiplayerStats : MonoBehaviourExt {
 
 		}
 
+		int session = this.session;
 		ServerCommon.GetPlayersOnline(this.type, this.mapInfo, (int value) => {
 
-			if (this == null) return;
+			if (this == null || session != this.session) return;
 			
 			this.playersOnlineLoader.Hide();
 			this.playersOnlineContent.SetActive(true);
@@ -90,7 +93,7 @@ public class MultiplayerStats : MonoBehaviourExt {
 
 		}, () => {
 
-			if (this == null) return;
+			if (this == null || session != this.session) return;
 			
 			this.needRefreshPlayers = true;
 			this.needRefreshPlayersSilent = silent;
@@ -108,9 +111,10 @@ public class MultiplayerStats : MonoBehaviourExt {
 
 		}
 
+		int session = this.session;
 		ServerCommon.GetGamesOnline(this.type, this.mapInfo, (int value) => {
 
-			if (this == null) return;
+			if (this == null || session != this.session) return;
 			
 			this.gamesOnlineLoader.Hide();
 			this.gamesOnlineContent.SetActive(true);
@@ -122,7 +126,7 @@ public class MultiplayerStats : MonoBehaviourExt {
 
 		}, () => {
 
-			if (this == null) return;
+			if (this == null || session != this.session) return;
 			
 			this.needRefreshGames = true;
 			this.needRefreshGamesSilent = silent;

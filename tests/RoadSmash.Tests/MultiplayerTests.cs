@@ -116,6 +116,47 @@ namespace RoadSmash.Tests
         }
 
         [Fact]
+        public void TheCountsArePolledOnceWhateverTheMapChangesAndARetryConnectsOnceTheServerIsBack()
+        {
+            Boot();
+            OpenTab();
+            // frames with real time for the answers between them
+            void Slow(int frames) { for (int i = 0; i < frames; i++) { Engine.Step(1); Thread.Sleep(20); } }
+            int polls = 0;
+            Server.Log = line => { if (line.EndsWith(" getplayersonline")) Interlocked.Increment(ref polls); };
+            try
+            {
+                // the map chosen again while its counts are still asked for: one poll goes on, two seconds after each answer
+                for (int i = 0; i < 4; i++) Command("send MultiplayerController.MovePrev");
+                Slow(120);
+                polls = 0;
+                Slow(150);
+                Assert.InRange(polls, 1, 3);
+            }
+            finally
+            {
+                Server.Log = null;
+            }
+
+            // the server goes away; a retry fails, and a second retry once it is back connects though the first's answer comes after it
+            int port = Server.Port;
+            Server.Stop();
+            try
+            {
+                App.Until(() => Screen().Contains("Error: No connection to the server") && NSController.requests.Count == 0);
+                UnityEngine.Object.FindObjectOfType<MultiplayerController>().Connect();
+                // its ping fails on the network thread; the answer waits for a frame
+                App.Until(() => SpinWait.SpinUntil(() => NSController.requests.Count == 0, 500));
+            }
+            finally
+            {
+                Server.Start(port);
+            }
+            Command("send MultiplayerController.Connect");
+            App.Until(() => Screen().Contains("Players online") && Screen().Contains("Games online"));
+        }
+
+        [Fact]
         public void MatchingShowsTheOpponentsCardAndLeavingTheTabStopsIt()
         {
             Boot();

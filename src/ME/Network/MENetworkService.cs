@@ -14,6 +14,7 @@ namespace ME.Network
 
         private static bool linked;
         private static bool waiting;
+        private static int session;
         private static float nextPing;
         private static float nextSave;
         private static Action onConnected;
@@ -30,6 +31,7 @@ namespace ME.Network
 
         public static void Disconnect()
         {
+            session++;
             linked = false;
             connected = false;
             onConnected = null;
@@ -56,20 +58,23 @@ namespace ME.Network
         private static void Ping()
         {
             nextPing = Time.realtimeSinceStartup + PING_INTERVAL;
+            int current = session;
             if (NSController.instance == null)
             {
-                OnPing(false);
+                OnPing(false, current);
                 return;
             }
 
             waiting = true;
             var args = new Dictionary<string, string>();
             args.Add("uid", UserInfo.GetDeviceID());
-            NSController.instance.GetMethod(NSController.Methods.UIDOnline, data => OnPing(true), err => OnPing(false), args);
+            NSController.instance.GetMethod(NSController.Methods.UIDOnline, data => OnPing(true, current), err => OnPing(false, current), args);
         }
 
-        private static void OnPing(bool ok)
+        // a reply to a ping of an earlier link is dropped
+        private static void OnPing(bool ok, int current)
         {
+            if (current != session) return;
             waiting = false;
             if (!linked) return;
 
