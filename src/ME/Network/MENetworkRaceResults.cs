@@ -75,12 +75,12 @@ namespace ME.Network{
 			}
 			
 			roomItem.completed = roomItem.opponent.isFinished 
-				&& roomItem.opponent.isFinished == inRoom;
+				&& roomItem.my.isFinished == inRoom;
 			if(sendPointsFlag && roomItem.completed){
 				Multiplayer.RegisterRoomResult(roomItem);
 			}
 			SaveRoom(roomItem);
-			UpdateUnclosedRoomKeys(roomItem.roomId, Multiplayer.roomInfo.opponent.isFinished);
+			UpdateUnclosedRoomKeys(roomItem.roomId, roomItem.completed);
 		}
 		
 		public static void SetCompletedRoom(string roomId, int oponentPoints){
@@ -127,7 +127,7 @@ namespace ME.Network{
 				}
 				
 				if(removedRoomIndex != i && removedRoomIndex != -1){
-					PlayerPrefs.SetString(mapId+"."+mapType+"."+(i-removedRoomCounter).ToString(), PlayerPrefs.GetString(storedId,string.Empty));
+					PlayerPrefs.SetString(mapId+"."+mapType+"."+(i-removedRoomCounter).ToString(), storedId);
 				}
 			}
 		}
