@@ -67,14 +67,14 @@ namespace ServerActions {
 					var outputStream = new MemoryStream();
 
 					while( true ) {
-						if( size > entry.Size ) {
+						if( entry.Size >= 0 && size > entry.Size ) {
 							size = (int)entry.Size;
 						}
 						try {
 							bufferLength = inputStream.Read( buffer, 0, size );
 						} catch( Exception e ) {
 							Debug.LogWarning( e.Message );
-							break;
+							return null;
 						}
 						
 						if( bufferLength > 0 ) {
