@@ -28,6 +28,7 @@ public class MultiplayerAward : MonoBehaviourExt {
             }
 
         });
+        this.currentValue = newValue;
         
     }
     

@@ -49,8 +49,8 @@ public class MultiplayerOpponentItem : MonoBehaviourExt
 		this.mapInfo = mapInfo;
 		this.cost = cost;
 		ServerCommon.StopMatching();
+		StopAllCoroutines();
 		if (UserData.CanSpend(cost) && currentFuel > 0) {
-			StopAllCoroutines();
 			needFuelContainer.SetActive(false);
 			content.SetActive(true);
 			needMoneyContainer.SetActive(false);
