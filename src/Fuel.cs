@@ -117,7 +117,7 @@ public class Fuel : MonoBehaviourExt
 
         if (init)
         {
-            dStep = (double)(currentTime - respawnTime) / (double)totalTime;
+            dStep = (double)(currentTime - respawnTime) / (double)totalTime + 1;
         }
         else
         {

@@ -10,11 +10,12 @@ namespace RoadSmash.Tests
     // The race as a player meets it: race menu, a free ride down the road, crash and continue, pause, finish and fuel
     public class RaceTests
     {
-        static void Boot()
+        static string Boot(string data = null)
         {
-            App.Reset();
+            data = App.Reset(data);
             Start();
             Command("send LoaderWindowEvent.OnContinue");
+            return data;
         }
 
         static void OpenFreeRide()
@@ -264,7 +265,7 @@ namespace RoadSmash.Tests
         [Fact]
         public void FuelComesBackOnePerPeriodUpToTheMaximum()
         {
-            Boot();
+            string data = Boot();
             Fuel fuel = UnityEngine.Object.FindObjectOfType<Fuel>();
             UserData.SubFuel(5);
             long now = fuel.GetEpochTime();
@@ -276,6 +277,14 @@ namespace RoadSmash.Tests
             Command("wait 2");
             Assert.Equal(10, UserData.GetFuel());
             Assert.True(UserData.GetFuelRespawnTime() >= now + Fuel.GetRespawnTime());
+
+            // at the start the unit due 25 minutes ago and the one due 5 minutes ago come back
+            UserData.SubFuel(3);
+            Engine.Quit();
+            CheatToolkit.SetString(UserInfo.GetDeviceID() + ".UserData.fuelRespawnTime", (fuel.GetEpochTime() - 25 * 60).ToString());
+            PlayerPrefs.Save();
+            Boot(data);
+            Assert.Equal(9, UserData.GetFuel());
         }
     }
 }
