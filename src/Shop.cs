@@ -149,7 +149,7 @@ public class Shop : MonoBehaviourExt
 
         foreach (ShopInfo.SpecialItem specialItem in specialItems)
         {
-            if (specialItem.type == ShopInfo.SpecialItem.Type.CAR && specialItem.cars.Count(car => car.carId == carId) > 0)
+            if (specialItem.type == ShopInfo.SpecialItem.Type.Car && specialItem.cars.Count(car => car.carId == carId) > 0)
             {
                 return specialItem;
             }

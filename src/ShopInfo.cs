@@ -102,8 +102,7 @@ public class ShopInfo : ScriptableObject
         {
             Other,
             StarterKit,
-            Car,
-            CAR = Car
+            Car
         }
 
         public Type type;
