@@ -80,7 +80,7 @@ public class CarViewController : MonoBehaviourExt
             id = 1;
         this.ShowCar(id, true, true);
 
-        tweener.removeTweens((System.Object)"podiumRotation");
+        tweener.removeTweens("podiumRotation");
         tweener
             .addTween(carsContainer, rotateDuration, 0, 1)
             .onUpdate((obj, value) =>
@@ -241,8 +241,7 @@ public class CarViewController : MonoBehaviourExt
 
     private void ShowHighlights(Color color)
     {
-        string tweenTag = "particlesColor";
-        tweener.removeTweens((System.Object)tweenTag);
+        tweener.removeTweens("particlesColor");
 
         foreach (var highlight in highlights)
         {
@@ -284,13 +283,13 @@ public class CarViewController : MonoBehaviourExt
 
     public void OnHideWindow()
     {
-        this.tweener.removeTweens((System.Object)"cameraView");
+        this.tweener.removeTweens("cameraView");
         this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.endCameraView), Quaternion.Euler(this.startCameraView)).tag("cameraView");
     }
 
     public void OnShowWindow()
     {
-        this.tweener.removeTweens((System.Object)"cameraView");
+        this.tweener.removeTweens("cameraView");
         this.tweener.addTween(cameraView.transform, 0.5f, Quaternion.Euler(this.startCameraView), Quaternion.Euler(this.endCameraView)).tag("cameraView");
     }
 
@@ -425,7 +424,7 @@ public class CarViewController : MonoBehaviourExt
 
     public void SetMaterialVinylTexture(Texture2D texture)
     {
-        vinylMaterial.mainTexture = (Texture)texture;
+        vinylMaterial.mainTexture = texture;
     }
 
     public Material GetMaterialBody()
@@ -586,7 +585,7 @@ public class CarViewController : MonoBehaviourExt
         } else
         {
             float podiumDuration = 0.5f;
-            this.tweener.removeTweens((System.Object)this);
+            this.tweener.removeTweens(this);
             this.tweener.addTween(carsContainer, podiumDuration, carsContainer.localPosition, endPodiumPosition).tag(this).onComplete(_obj =>
             {
                 CarViewController.currentCarView = this.LoadView(currentItem, prevItem);
@@ -601,7 +600,7 @@ public class CarViewController : MonoBehaviourExt
                 carsInfo.SetAO(currentItem.GetAOTexture());
                 this.Revert(true);
 
-                this.tweener.removeTweens((System.Object)this);
+                this.tweener.removeTweens(this);
                 this.tweener.addTween(carsContainer, podiumDuration, carsContainer.localPosition, startPodiumPosition).tag(this);
             });
         }
@@ -620,7 +619,7 @@ public class CarViewController : MonoBehaviourExt
             lastBoughtCar = carId;
 
             
-            this.tweener.removeTweens((System.Object)"locked");
+            this.tweener.removeTweens("locked");
             this.tweener.addTweenScaleXY(lockedContainer.transform, duration, Vector3.zero).ease(Ease.OutBounce).onComplete(_obj => { this.lockedContainer.SetActive(false); }).tag("locked");
             this.tweener.addTween(lockedAlpha, duration, lockedAlpha.alpha, 0f).onUpdate((obj, value) => { obj.alpha = value; }).tag("locked");
             this.tweener.addTweenZRotation(lockedContainer.transform, duration, 0, 360).ease(Ease.OutBounce).tag("locked").onComplete(obj => UIAnchorTree.Reposition());
@@ -676,7 +675,7 @@ public class CarViewController : MonoBehaviourExt
                 }
             }
 
-            this.tweener.removeTweens((System.Object)"locked");
+            this.tweener.removeTweens("locked");
             this.tweener.addTweenScaleXY(lockedContainer.transform, duration, lockedContainer.transform.localScale * 0.8f, Vector3.one).ease(Ease.OutBounce).tag("locked");
             this.tweener.addTween(lockedAlpha, duration, lockedAlpha.alpha, alpha).onUpdate((obj, value) => { obj.alpha = value; }).tag("locked");
             this.tweener.addTweenZRotation(lockedContainer.transform, duration, 0, 360).ease(Ease.OutBounce).tag("locked").onComplete(obj => UIAnchorTree.Reposition());

@@ -19,7 +19,7 @@ public class CarViewParametersItem : MonoBehaviourExt
 				obj.fillAmount = _value;
 			}).tag(this);
 
-		tweener.addTween(label, duration, (float)currentValue, (float)value)
+		tweener.addTween(label, duration, currentValue, value)
 			.onUpdate( (UILabel obj, float _value)=>
 			{
 				obj.text = string.Format(Localization.Localize(this.label.localization), Mathf.RoundToInt(_value));

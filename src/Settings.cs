@@ -62,8 +62,8 @@ public class Settings : MonoBehaviourExt {
         }
         int screenWidth = Settings.originalScreenWidth;
         int screenHeight = Settings.originalScreenHeight;
-        var halfResWidth = (float)screenWidth * 0.5f;
-        var halfResHeight = (float)screenHeight * 0.5f;
+        var halfResWidth = screenWidth * 0.5f;
+        var halfResHeight = screenHeight * 0.5f;
         Screen.SetResolution(Mathf.RoundToInt(Mathf.Lerp(halfResWidth, screenWidth, value)), Mathf.RoundToInt(Mathf.Lerp(halfResHeight, screenHeight, value)), true);
     }
 

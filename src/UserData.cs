@@ -1779,7 +1779,7 @@ public class UserData : MonoBehaviourExt
 		}
 		
 		public int GetLevelExperienceMax(int level) {
-			return (int)Mathf.RoundToInt(5f * level * (level - 1) * 0.5f) + 45 * level;
+			return Mathf.RoundToInt(5f * level * (level - 1) * 0.5f) + 45 * level;
 		}
 		
 		public int GetValue(string key, bool changedOnZero = true, bool noSync = false)
