@@ -24,7 +24,7 @@ public class ControlGraphics : MonoBehaviourExt
 		}
 	}
 
-	private void OnHide(Window a)
+	private void OnHide(Window window)
 	{
 		Window currentWindow = Windows.GetLastWindow();
 		currentWindow.OnHideStart -= OnHide;

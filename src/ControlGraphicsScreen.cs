@@ -26,7 +26,7 @@ public class ControlGraphicsScreen : MonoBehaviourExt
 		}
 	}
 
-	private void OnHide(Window a)
+	private void OnHide(Window window)
 	{
 		Window currentWindow = Windows.GetLastWindow();
 		currentWindow.OnHideStart -= OnHide;

@@ -61,7 +61,7 @@ public class GarageWindowEvent : WindowEvent
 		carViewParameters.Init();
 	}
 
-	public override void OnShowEnd (Window a)
+	public override void OnShowEnd (Window window)
 	{
 		carViewController.InitFlares ();
 	}

@@ -51,7 +51,7 @@ public class TopPanelWindowModule : WindowModule
         fuelObserver.Init();
     }
 
-    public override void OnShowEnd(Window a)
+    public override void OnShowEnd(Window window)
     {
         OnInit();
     }
