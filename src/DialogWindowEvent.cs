@@ -202,7 +202,7 @@ public class DialogWindowEvent : WindowEvent
 
 			foreach (int playerCarId in playerCarIds)
 			{
-				bool f = false;
+				bool found = false;
 
 				int vinylId = item.GetCarVinylItem(playerCarId);
 
@@ -222,28 +222,28 @@ public class DialogWindowEvent : WindowEvent
 							{
 								this.neonId = neonId;
 
-								f = true;
+								found = true;
 							}
 						}
 						else
 						{
 							this.wheelId = wheelId;
-							f = true;
+							found = true;
 						}
 					}
 					else
 					{
 						this.colorId = colorId;
-						f = true;
+						found = true;
 					}
 				}
 				else
 				{
 					this.vinylId = vinylId;
-					f = true;
+					found = true;
 				}
 
-	            if (f)
+	            if (found)
 				{
 					ShowHideCarId(playerCarId);
 					break;
