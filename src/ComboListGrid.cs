@@ -33,11 +33,11 @@ public class ComboListGrid : GridController
             return;
 
         int i = 0;
-        foreach (var combos in car.combos)
+        foreach (var combo in car.combos)
         {
             var item = CreateItemInstance<ComboListItem>();
             item.name = "Item" + car.id.ToString("0000") + "-Item";
-            item.Init(++i, combos, isActive);
+            item.Init(++i, combo, isActive);
         }
     }
 
