@@ -129,12 +129,12 @@ public class UserData : MonoBehaviourExt
 		string key = "FreeRide.games." + mapId.ToString() + ".game.";
 		ServerCommon.RoomItem[] roomItems = new ServerCommon.RoomItem[casheItemsLen];
 		for (int i = 0; i < casheItemsLen; i++) {
-			string _key = dataRef.GetValueString(key + i.ToString()).Trim();
-			if (string.IsNullOrEmpty(_key)) {
+			string val = dataRef.GetValueString(key + i.ToString()).Trim();
+			if (string.IsNullOrEmpty(val)) {
 				roomItems[i] = null;
 			}
 			else {
-				roomItems[i] = new ServerCommon.RoomItem(_key);
+				roomItems[i] = new ServerCommon.RoomItem(val);
 			}
 		}
 		return roomItems;
@@ -825,8 +825,7 @@ public class UserData : MonoBehaviourExt
 	
 	public static bool IsInviteCodeUsed()
 	{
-		bool used = false;
-		return used;
+		return false;
 	}
 
 	public static void UseInviteCode()
@@ -1736,10 +1735,8 @@ public class UserData : MonoBehaviourExt
 			string sKeysString = sKeys.Count > 0 ? "{" : "{}";
 
 			int i, len;
-			string iKeysStringRef, sKeysStringRef;
 			for (i = 0, len = iKeys.Count; i < len; ++i) {
-				iKeysStringRef = iKeysString;
-				iKeysString = iKeysStringRef + "\"" + iKeys[i].Replace(".", "#") + "\": \"" + GetValue(iKeys[i]) + "\"";
+				iKeysString += "\"" + iKeys[i].Replace(".", "#") + "\": \"" + GetValue(iKeys[i]) + "\"";
 				if (i != len - 1) {
 					iKeysString += ", ";
 				}
@@ -1750,8 +1747,7 @@ public class UserData : MonoBehaviourExt
 			iKeysString = "\"intKeys\": " + iKeysString;
 
 			for (i = 0, len = sKeys.Count; i < len; ++i) {
-				sKeysStringRef = sKeysString;
-				sKeysString = sKeysStringRef + "\"" + sKeys[i].Replace(".", "#") + "\": \"" + GetValueString(sKeys[i]) + "\"";
+				sKeysString += "\"" + sKeys[i].Replace(".", "#") + "\": \"" + GetValueString(sKeys[i]) + "\"";
 				if (i != len - 1) {
 					sKeysString += ", ";
 				}
