@@ -442,9 +442,7 @@ public class CarViewGarage : MonoBehaviourExt
 
 		public void ChangeWheelTo(WheelsInfo.Item wheelItem)
 		{
-			var newModel = wheelItem.model;
-
-			ChangeWheelTo_INTERNAL(newModel);
+			ChangeWheelTo_INTERNAL(wheelItem.model);
 		}
 
 		private void ChangeWheelTo_INTERNAL(GameObject newModel)

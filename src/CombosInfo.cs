@@ -116,8 +116,7 @@ public class CombosInfo : ScriptableObject
         //---------------------------------------------------------------
 		public bool IsActiveNow()
 		{
-            bool run = true;
-            return timeStarted || valueStarted == run;
+            return timeStarted || valueStarted;
 		}
 
         //---------------------------------------------------------------
