@@ -3,10 +3,10 @@ using UnityEngine;
 public class QuestionWindowEvent : WindowEvent {
 	public UILabel text;
 
-	private bool fired;
+	private bool hasMessage;
 
 	public override void OnInit() {
-		if (!fired) {
+		if (!hasMessage) {
 			text.text = Localization.Localize("Question.AreYouSure.Label");
 		}
 	}
@@ -16,7 +16,7 @@ public class QuestionWindowEvent : WindowEvent {
 		if (!string.IsNullOrEmpty(message)) {
 			text.text = message;
 
-			fired = true;
+			hasMessage = true;
 		}
 	}
 	
