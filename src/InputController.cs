@@ -88,7 +88,7 @@ public class InputController : MonoBehaviourExt
 
         float multiplier = 1.0f;
 
-        if (controlType == 1)
+        if (controlType == (int)Config.ControlType.Gyro)
         {
             Vector3 current = Input.acceleration;
             if (Mathf.Abs(current.x) >= 0.05f)
@@ -111,7 +111,7 @@ public class InputController : MonoBehaviourExt
 
     public static void OnWheelChange(float value)
     {
-        if (instance.controlType == 0)
+        if (instance.controlType == (int)Config.ControlType.Touch)
         {
             DispatchInputChange(value);
         }
@@ -119,7 +119,7 @@ public class InputController : MonoBehaviourExt
 
     public static void OnGyroscopChange(float value)
     {
-        if (instance.controlType == 1)
+        if (instance.controlType == (int)Config.ControlType.Gyro)
         {
             DispatchInputChange(value);
         }
