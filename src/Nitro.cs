@@ -32,7 +32,7 @@ public class Nitro : MonoBehaviourExt
 
     static Nitro instance;
     bool isInited = false;
-    private int speed = 1;
+    private int duration = 1;
     private float progress = 0.0f;
 
     private State state = State.Unpressed;
@@ -89,14 +89,14 @@ public class Nitro : MonoBehaviourExt
     void Reset_INTERNAL()
     {
         progress = 1.0f;
-        speed = 1;
+        duration = 1;
         isInited = false;
         isActive = true;
     }
 
     public static void SetTime(int seconds)
     {
-        instance.speed = seconds;
+        instance.duration = seconds;
         instance.isInited = true;
     }
 
@@ -156,7 +156,7 @@ public class Nitro : MonoBehaviourExt
 
     void AddTime_INTERNAL(int time)
     {
-        progress += (float)time / (float)speed;
+        progress += (float)time / duration;
         if (onProgressChanged != null)
         {
             onProgressChanged(progress);
@@ -172,7 +172,7 @@ public class Nitro : MonoBehaviourExt
         }
 
         GameEventsController.RegisterTimeUpdate(TaskInfo.Id.Nitro);
-        progress -= Time.deltaTime / speed;
+        progress -= Time.deltaTime / duration;
         progress = Mathf.Clamp01(progress);
         if (progress <= 0.0f)
         {
