@@ -15,26 +15,20 @@ public class FreeRideGameItem : GridItem
 	public void Init(ServerCommon.PlayerInfo opponent, ServerCommon.PlayerInfo my)
 	{
 		if(opponent == null || my == null) return;
-		Texture2D TotherAvatar = opponent.avatar as Texture2D;
-		string TotherUsername = opponent.username;
-		int TotherCarId = opponent.carId;
-		int TotherPoints = opponent.points;
-		int TmyPoints = my.points;
-		Texture2D TmyAvatar = my.avatar as Texture2D;
-		bool TfreeRideCompleted = TotherPoints >= 0? true: false;
-		CarsInfo.Item car = Cars.GetCar(TotherCarId);
+		bool freeRideCompleted = opponent.points >= 0;
+		CarsInfo.Item car = Cars.GetCar(opponent.carId);
 		if(car == null) return;
-		UITexture.SetTexture(otherAvatar, TotherAvatar);
-		otherUsername.text = TotherUsername;
+		UITexture.SetTexture(otherAvatar, opponent.avatar);
+		otherUsername.text = opponent.username;
 		otherCar.text = "(" + car.fullCaption + ")";
-		otherPoints.text = TfreeRideCompleted ? Strings.FormatCost(TotherPoints) : "?";
-		UITexture.SetTexture(myAvatar, TmyAvatar);
-		myPoints.text = Strings.FormatCost(TmyPoints);
+		otherPoints.text = freeRideCompleted ? Strings.FormatCost(opponent.points) : "?";
+		UITexture.SetTexture(myAvatar, my.avatar);
+		myPoints.text = Strings.FormatCost(my.points);
 
-		if(TfreeRideCompleted)
+		if(freeRideCompleted)
 		{
 
-			if(TotherPoints > TmyPoints)
+			if(opponent.points > my.points)
 			{
 				sign.text = ">";
 				backgroundGreen.SetActive(false);
