@@ -63,8 +63,8 @@ public class FreeRideController : MonoBehaviourExt
 	{
 		if(selectedIndex < 0) selectedIndex = 0;
 		if(selectedIndex >= mapsCount) selectedIndex = mapsCount - 1;
-		int arrayIndex = PlayerPrefs.GetInt("FreeRide.selectedIndex", 0);
-		if(selectedIndex == arrayIndex && !forced) return;
+		int savedIndex = PlayerPrefs.GetInt("FreeRide.selectedIndex", 0);
+		if(selectedIndex == savedIndex && !forced) return;
 		PlayerPrefs.SetInt("FreeRide.selectedIndex", selectedIndex);
 		UpdateMapInfo(Maps.GetMapInfoFromFreeRideIndex(selectedIndex), forced);
 		UpdateArrows();
@@ -104,10 +104,10 @@ public class FreeRideController : MonoBehaviourExt
 				TweenerGlobal.instance.removeTweens(backgroundBlack);
 				TweenerGlobal.instance.addTween(backgroundBlack, 0.3f, 0.8f, 0.0f)
 					.tag(backgroundBlack)
-					.onUpdate(delegate(UISprite obj1, float value) {
-						if(obj1 != null)
+					.onUpdate(delegate(UISprite sprite, float value) {
+						if(sprite != null)
 						{
-							obj1.alpha = value;
+							sprite.alpha = value;
 						}
 					});
 				commingSoon.SetActive(true);
@@ -120,10 +120,10 @@ public class FreeRideController : MonoBehaviourExt
 				TweenerGlobal.instance.removeTweens(backgroundBlack);
 				TweenerGlobal.instance.addTween(backgroundBlack, 0.3f, backgroundBlack.alpha, 0.8f)
 					.tag(backgroundBlack)
-					.onUpdate(delegate(UISprite obj1, float value) {
-						if(obj1 != null)
+					.onUpdate(delegate(UISprite sprite, float value) {
+						if(sprite != null)
 						{
-							obj1.alpha = value;
+							sprite.alpha = value;
 						}
 					});
 				commingSoon.SetActive(false);
