@@ -47,9 +47,7 @@ public class HUDItem : MonoBehaviourExt
         SetVisible(newVisible);
       }
 
-      Vector3 calculatedPos = hudCamera.ViewportToWorldPoint(newPos);
-
-      transform.position = calculatedPos;
+      transform.position = hudCamera.ViewportToWorldPoint(newPos);
 
       newPos = transform.localPosition;
       newPos.z = 0.0f;

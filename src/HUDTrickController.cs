@@ -104,8 +104,7 @@ public class HUDTrickController : MonoBehaviourExt
       if (currentItems.ContainsKey(id))
       {
         Item item = currentItems[id];
-        HUDTrickController hudController = controller;
-        hudController.currentTricks.Show(item.info, item.info.GetPointsFromSeconds());
+        controller.currentTricks.Show(item.info, item.info.GetPointsFromSeconds());
         item.Hide(
         () =>
         {
@@ -120,8 +119,7 @@ public class HUDTrickController : MonoBehaviourExt
       if (currentItems.ContainsKey(id))
       {
         Item item = currentItems[id];
-        HUDTrickController hudController = controller;
-        hudController.currentTricks.Show(item.info, item.info.GetPointsFromValue());
+        controller.currentTricks.Show(item.info, item.info.GetPointsFromValue());
         item.Hide(
         () =>
         {
@@ -256,10 +254,9 @@ public class HUDTrickController : MonoBehaviourExt
           onUpdate(
           (obj, value) =>
           {
-            int calculatedValue = Mathf.RoundToInt(value);
             if (obj != null)
             {
-              obj.text = Strings.FormatCost(calculatedValue);
+              obj.text = Strings.FormatCost(Mathf.RoundToInt(value));
             }
           });
           currentValue = points;
