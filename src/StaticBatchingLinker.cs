@@ -44,9 +44,9 @@ public class StaticBatchingLinker : MonoBehaviourExt {
         var items = Settings.GetHighVisualEffectsMaterials();
         foreach (var item in items) {
 
-            var static1 = this.data.GetByMaterial(item);
-            if (static1 == null) continue;
-            this.highQualityObjects.Add(static1.root);
+            var batchItem = this.data.GetByMaterial(item);
+            if (batchItem == null) continue;
+            this.highQualityObjects.Add(batchItem.root);
 
         }
         this.lastValue = -1f;
