@@ -106,11 +106,10 @@ public class TrafficGenerator : MonoBehaviour
 	{
 		if (opponentInstance == null)
 			return;
-		var t = TrafficGenerator.instance;
 		
-		t.opponentInstance = opponentInstance;
-		t.opponentCarSpawned = false;
-		t.needToSpawnOpponentCar = false;
+		instance.opponentInstance = opponentInstance;
+		instance.opponentCarSpawned = false;
+		instance.needToSpawnOpponentCar = false;
 	}
 
 	private bool opponentCarSpawned = false;
