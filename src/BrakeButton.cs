@@ -20,7 +20,7 @@ public class BrakeButton : MonoBehaviourExt
 		touchId = -10;
 	}
 
-	public void OnPress(UnityEngine.GameObject a, bool state)
+	public void OnPress(UnityEngine.GameObject go, bool state)
 	{
 		if (state)
 			OnPressDown(-21, InputController.Side.Left);

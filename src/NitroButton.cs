@@ -38,7 +38,7 @@ public class NitroButton : MonoBehaviourExt
 		this.lastRedState = false;
 	}
 
-	public void OnPress(GameObject a, bool state)
+	public void OnPress(GameObject go, bool state)
 	{
 		if (state == true)
 		{
