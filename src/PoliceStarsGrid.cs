@@ -19,10 +19,10 @@ public class PoliceStar : GridItem
 
 		this.animationStarted = true;
 		this.animationState = false;
-		var pos1 = Vector3.down * 5f;
-		var pos2 = Vector3.up * 5f;
+		var down = Vector3.down * 5f;
+		var up = Vector3.up * 5f;
 		TweenerGlobal.instance.removeTweens(this);
-		TweenerGlobal.instance.addTween(this.root, 0.5f, even ? pos1 : pos2, even ? pos2 : pos1).reflect().repeat().tag(this);
+		TweenerGlobal.instance.addTween(this.root, 0.5f, even ? down : up, even ? up : down).reflect().repeat().tag(this);
 	}
 
 	public void EndAnimation()
