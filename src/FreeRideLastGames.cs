@@ -18,8 +18,8 @@ public class FreeRideLastGames : GridController
 			ServerCommon.RoomItem room = rooms[i];
 			if(room == null) continue;
 			countDisplayed++;
-			FreeRideGameItem ri = CreateItemInstance<FreeRideGameItem>();
-			ri.Init(room.opponent, room.my);
+			FreeRideGameItem item = CreateItemInstance<FreeRideGameItem>();
+			item.Init(room.opponent, room.my);
 		}
 
 		if(countDisplayed > 0)
