@@ -32,7 +32,7 @@ public class FPSQualityChecker : MonoBehaviourExt
 			times++;
 			int count = counter;
 			allFps += count;
-			avgFps = Mathf.RoundToInt((float)allFps / times);
+			avgFps = Mathf.RoundToInt(allFps / times);
 			fps = count;
 			counter = 0;
 			if(times > checkTimes)
