@@ -463,8 +463,7 @@ public class Car : MonoBehaviourExt
 
     public float GetForce()
     {
-        var force = shift - realTargetShift;
-        return force;
+        return shift - realTargetShift;
     }
 
     public float GetSideVelocity()
@@ -531,10 +530,10 @@ public class Car : MonoBehaviourExt
 
         shift = newShift;
 
-        float i = isUsingNitro ? 2f : 1f;
+        float nitroMultiplier = isUsingNitro ? 2f : 1f;
         if (isPlayerCar || multiplayerControlledByPlayer)
         {
-            accelerationTimer += deltaTime / acceleration * i;
+            accelerationTimer += deltaTime / acceleration * nitroMultiplier;
             accelerationTimer = accelerationTimer.Clamped(0f, 1f);
             speed = Mathf.Lerp(baseSpeed, targetSpeed, accelerationCurve.Evaluate(accelerationTimer));
         }
@@ -542,7 +541,7 @@ public class Car : MonoBehaviourExt
         {
             if (nextBlockSpawned || (roadBlock != null && roadBlock.GetNextRoadBlock() != null) || (!tutorialCar && distance <= roadBlock.length * 0.5f))
             {
-                speed = Mathf.Lerp(speed, targetSpeed, shiftLerpSpeed * i * deltaTime);
+                speed = Mathf.Lerp(speed, targetSpeed, shiftLerpSpeed * nitroMultiplier * deltaTime);
                 nextBlockSpawned = true;
             }
             else
