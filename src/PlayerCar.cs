@@ -111,12 +111,11 @@ public class PlayerCar : MonoBehaviour
     {
         TrafficGenerator.DespawnBackwards();
 
-        var pos = CrashVisual.lastPoint;
-        float offset = pos.shift;
+        float shift = CrashVisual.lastPoint.shift;
 
         car.enabled = true;
-        car.shift = offset;
-        car.targetShift = offset;
+        car.shift = shift;
+        car.targetShift = shift;
         car.ResetAcceleration();
     }
 
