@@ -35,11 +35,10 @@ public class AIBotCar : MonoBehaviourExt, ITrafficCar
         }
         public bool Check()
         {
-            var area_col = TrafficGenerator.instance.instances;
-            foreach (var area in area_col)
+            foreach (var trafficCar in TrafficGenerator.instance.instances)
             {
-                if (area.GetCar() == car) continue;
-                if (!area.GetCar().collider.Intersects(collider)) continue;
+                if (trafficCar.GetCar() == car) continue;
+                if (!trafficCar.GetCar().collider.Intersects(collider)) continue;
                 return true;
             }
 
@@ -600,8 +599,7 @@ public class AIBotCar : MonoBehaviourExt, ITrafficCar
 
         AITrampoline.RegisterCollider(car);
         var lanesInfo = RaceController.GetLanesInfo();
-        var carInfo = this.car;
-        var full = carInfo.collider.size.z;
+        var full = car.collider.size.z;
         var min = full * 5f;
         var max = full * 15f;
         for (int i = 0; i < lanesInfo.lanes.Length; i++)
