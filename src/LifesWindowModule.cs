@@ -44,10 +44,10 @@ public class LifesWindowModule : WindowModule {
 
 	public void UpdateLifes() {
 		
-		int maxTry = RaceController.GetCurrentRaceTry();
+		int currentTry = RaceController.GetCurrentRaceTry();
 		
 		int maxLifes = Cars.GetBonusLifes();
-		int lifes = maxLifes - maxTry;
+		int lifes = maxLifes - currentTry;
 		if (lifes < 0) lifes = 0;
 
 		this.lifes.text = lifes + "/" + maxLifes;
