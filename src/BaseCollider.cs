@@ -52,8 +52,7 @@ public class BaseCollider : MonoBehaviourExt
 
         if (physicsQuality != Settings.PhysicsQuality.Low)
         {
-            var enumerator = TrafficGenerator.instance.instances;
-            foreach (var trafficCar in enumerator)
+            foreach (var trafficCar in TrafficGenerator.instance.instances)
             {
                 var car = trafficCar.GetCar();
                 if (car.collider.Intersects(collider))
