@@ -63,29 +63,29 @@ public class AITrampoline : AICar
         } 
 	}
 
-    private void BeginTrampoline(Car playerCar)
+    private void BeginTrampoline(Car jumpingCar)
 	{
         var tweenerGame = TweenerGlobal.instance;
-        if (tweenerGame.hasTag(playerCar))
+        if (tweenerGame.hasTag(jumpingCar))
         {
             return;
         }
-        tweenerGame.removeTweens(playerCar);
+        tweenerGame.removeTweens(jumpingCar);
 
         SoundsManager.PlaySparksSound();
-        EffectsManager.PlaySparks(playerCar.transform, playerCar.transform.position);
+        EffectsManager.PlaySparks(jumpingCar.transform, jumpingCar.transform.position);
 
-		offset = playerCar.transform.position - curve.CalculatePointByDistance(0f);
-		GlobalEvents.OnCarStartFly.Call(playerCar);
+		offset = jumpingCar.transform.position - curve.CalculatePointByDistance(0f);
+		GlobalEvents.OnCarStartFly.Call(jumpingCar);
 
         var gS = 0.866025f;
-        var time = curve.length / ((playerCar.speed - car.speed) * gS);
-		playerCar.enabled = false;
+        var time = curve.length / ((jumpingCar.speed - car.speed) * gS);
+		jumpingCar.enabled = false;
 		offsetRotationSum = Quaternion.identity;
 		offsetRotation = Quaternion.identity;
 		var angle = 0f;
 		var k = 0.2f;
-		tweenerGame.addTween(playerCar, time, 0f, 1f).tag(playerCar).onUpdate((self, value) =>
+		tweenerGame.addTween(jumpingCar, time, 0f, 1f).tag(jumpingCar).onUpdate((self, value) =>
 		{
 			if (self != null)
 			{
@@ -102,7 +102,7 @@ public class AITrampoline : AICar
         });
 
 		
-		tweenerGame.addTween(playerCar, time, 0f, curve.length)
+		tweenerGame.addTween(jumpingCar, time, 0f, curve.length)
 			.onUpdate(Interpolate)
 			.onComplete((self) =>
 			{
@@ -116,7 +116,7 @@ public class AITrampoline : AICar
                 self.enabled = true;
                 self.StartTrampolineDown(self.transform.rotation);
 				OnComplete(this);
-			}).tag(playerCar);
+			}).tag(jumpingCar);
 	}
 
 	private void OnComplete(AITrampoline self)
@@ -136,16 +136,16 @@ public class AITrampoline : AICar
 	}
 
 
-	private void Interpolate(Car playerCar, float currentDistance)
+	private void Interpolate(Car jumpingCar, float currentDistance)
 	{
-		if (playerCar == null || car == null)
+		if (jumpingCar == null || car == null)
 			return;
 
 		float dt = Time.deltaTime;
-		playerCar.distance += car.speed * dt;
-        curve.CalculateTransformByDistance(currentDistance, playerCar.transform);
+		jumpingCar.distance += car.speed * dt;
+        curve.CalculateTransformByDistance(currentDistance, jumpingCar.transform);
         offsetRotationSum = Quaternion.Slerp(offsetRotationSum, offsetRotationSum * offsetRotation, dt * 5f);
-		playerCar.transform.rotation *= offsetRotationSum;
-        playerCar.transform.position += offset;
+		jumpingCar.transform.rotation *= offsetRotationSum;
+        jumpingCar.transform.position += offset;
 	}
 }
