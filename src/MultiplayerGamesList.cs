@@ -20,28 +20,21 @@ public class MultiplayerGameItem : GridItem
 	{
 		if (opponent == null || my == null) return;
 
-		var otherAvatarTexture = opponent.avatar;
-	    var oUsername = opponent.username;
-	    var carId = opponent.carId;
-		var oPoints = opponent.points;
-		var myPts = my.points;
-	    var myAvatarTexture = my.avatar;
-
-		carId = Cars.VerifyCarId(carId);
-		bool gameFinished = oPoints >= 0;
+		var carId = Cars.VerifyCarId(opponent.carId);
+		bool gameFinished = opponent.points >= 0;
 
 		var carItem = Cars.GetCar(carId);
 
-        UITexture.SetTexture(otherAvatar, otherAvatarTexture);
-        otherUsername.text = oUsername;
+        UITexture.SetTexture(otherAvatar, opponent.avatar);
+        otherUsername.text = opponent.username;
 		otherCar.text = "(" + carItem.fullCaption + ")";
-		otherPoints.text = gameFinished ? Strings.FormatCost(oPoints, false) : "?";
+		otherPoints.text = gameFinished ? Strings.FormatCost(opponent.points, false) : "?";
 		
-        UITexture.SetTexture(myAvatar, myAvatarTexture);
-        myPoints.text = Strings.FormatCost(myPts, false);
+        UITexture.SetTexture(myAvatar, my.avatar);
+        myPoints.text = Strings.FormatCost(my.points, false);
 
 		if (gameFinished) {
-			if (oPoints > myPts) {
+			if (opponent.points > my.points) {
 				sign.text = ">";
 				backgroundGreen.SetActive(false);
 				backgroundRed.SetActive(true);
