@@ -19,7 +19,6 @@ namespace ME.Network{
 			}
 		}
 		public static void RegisterOponentRoomResult(int points){
-			bool inRoom = true;
 			var map = Multiplayer.mapInfo;
 			var type = Multiplayer.type;
 			string currentKey = PlayerPrefs.GetString(map.id.ToString () + "." + ((int)type).ToString () + ".0",string.Empty);
@@ -34,8 +33,7 @@ namespace ME.Network{
 			
 			bool completed = Multiplayer.roomInfo.opponent.isFinished 
 				&& roomItem.my.isFinished;
-			bool competedByFlag = Multiplayer.roomInfo.completed == inRoom;
-			roomItem.completed = completed || competedByFlag;
+			roomItem.completed = completed || Multiplayer.roomInfo.completed;
 			roomItem.opponent.points = points;
 			if(roomItem.completed && !roomItem.opponent.isFinished && Multiplayer.roomInfo.opponent.isFinished){
 				roomItem.opponent.isFinished = true;
@@ -45,7 +43,6 @@ namespace ME.Network{
 			UpdateUnclosedRoomKeys(roomItem.roomId, roomItem.completed);
 		}
 		public static void RegisterMyRoomResult(MapItemInfo mapInfo, MultiplayerController.Type gameType, ServerCommon.RoomItem roomInfo){
-			bool inRoom = true;
 			string currentKey = PlayerPrefs.GetString(mapInfo.id.ToString () + "." + ((int)gameType).ToString () + ".0",string.Empty);
 			
 			if(string.IsNullOrEmpty (currentKey)){
@@ -57,7 +54,7 @@ namespace ME.Network{
 				return;
 			}
 			
-			bool sendPointsFlag = !roomItem.my.isFinished && roomInfo.my.isFinished == inRoom;
+			bool sendPointsFlag = !roomItem.my.isFinished && roomInfo.my.isFinished;
 			if(roomItem.my.isFinished && !roomInfo.my.isFinished){
 				UnityEngine.Debug.LogError("WTF???");
 			}
@@ -75,7 +72,7 @@ namespace ME.Network{
 			}
 			
 			roomItem.completed = roomItem.opponent.isFinished 
-				&& roomItem.my.isFinished == inRoom;
+				&& roomItem.my.isFinished;
 			if(sendPointsFlag && roomItem.completed){
 				Multiplayer.RegisterRoomResult(roomItem);
 			}
@@ -84,7 +81,6 @@ namespace ME.Network{
 		}
 		
 		public static void SetCompletedRoom(string roomId, int oponentPoints){
-			const bool inRoom = true;
 			ServerCommon.RoomItem roomItem = GetRoomById(roomId);
 			
 			if( roomItem != null){
@@ -92,7 +88,7 @@ namespace ME.Network{
 				roomItem.opponent.isFinished = true;
 				roomItem.opponent.points = oponentPoints;
 				roomItem.completed = roomItem.opponent.isFinished 
-					&& roomItem.my.isFinished == inRoom;
+					&& roomItem.my.isFinished;
 				if(sendPoints && roomItem.completed){
 					Multiplayer.RegisterRoomResult(roomItem);
 				}
@@ -141,9 +137,7 @@ namespace ME.Network{
             if (string.IsNullOrEmpty(roomJSON)) {
                 return null;
             }
-			var roomItem = new ServerCommon.RoomItem(roomJSON.Trim());
-			
-			return roomItem;
+			return new ServerCommon.RoomItem(roomJSON.Trim());
 		}
 		
 		private static void UpdateUnclosedRoomKeys(string roomId, bool completed){
