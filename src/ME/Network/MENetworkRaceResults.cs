@@ -7,11 +7,11 @@ namespace ME.Network{
 		public static readonly int MaxRoomLegth = 5;
 		public static void RegisterRoom(string roomId){
 			if ( Multiplayer.roomInfo != null){
-				string keyBlock = Multiplayer.mapInfo.id.ToString ();
-				string valuesBlock = ((int)Multiplayer.type).ToString ();
+				string mapId = Multiplayer.mapInfo.id.ToString ();
+				string mapType = ((int)Multiplayer.type).ToString ();
 
-				RotateRooomResults( keyBlock, valuesBlock);
-				string key = keyBlock +"."+valuesBlock +".0";
+				RotateRooomResults( mapId, mapType);
+				string key = mapId +"."+mapType +".0";
 				PlayerPrefs.SetString (key,roomId);
 				Multiplayer.roomInfo.roomId = roomId;
 				UpdateUnclosedRoomKeys(roomId, Multiplayer.roomInfo.completed);
