@@ -359,8 +359,7 @@ public class NSController : MonoBehaviour
             args.Add("uid", UserInfo.GetDeviceID().Trim());
             args.Add("roomIds", roomIds);
 
-            string k = NetworkConstants.Common.GetMultiplayerServerKey();
-            args.Add("MP", k);
+            args.Add("MP", NetworkConstants.Common.GetMultiplayerServerKey());
 
             instance.GetMethod(NetworkConstants.Common.DATA_SERVER_URL, Methods.GetResults,
                 delegate(CustomDataTypes.JSON data)
@@ -377,8 +376,7 @@ public class NSController : MonoBehaviour
                                 if(player.ToString("uid") == UserInfo.GetDeviceID()) continue;
 
                                 int points = player.ToJSON("data").ToInt("points");
-                                bool f = player.ToBoolean("finished");
-                                if(f)
+                                if(player.ToBoolean("finished"))
                                 {
                                     MENetworkRaceResults.SetCompletedRoom(roomKey, points);
                                 }
@@ -788,7 +786,6 @@ public class NSController : MonoBehaviour
     
     public string GetStringFromArgs(Dictionary<string, string> args)
     {
-        bool _true = true;
         List<string> _args = new List<string>();
 
         if(args != null)
@@ -801,8 +798,8 @@ public class NSController : MonoBehaviour
                     continue;
                 }
                 
-                bool isObject = k.Value.StartsWith("{") && k.Value.EndsWith("}") == _true;
-                bool isArray = k.Value.StartsWith("[") && k.Value.EndsWith("]") == _true;
+                bool isObject = k.Value.StartsWith("{") && k.Value.EndsWith("}");
+                bool isArray = k.Value.StartsWith("[") && k.Value.EndsWith("]");
                 bool isBoolean = (k.Value.ToUpper() == "TRUE" || k.Value.ToUpper() == "FALSE");
                 
                 if(isObject || isArray || isBoolean)
@@ -834,11 +831,7 @@ public class NSController : MonoBehaviour
         string argsStr = GetStringFromArgs(args);
         argsStr = string.IsNullOrEmpty(argsStr) ? string.Empty : (", " + argsStr);
         
-        string m = method.ToString().ToLower();
-
-        bool f = forced;
-
-        SendagainManager.HttpArguments httpArgs = new SendagainManager.HttpArguments(url, "{\"cmd\": \"" + m + "\"" + argsStr + "}", true, f);
+        SendagainManager.HttpArguments httpArgs = new SendagainManager.HttpArguments(url, "{\"cmd\": \"" + method.ToString().ToLower() + "\"" + argsStr + "}", true, forced);
         
         if(string.IsNullOrEmpty(url))
         {
@@ -874,16 +867,14 @@ public class NSController : MonoBehaviour
 
 		foreach(KeyValuePair<string, object> field in intKeys.fields)
 		{
-			int res = intKeys.ToInt(field.Key);
-			d.SetValue(field.Key.Replace("#", "."), res, true, false);
+			d.SetValue(field.Key.Replace("#", "."), intKeys.ToInt(field.Key), true, false);
 		}
 		
 		CustomDataTypes.JSON strKeys = data.ToJSON("strKeys");
 		
 		foreach(KeyValuePair<string, object> field in strKeys.fields)
 		{
-			string res = strKeys.ToString(field.Key);
-			d.SetValueString(field.Key.Replace("#", "."), res, false);
+			d.SetValueString(field.Key.Replace("#", "."), strKeys.ToString(field.Key), false);
 		}
 
 		return d;
@@ -1019,8 +1010,7 @@ public class NSController : MonoBehaviour
 
         foreach (KeyValuePair<string, object> field in intKeys.fields)
         {
-            int r = intKeys.ToInt(field.Key);
-            res.Add(field.Key, r);
+            res.Add(field.Key, intKeys.ToInt(field.Key));
         }
 
         return res;
@@ -1034,8 +1024,7 @@ public class NSController : MonoBehaviour
 
         foreach (KeyValuePair<string, object> field in strKeys.fields)
         {
-            string r = strKeys.ToString(field.Key);
-            res.Add(field.Key, r);
+            res.Add(field.Key, strKeys.ToString(field.Key));
         }
 
         return res;
@@ -1080,8 +1069,7 @@ public class NSController : MonoBehaviour
         CarsInfo.Item[] items = Cars.GetItems();
         foreach (CarsInfo.Item i in items)
         {
-            bool has = d.IsCarBought(i.id);
-            if (has) bought++;
+            if (d.IsCarBought(i.id)) bought++;
         }
 
         WindowsExt.ShowLoadProgress(d.level, d.cash, d.gold, bought,
