@@ -1075,9 +1075,9 @@ public class NSController : MonoBehaviour
         WindowsExt.ShowLoadProgress(d.level, d.cash, d.gold, bought,
             delegate ()
             {
-                CustomDataTypes.JSON temp = GetCheckedUserData(remoteData);
+                CustomDataTypes.JSON checkedData = GetCheckedUserData(remoteData);
 
-                CustomDataTypes.JSON user = temp.ToJSON("userData");
+                CustomDataTypes.JSON user = checkedData.ToJSON("userData");
                 if (onSetUserData != null && user.fields.Count > 0)
                 {
                     Dictionary<string, int> intKeys = GetIntKeysFromData(user);
@@ -1095,12 +1095,12 @@ public class NSController : MonoBehaviour
                 Windows.CloseAllWindows(false);
                 Windows.Show(Windows.Type.CarShop);
 
-                if (temp.fields.ContainsKey("nFriends"))
+                if (checkedData.fields.ContainsKey("nFriends"))
                 {
                     ApplyFriends(data.ToArray<CustomDataTypes.JSON>("nFriends"));
                 }
 
-                if (temp.fields.ContainsKey("awards"))
+                if (checkedData.fields.ContainsKey("awards"))
                 {
                     ApplyAwards(data.ToArray<CustomDataTypes.JSON>("awards"));
                 }
