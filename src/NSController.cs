@@ -593,13 +593,13 @@ public class NSController : MonoBehaviour
 
             string url = args.url;
 
-            string additional = string.Empty;
+            string encoded = string.Empty;
             string data = args.data;
 
             if(!noSign)
             {
-                additional = Convert.ToBase64String(Encoding.UTF8.GetBytes(args.data));
-                data = Crypto.GetMd5(additional + "REQUEST_SIGN_SALT") + "\n" + NetworkConstants.Common.CURRENT_BUILD + "\n" + additional;
+                encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(args.data));
+                data = Crypto.GetMd5(encoded + "REQUEST_SIGN_SALT") + "\n" + NetworkConstants.Common.CURRENT_BUILD + "\n" + encoded;
             }
             
 
