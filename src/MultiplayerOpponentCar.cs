@@ -300,8 +300,8 @@ public class MultiplayerOpponentCar : WindowModule
 		    me = Missions.roomInfo.my;
 		}
 
-		var OpponentCar = Cars.CreateInstance(opponent.carId, opponent.vinylId, opponent.colorId, opponent.wheelId, opponent.neonId);
-		OpponentCar.SetParent(root);
+		var opponentCar = Cars.CreateInstance(opponent.carId, opponent.vinylId, opponent.colorId, opponent.wheelId, opponent.neonId);
+		opponentCar.SetParent(root);
 
         var myCar = Cars.CreateInstance(me.carId, me.vinylId, me.colorId, me.wheelId, me.neonId);
         myCar.SetParent(root);
@@ -309,10 +309,10 @@ public class MultiplayerOpponentCar : WindowModule
         root.position = playerCarTransform.position;
         root.localScale = Vector3.one;
 
-		OpponentCar.transform.position = playerCarTransform.position + Vector3.right * 6f;
+		opponentCar.transform.position = playerCarTransform.position + Vector3.right * 6f;
 		myCar.transform.position = playerCarTransform.position + Vector3.left * 6f;
 
-		OpponentCar.transform.localEulerAngles = new Vector3(0, -140, 0);
+		opponentCar.transform.localEulerAngles = new Vector3(0, -140, 0);
         myCar.transform.localEulerAngles = new Vector3(0, 140, 0);
 
 		CarsInfo.Item opponentCarInfo = Cars.GetCar(opponent.carId);
@@ -409,7 +409,7 @@ public class MultiplayerOpponentCar : WindowModule
 		});
 
         Window lastWindow = Windows.GetLastWindow();
-        vsHud.fixedToObject = OpponentCar.transform;
+        vsHud.fixedToObject = opponentCar.transform;
         vsHud.alignToCamera = cameraRoot.camera;
         vsHud.hudCamera = lastWindow.camera;
         vsHud.offset = Vector3.up * 5f + Vector3.left * 6f;
@@ -419,7 +419,7 @@ public class MultiplayerOpponentCar : WindowModule
         //Register opponent as traffic
         if(RaceController.lastRaceType == RaceController.RaceType.Career || RaceController.lastRaceType == RaceController.RaceType.FreeRide || RaceController.lastRaceType == RaceController.RaceType.Missions)
         {
-            TrafficGenerator.RegisterOpponentCar(OpponentCar);
+            TrafficGenerator.RegisterOpponentCar(opponentCar);
         }
     }
 }
