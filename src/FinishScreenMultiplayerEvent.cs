@@ -29,7 +29,7 @@ public class FinishScreenMultiplayerEvent : WindowEvent
 		Multiplayer.roomInfo.opponent.onMultiplayerFinish -= UpdateFinishState; 
 	}
 
-	public override void OnHideStart (Window a)
+	public override void OnHideStart (Window window)
 	{
 		Multiplayer.CloseCurrentSession ();
 	}

@@ -68,7 +68,7 @@ public class MultiplayerOpponentCar : WindowModule
         return RaceController.lastRaceType == RaceController.RaceType.Multiplayer || RaceController.lastRaceType == RaceController.RaceType.Career || RaceController.lastRaceType == RaceController.RaceType.FreeRide || isMission;
     }
 
-    public override void OnHideStart(Window a)
+    public override void OnHideStart(Window window)
     {
         FlaresManager.flaresCamera = flaresCamera;
 
