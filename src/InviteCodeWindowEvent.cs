@@ -18,8 +18,7 @@ public class InviteCodeWindowEvent : WindowEvent {
     public Grid contentGrid;
 
     public override void OnInit(object showInviteCodeOnly) {
-        bool value = (bool)showInviteCodeOnly;
-        if(value) {
+        if((bool)showInviteCodeOnly) {
             foreach(GameObject obj in inviteCodeOnlyHide) {
                 obj.SetActive(false);
             }

@@ -141,8 +141,7 @@ public class MultiplayerOpponentItem : MonoBehaviourExt
 
 		    Multiplayer.tempMatchingOpponent = playerInfo;
 
-            var carId = playerInfo.carId;
-            var carItem = Cars.GetCar(carId);
+            var carItem = Cars.GetCar(playerInfo.carId);
 
             UITexture.SetTexture(avatar, playerInfo.avatar);
 			username.text = playerInfo.username;
