@@ -19,9 +19,7 @@ namespace ME.Network{
 			}
 		}
 		public static void RegisterOponentRoomResult(int points){
-			var map = Multiplayer.mapInfo;
-			var type = Multiplayer.type;
-			string currentKey = PlayerPrefs.GetString(map.id.ToString () + "." + ((int)type).ToString () + ".0",string.Empty);
+			string currentKey = PlayerPrefs.GetString(Multiplayer.mapInfo.id.ToString () + "." + ((int)Multiplayer.type).ToString () + ".0",string.Empty);
 			if(string.IsNullOrEmpty (currentKey)){
 				return;
 			}
