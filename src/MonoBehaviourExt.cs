@@ -45,7 +45,7 @@ public class MonoBehaviourExt : MonoBehaviour
         {
             return null;
         }
-        return (T)Object.Instantiate((Object)source);
+        return Object.Instantiate(source);
     }
 
     public T Instantiate<T>() where T : Component

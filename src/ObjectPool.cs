@@ -62,7 +62,7 @@ public class ObjectPool : MonoBehaviour
         if (proto == null) return;
         for (int i = 0; i < count; ++i)
         {
-            var obj = (T)UnityEngine.Object.Instantiate(proto);
+            var obj = UnityEngine.Object.Instantiate(proto);
             obj.name = proto.name;
             obj.transform.parent = transform;
             if (init != null) init(obj);
@@ -90,7 +90,7 @@ public class ObjectPool : MonoBehaviour
         }
         if (!create) return null;
 
-        var obj = (T)UnityEngine.Object.Instantiate(prefab);
+        var obj = UnityEngine.Object.Instantiate(prefab);
         obj.name = prefab.name;
         obj.transform.parent = transform;
         var created = new Item { key = prefab.name, source = prefab, instance = obj.gameObject };

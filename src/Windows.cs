@@ -176,7 +176,7 @@ public class Windows : MonoBehaviourExt
         // the copy starts inactive, so that its scripts wake up with the window already on the stack
         bool viewActive = view.activeSelf;
         view.SetActive(false);
-        GameObject copy = (GameObject)Object.Instantiate(view);
+        GameObject copy = Object.Instantiate(view);
         view.SetActive(viewActive);
 
         copy.name = type.ToString();
