@@ -50,8 +50,7 @@ public class MonoBehaviourExt : MonoBehaviour
 
     public T Instantiate<T>() where T : Component
     {
-        MonoBehaviourExt copy = Instantiate<MonoBehaviourExt>(this);
-        return copy.GetComponent<T>();
+        return Instantiate<MonoBehaviourExt>(this).GetComponent<T>();
     }
 
     // waits seconds of game time (Time.timeScale applies)

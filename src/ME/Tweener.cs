@@ -76,8 +76,7 @@ namespace ME
             private void Evaluate(Vector3 seg, float progress)
             {
                 if (reflected && cycle % 2 == 1) progress = 1f - progress;
-                var e = easing(progress);
-                Apply(seg.y + (seg.z - seg.y) * e);
+                Apply(seg.y + (seg.z - seg.y) * easing(progress));
             }
         }
 
