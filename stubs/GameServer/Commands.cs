@@ -17,7 +17,7 @@ public static partial class Server
     {
         lastCommand = cmd;
         DateTime now = Clock();
-        string uid = S(req["uid"]).Trim();
+        string uid = Text(req["uid"]).Trim();
         if (uid.Length == 0) return null;
         // uidonline asks about the uid it names
         if (cmd == "uidonline") return new JsonObject { ["state"] = seen.TryGetValue(uid, out DateTime last) && (now - last).TotalSeconds < ONLINE_SECONDS };
@@ -33,7 +33,7 @@ public static partial class Server
             case "getinvitecode":
                 return new JsonObject { ["invite"] = acc.invite };
             case "joinfriend":
-                return JoinFriend(acc, S(req["code"]));
+                return JoinFriend(acc, Text(req["code"]));
             case "getreferrals":
                 return new JsonObject { ["friends"] = Friends(acc.referrals) };
             case "checkawards":
@@ -48,8 +48,8 @@ public static partial class Server
                 return new JsonObject { ["friends"] = found };
             case "sendcontactinfo":
                 acc.collected |= req["my"] != null;
-                if (req["my"] != null) acc.contacts.Add(S(req["my"]));
-                if (req["friends"] is JsonArray contacts) foreach (JsonNode c in contacts) acc.contacts.Add(S(c));
+                if (req["my"] != null) acc.contacts.Add(Text(req["my"]));
+                if (req["friends"] is JsonArray contacts) foreach (JsonNode c in contacts) acc.contacts.Add(Text(c));
                 return new JsonObject { ["result"] = true };
             case "checktrans":
                 return new JsonObject { ["result"] = Paid };
@@ -81,7 +81,7 @@ public static partial class Server
         bool joined = false;
         foreach (KeyValuePair<string, JsonNode> sn in setter)
         {
-            string id = S(sn.Value);
+            string id = Text(sn.Value);
             Account owner = state.accounts.Find(a => a.social.TryGetValue(sn.Key, out string s) && s == id);
             if (id.Length == 0 || owner == null || owner == acc) continue;
             if (acc != null) acc.uids.Remove(uid);
@@ -92,7 +92,7 @@ public static partial class Server
         if (acc == null) acc = state.Create(uid, now);
         foreach (KeyValuePair<string, JsonNode> sn in setter)
         {
-            if (S(sn.Value).Length > 0) acc.social[sn.Key] = S(sn.Value);
+            if (Text(sn.Value).Length > 0) acc.social[sn.Key] = Text(sn.Value);
         }
 
         var data = new JsonObject { ["registered"] = acc.registered.ToString("yyyy-MM-ddTHH:mm:ss"), ["UserCheater"] = acc.cheater };
@@ -100,7 +100,7 @@ public static partial class Server
         data["invite"] = acc.invite;
         data["collected"] = acc.collected;
         // A device that has never synced (dsync), or has just signed in to this account, is offered what it saved
-        if ((S(req["dsync"]) == "1" || joined) && acc.intKeys.Count + acc.strKeys.Count > 0)
+        if ((Text(req["dsync"]) == "1" || joined) && acc.intKeys.Count + acc.strKeys.Count > 0)
         {
             var ints = new JsonObject();
             foreach (KeyValuePair<string, int> kv in acc.intKeys) ints[kv.Key] = kv.Value;
@@ -124,14 +124,14 @@ public static partial class Server
     {
         var userData = req["userData"] as JsonObject;
         if (userData == null) return null;
-        if (B(req["nomerge"]))
+        if (Bool(req["nomerge"]))
         {
             acc.intKeys.Clear();
             acc.strKeys.Clear();
         }
-        foreach (KeyValuePair<string, JsonNode> kv in userData["intKeys"] as JsonObject ?? new JsonObject()) acc.intKeys[kv.Key] = I(kv.Value);
-        foreach (KeyValuePair<string, JsonNode> kv in userData["strKeys"] as JsonObject ?? new JsonObject()) acc.strKeys[kv.Key] = S(kv.Value);
-        return new JsonObject { ["result"] = true, ["iteration"] = I(req["iteration"]) };
+        foreach (KeyValuePair<string, JsonNode> kv in userData["intKeys"] as JsonObject ?? new JsonObject()) acc.intKeys[kv.Key] = Int(kv.Value);
+        foreach (KeyValuePair<string, JsonNode> kv in userData["strKeys"] as JsonObject ?? new JsonObject()) acc.strKeys[kv.Key] = Text(kv.Value);
+        return new JsonObject { ["result"] = true, ["iteration"] = Int(req["iteration"]) };
     }
 
     // Another player's code, once; a wrong one (unknown, one's own, a second) is answered without a friend
@@ -204,7 +204,7 @@ public static partial class Server
     private static JsonObject Friend(Account acc, int type, string id)
     {
         JsonObject p = Player(acc, null);
-        p["id"] = id ?? S(p["uid"]);
+        p["id"] = id ?? Text(p["uid"]);
         p["type"] = type;
         return p;
     }
@@ -244,7 +244,7 @@ public static partial class Server
                 JsonNode ids = sn.Value is JsonObject q ? q["$in"] : sn.Value;
                 foreach (JsonNode idNode in ids as JsonArray ?? new JsonArray())
                 {
-                    string id = S(idNode);
+                    string id = Text(idNode);
                     Account acc = state.accounts.Find(x => x.social.TryGetValue(sn.Key, out string s) && s == id);
                     if (acc != null && acc.uids.Count > 0) result.Add((sn.Key, id, acc));
                 }

@@ -10,10 +10,10 @@ public static partial class Server
     // Best points of all time, today and this week; the player's league is the one he last posted in
     private static JsonNode PostTopResults(Account acc, string uid, JsonObject req, DateTime now)
     {
-        string key = S(req["key"]);
+        string key = Text(req["key"]);
         if (key.Length == 0) return null;
-        int league = League(S(req["league"]));
-        int points = I(req["points"]);
+        int league = League(Text(req["league"]));
+        int points = Int(req["points"]);
 
         List<TopEntry> all;
         if (!state.tops.TryGetValue(key, out all)) state.tops[key] = all = new List<TopEntry>();
@@ -36,7 +36,7 @@ public static partial class Server
             e.points[period] = e.stamps[period] == stamp ? Math.Max(e.points[period], points) : points;
             e.stamps[period] = stamp;
         }
-        if (B(req["win"])) e.wins++;
+        if (Bool(req["win"])) e.wins++;
         else e.losses++;
 
         return new JsonObject { ["result"] = true, ["place"] = state.Rank(key, 0, league, now).IndexOf(e) + 1 };
@@ -44,9 +44,9 @@ public static partial class Server
 
     private static JsonObject MyPlace(Account acc, JsonObject req, DateTime now)
     {
-        string key = S(req["key"]);
-        int period = Math.Clamp(I(req["period"]), 0, 2);
-        List<TopEntry> rank = state.Rank(key, period, League(S(req["league"])), now);
+        string key = Text(req["key"]);
+        int period = Math.Clamp(Int(req["period"]), 0, 2);
+        List<TopEntry> rank = state.Rank(key, period, League(Text(req["league"])), now);
         int index = rank.FindIndex(x => x.account == acc.id);
         int place = index >= 0 ? index + 1 : rank.Count + 1;
         int pplace = index >= 0 && rank[index].prevPlace[period] > 0 ? rank[index].prevPlace[period] : place;
@@ -61,10 +61,10 @@ public static partial class Server
         if (acc.invitedBy != null) friends.Add(acc.invitedBy);
         foreach (var s in SocialAccounts(req["sns"])) friends.Add(s.acc.id);
 
-        int period = Math.Clamp(I(req["period"]), 0, 2);
-        int limit = I(req["fcount"]);
+        int period = Math.Clamp(Int(req["period"]), 0, 2);
+        int limit = Int(req["fcount"]);
         var leaders = new JsonArray();
-        foreach (TopEntry e in state.Rank(S(req["key"]), period, League(S(req["league"])), now))
+        foreach (TopEntry e in state.Rank(Text(req["key"]), period, League(Text(req["league"])), now))
         {
             if (!friends.Contains(e.account) || (limit > 0 && leaders.Count >= limit)) continue;
             leaders.Add(Leader(e, period));
@@ -92,7 +92,7 @@ public static partial class Server
 
     private static string Pool(JsonObject req)
     {
-        return S(req["MP"]) + "/" + S(req["map"]) + "/" + S(req["type"]);
+        return Text(req["MP"]) + "/" + Text(req["map"]) + "/" + Text(req["type"]);
     }
 
     // Those matching in the pool, and those racing in its rooms of the last ten minutes
@@ -161,15 +161,15 @@ public static partial class Server
     // My points in the room; the answer is the opponent's last post
     private static JsonNode PostResults(string uid, JsonObject req)
     {
-        string id = S(req["roomId"]);
+        string id = Text(req["roomId"]);
         Room room = state.rooms.Find(r => r.id == id);
         RoomPlayer me = room != null ? room.players.Find(p => p.uid == uid) : null;
         if (me == null) return null;
 
         if (!me.finished)
         {
-            me.points = I(req["points"]);
-            me.finished = B(req["finished"]);
+            me.points = Int(req["points"]);
+            me.finished = Bool(req["finished"]);
         }
         me.posted = true;
         return new JsonObject { ["opponent"] = Result(room.players.Find(p => p != me)) };
@@ -180,7 +180,7 @@ public static partial class Server
         var successed = new JsonArray();
         foreach (JsonNode id in req["roomIds"] as JsonArray ?? new JsonArray())
         {
-            Room room = state.rooms.Find(r => r.id == S(id).Trim());
+            Room room = state.rooms.Find(r => r.id == Text(id).Trim());
             if (room == null) continue;
             var players = new JsonArray();
             foreach (RoomPlayer p in room.players) players.Add(new JsonObject { ["uid"] = p.uid, ["finished"] = p.finished, ["data"] = Result(p) });

@@ -249,12 +249,12 @@ public static partial class Server
 
         if (path == "splitter")
         {
-            if (S(req["gameId"]) != "roadsmash") return new JsonObject();
+            if (Text(req["gameId"]) != "roadsmash") return new JsonObject();
             return new JsonObject { ["DURL"] = Url + "/data" };
         }
         if (path == "data" || path == "leaderboard")
         {
-            JsonNode reply = Command(S(req["cmd"]), req);
+            JsonNode reply = Command(Text(req["cmd"]), req);
             if (reply == null) status = 400;
             return reply;
         }
@@ -264,12 +264,12 @@ public static partial class Server
 
     private static JsonNode Admin(string name, JsonObject a)
     {
-        Account acc = a["uid"] != null ? state.ByUid(S(a["uid"])) ?? state.Create(S(a["uid"]), Clock()) : null;
+        Account acc = a["uid"] != null ? state.ByUid(Text(a["uid"])) ?? state.Create(Text(a["uid"]), Clock()) : null;
         if (name == "state") return JsonNode.Parse(JsonSerializer.Serialize(state, storage));
         if (name == "news") state.news.Add(a);
         else if (name == "offer") state.offers.Add(a);
-        else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = I(a["atype"]), ["value"] = I(a["value"]) });
-        else if (name == "cheater" && acc != null) acc.cheater = B(a["cheater"]);
+        else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = Int(a["atype"]), ["value"] = Int(a["value"]) });
+        else if (name == "cheater" && acc != null) acc.cheater = Bool(a["cheater"]);
         else return null;
         return new JsonObject { ["result"] = true };
     }
@@ -280,22 +280,22 @@ public static partial class Server
     }
 
     // A field as text: strings as they are, anything else as JSON
-    private static string S(JsonNode n)
+    private static string Text(JsonNode n)
     {
         if (n == null) return string.Empty;
         if (n is JsonValue v && v.TryGetValue(out string s)) return s;
         return n.ToJsonString();
     }
 
-    private static int I(JsonNode n)
+    private static int Int(JsonNode n)
     {
-        int.TryParse(S(n), out int i);
+        int.TryParse(Text(n), out int i);
         return i;
     }
 
-    private static bool B(JsonNode n)
+    private static bool Bool(JsonNode n)
     {
-        string s = S(n).ToLowerInvariant();
+        string s = Text(n).ToLowerInvariant();
         return s == "true" || s == "1";
     }
 
