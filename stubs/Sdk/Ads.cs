@@ -1,5 +1,5 @@
-// Stands in for the MoneyTapp ads SDK (AdsSdk component and its native bridge) and the game's Services ad layer: a blank video
-// is always ready and is watched to the end; there is no banner to show.
+// Stands in for the MoneyTapp ads SDK (AdsSdk component and its native bridge): a blank video is always ready and is watched
+// to the end; there is no banner to show.
 using System;
 using UnityEngine;
 
