@@ -262,14 +262,14 @@ public static partial class Server
         return null;
     }
 
-    private static JsonNode Admin(string name, JsonObject a)
+    private static JsonNode Admin(string name, JsonObject body)
     {
-        Account acc = a["uid"] != null ? state.ByUid(Text(a["uid"])) ?? state.Create(Text(a["uid"]), Clock()) : null;
+        Account acc = body["uid"] != null ? state.ByUid(Text(body["uid"])) ?? state.Create(Text(body["uid"]), Clock()) : null;
         if (name == "state") return JsonNode.Parse(JsonSerializer.Serialize(state, storage));
-        if (name == "news") state.news.Add(a);
-        else if (name == "offer") state.offers.Add(a);
-        else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = Int(a["atype"]), ["value"] = Int(a["value"]) });
-        else if (name == "cheater" && acc != null) acc.cheater = Bool(a["cheater"]);
+        if (name == "news") state.news.Add(body);
+        else if (name == "offer") state.offers.Add(body);
+        else if (name == "award" && acc != null) acc.awards.Add(new JsonObject { ["atype"] = Int(body["atype"]), ["value"] = Int(body["value"]) });
+        else if (name == "cheater" && acc != null) acc.cheater = Bool(body["cheater"]);
         else return null;
         return new JsonObject { ["result"] = true };
     }
