@@ -62,7 +62,7 @@ public class UILabel : UIWidget
         }
     }
 
-    // The number the label shows; the original counts up to it, this one shows it at once.
+    // The number the label shows; the game's NGUI counts up to it, this one shows it at once.
     public int costValue
     {
         get { return mCostValue; }
