@@ -45,13 +45,12 @@ public class MonoBehaviourExt : MonoBehaviour
         {
             return null;
         }
-        return (T)Object.Instantiate((Object)source);
+        return Object.Instantiate(source);
     }
 
     public T Instantiate<T>() where T : Component
     {
-        MonoBehaviourExt copy = Instantiate<MonoBehaviourExt>(this);
-        return copy.GetComponent<T>();
+        return Instantiate<MonoBehaviourExt>(this).GetComponent<T>();
     }
 
     // waits seconds of game time (Time.timeScale applies)
