@@ -40,14 +40,14 @@ public class Leaderboard {
 
 	private static Leaderboard.LeaderboardItem lastMyInfo;
 
-	private static Dictionary<string, string> dic1 = new Dictionary<string, string>() {
+	private static Dictionary<string, string> leaderboardArgs = new Dictionary<string, string>() {
 		{ "uid", UserInfo.GetDeviceID() },
 		{ "period", "0" },
 		{ "key", string.Empty },
 		{ "league", string.Empty },
 	};
 
-	private static Dictionary<string, string> dic2 = new Dictionary<string, string>();
+	private static Dictionary<string, string> postResultsArgs = new Dictionary<string, string>();
 
 	public static void GetLeadeboards( string key, Action<Leaderboard.LeaderboardItem[]> onSuccess, Action<Leaderboard.LeaderboardItem> onSuccessMyInfo, Action onError, Leaderboard.TopPeriod period = TopPeriod.AllTime, bool forced = false, bool friendsOnly = false, bool includeSocial = true, int limit = -1 ) {
 		var keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague() + ( friendsOnly ? ".friends" : string.Empty );
@@ -61,16 +61,16 @@ public class Leaderboard {
 			return;
 		}
 		
-		dic1.Clear();
-		dic1.Add( "uid", UserInfo.GetDeviceID() );
-		dic1.Add( "period", ( (int)period ).ToString() );
-		dic1.Add( "key", key );
+		leaderboardArgs.Clear();
+		leaderboardArgs.Add( "uid", UserInfo.GetDeviceID() );
+		leaderboardArgs.Add( "period", ( (int)period ).ToString() );
+		leaderboardArgs.Add( "key", key );
 		var league = friendsOnly ? "10" : TopsWindowEvent.GetCurrentLeague().ToString();
-		dic1.Add( "league", league );
+		leaderboardArgs.Add( "league", league );
 		
 		if( friendsOnly ) {
-			dic1.Add( "friend", "1" );
-			dic1.Add( "fcount", limit.ToString() );
+			leaderboardArgs.Add( "friend", "1" );
+			leaderboardArgs.Add( "fcount", limit.ToString() );
 
 			if( includeSocial ) {
 				var friends = ServerCommon.LoadFriends( ServerCommon.FriendInfo.Type.FacebookInGame );
@@ -78,8 +78,8 @@ public class Leaderboard {
 				for( int i = 0, imax = friends.Length; i < imax; i++ ) {
 					ids[i] = friends[i].id;
 				}
-				var snq = "[{\"sn" + (int)SceneController.CurrentSocialNet + "\": {\"$in\": " + ME.Network.JSONBuilder.MakeArray( true, ids ) + "}}]";
-				dic1.Add( "sns", snq );
+				var snsQuery = "[{\"sn" + (int)SceneController.CurrentSocialNet + "\": {\"$in\": " + ME.Network.JSONBuilder.MakeArray( true, ids ) + "}}]";
+				leaderboardArgs.Add( "sns", snsQuery );
 			}
 		}
 
@@ -128,7 +128,7 @@ public class Leaderboard {
 				if( onError != null ) {
 					onError();
 				}
-			}, dic1, true );
+			}, leaderboardArgs, true );
 			
 			return;
 		}
@@ -152,7 +152,7 @@ public class Leaderboard {
 			if( onError != null ) {
 				onError();
 			}
-		}, dic1, true );
+		}, leaderboardArgs, true );
 	}
 
 
@@ -223,12 +223,12 @@ public class Leaderboard {
 	}
 
 	public static void PostResults( string key, int points, bool meWon, int league ) {
-		dic2.Clear();
-		dic2.Add( "uid", UserInfo.GetDeviceID().Trim() );
-        dic2.Add( "key", key.Trim() );
-		dic2.Add( "win", meWon ? "1" : "0" );
-		dic2.Add( "points", points.ToString() );
-		dic2.Add( "league", league.ToString() );
+		postResultsArgs.Clear();
+		postResultsArgs.Add( "uid", UserInfo.GetDeviceID().Trim() );
+        postResultsArgs.Add( "key", key.Trim() );
+		postResultsArgs.Add( "win", meWon ? "1" : "0" );
+		postResultsArgs.Add( "points", points.ToString() );
+		postResultsArgs.Add( "league", league.ToString() );
 
 		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.PostTopResults, ( r ) => {
 			var pds = System.Enum.GetValues( typeof(TopPeriod) );
@@ -240,7 +240,7 @@ public class Leaderboard {
 			}
 		}, ( err ) => {
 			global::SendagainManager.Add(err);
-		}, dic2 , true);
+		}, postResultsArgs , true);
 	}
 
 }
