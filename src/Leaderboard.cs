@@ -108,20 +108,20 @@ public class Leaderboard {
 			}, onError );
 			NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetMyPlace, ( result ) => {
 				var my = result.ToJSON( "my" );
-				Leaderboard.LeaderboardItem li;
+				Leaderboard.LeaderboardItem myItem;
 				if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
-					li = Leaderboard.lastMyInfo;
+					myItem = Leaderboard.lastMyInfo;
 				} else {
 					var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
-					Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+					Leaderboard.lastMyInfo = myItem = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 				}
 				
 				if( lbRecievedKey != keyWithPeriod ) {
-					NSController.instance.StartCoroutine( WaitLeaderboard( keyWithPeriod, li, onSuccessMyInfo ) );
+					NSController.instance.StartCoroutine( WaitLeaderboard( keyWithPeriod, myItem, onSuccessMyInfo ) );
 				} else {
-					li = FixMyPlace( li, keyWithPeriod );
+					myItem = FixMyPlace( myItem, keyWithPeriod );
 					if( onSuccessMyInfo != null ) {
-						onSuccessMyInfo( li );
+						onSuccessMyInfo( myItem );
 					}
 				}
 			}, ( error ) => {
@@ -134,19 +134,19 @@ public class Leaderboard {
 		}
 		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetLeaderboard, ( result ) => {
 			var my = result.ToJSON("my");
-			Leaderboard.LeaderboardItem li;
+			Leaderboard.LeaderboardItem myItem;
 			if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
-				li = Leaderboard.lastMyInfo;
+				myItem = Leaderboard.lastMyInfo;
 			} else {
 				var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
-				Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+				Leaderboard.lastMyInfo = myItem = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 			}
 			
-			ParseLeaderboard( result.ToArray( "leaders" ), key, keyWithPeriod, onSuccess, friendsOnly, limit, li );
+			ParseLeaderboard( result.ToArray( "leaders" ), key, keyWithPeriod, onSuccess, friendsOnly, limit, myItem );
 
-			leaderBoardsCacheMy.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem>( li ) );
+			leaderBoardsCacheMy.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem>( myItem ) );
 			if( onSuccessMyInfo != null ) {
-				onSuccessMyInfo( li );
+				onSuccessMyInfo( myItem );
 			}
 		}, ( err ) => {
 			if( onError != null ) {
@@ -231,15 +231,15 @@ public class Leaderboard {
 		postResultsArgs.Add( "league", league.ToString() );
 
 		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.PostTopResults, ( r ) => {
-			var pds = System.Enum.GetValues( typeof(TopPeriod) );
+			var periods = System.Enum.GetValues( typeof(TopPeriod) );
 			Leaderboard.lastMyInfo = null;
-			foreach( TopPeriod pd in pds ) {
-				string keyWithPeriod = key + "." + ( (int)pd ) + "." + TopsWindowEvent.GetCurrentLeague();
+			foreach( TopPeriod period in periods ) {
+				string keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague();
 				leaderBoardsCache.ResetByKey( keyWithPeriod );
 				leaderBoardsCacheMy.ResetByKey( keyWithPeriod );
 			}
 		}, ( err ) => {
-			global::SendagainManager.Add(err);
+			SendagainManager.Add(err);
 		}, postResultsArgs , true);
 	}
 
