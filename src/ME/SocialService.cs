@@ -56,7 +56,6 @@ namespace ME
 
         public static ISocialAchievementService GetAchievementService()
         {
-			SocialService instance = SocialService.instance;
             ISocialAchievementService result = null;
             if (instance.googlePlay.IsInstalled())
                 result = instance.googlePlay;
@@ -67,7 +66,6 @@ namespace ME
 
 		public static ISocialService GetService(Type type)
 		{
-			SocialService instance = SocialService.instance;
 			ISocialService result = null;
 			switch (type)
 			{
