@@ -954,7 +954,6 @@ namespace ME
 					dictionary.Add("fields", "id,name,picture.type(square)");
 				dictionary.Add("limit", "100");
 				dictionary.Add("offset", "0");
-				var dict = dictionary;
 				FB.API(appInstalled ? "/me/friends" : "/me/invitable_friends", HttpMethod.GET, (result) =>
 				{
 					if (!string.IsNullOrEmpty(result.Error))
@@ -1074,7 +1073,7 @@ namespace ME
 							getPhoto(photoUrl, friend);
 						}
 					}
-				}, dict);
+				}, dictionary);
 			}
 
 			public void Init()
@@ -1232,7 +1231,6 @@ namespace ME
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
 					dictionary.Add("type", "large");
 					dictionary.Add("redirect", "false");
-					var dict = dictionary;
 					FB.API("/" + userId + "/picture", HttpMethod.GET, (result) => 
 					{
 						if (!string.IsNullOrEmpty(result.Error))
@@ -1272,7 +1270,7 @@ namespace ME
 						{
 							onFailed();
 						}
-					}, dict);
+					}, dictionary);
 				}, () =>
 				{
 					if (onFailed != null)
