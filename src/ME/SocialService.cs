@@ -1020,8 +1020,8 @@ namespace ME
 								photoUrl = data.ToString("url");
 						}
 						var item = Bots.GetRandomItem();
-						var ct = item.GetAvatarSmall();
-						var playerInfo = new ServerCommon.PlayerInfo(name, ct, Cars.GetRandomId(), 0, 0, 0, 0, 0, false);
+						var botAvatar = item.GetAvatarSmall();
+						var playerInfo = new ServerCommon.PlayerInfo(name, botAvatar, Cars.GetRandomId(), 0, 0, 0, 0, 0, false);
 						var friend = new ServerCommon.FriendInfo();
 						friend.info = playerInfo;
 						friend.type = appInstalled ? ServerCommon.FriendInfo.Type.FacebookInGame : ServerCommon.FriendInfo.Type.FacebookOther;
@@ -1038,9 +1038,9 @@ namespace ME
 							{
 								TakePhoto((small, large) =>
 								{
-									var ct2 = new Texture2D(1, 1);
-									ct2.LoadImage(small);
-									info.info.avatar = ct2;
+									var avatar = new Texture2D(1, 1);
+									avatar.LoadImage(small);
+									info.info.avatar = avatar;
 									increaseAndCheck();
 								}, () =>
 								{
