@@ -311,7 +311,7 @@ namespace ME
 			{
 				if (!IsAuthenticated())
 					return;
-				Social.ReportScore((long)score, board, (success) => { });
+				Social.ReportScore(score, board, (success) => { });
 			}
 
 			public void SubmitAchievement(string achievementId, float progress)
