@@ -29,17 +29,17 @@ public class TopsExamWindowEvent : WindowEvent
         }
         else
         {
-            var info2 = TopsWindowEvent.GetMyInfo();
-            if (info2 == null)
+            var myInfo = TopsWindowEvent.GetMyInfo();
+            if (myInfo == null)
             {
                 WindowsExt.ShowNoInternetConnection();
                 GetWindow().Close();
                 return;
             }
 
-            if (info2.place > 100)
+            if (myInfo.place > 100)
             {
-                notInTopWarningLabel.text = string.Format(Localization.Localize("TopsExam.NotInTopWarning.Label"), info2.place);
+                notInTopWarningLabel.text = string.Format(Localization.Localize("TopsExam.NotInTopWarning.Label"), myInfo.place);
                 notInTopWarning.SetActive(true);
                 opponentContainer.SetActive(false);
                 examWasToday.SetActive(false);
