@@ -78,9 +78,7 @@ public class TopsController : MonoBehaviourExt
 
     public static int GetTimeLeft(string key, int league, Leaderboard.TopPeriod topPeriod)
     {
-        var result = 10;
-
-        return result;
+        return 10;
     }
 
     public static int GetChangeLeagueGoldAward(string key)
