@@ -46,9 +46,9 @@ public class PicturesCache : MonoBehaviourExt
         var key = "Cache." + System.Convert.ToBase64String(Strings.GetBytes(link));
         if (PlayerPrefs.HasKey(key) == true)
         {
-            var _data = System.Convert.FromBase64String(PlayerPrefs.GetString(key));
+            var data = System.Convert.FromBase64String(PlayerPrefs.GetString(key));
             var tex = new Texture2D(1, 1);
-            if (tex.LoadImage(_data) == false)
+            if (tex.LoadImage(data) == false)
             {
                 return null;
             }
