@@ -30,10 +30,10 @@ public class FacebookGraphUserInfoWindowEvent : WindowEvent
 				playerInfo.carId = 1;
 			}
 			
-			CarsInfo.Item car = Cars.GetCar(playerInfo.carId);
+			CarsInfo.Item carInfo = Cars.GetCar(playerInfo.carId);
 			
 			username.text = playerInfo.username;
-			this.car.text = car.fullCaption;
+			this.car.text = carInfo.fullCaption;
 			victoryCounter.text = string.Format(Localization.Localize("FacebookGraph.UserInfo.Victory.Label"), playerInfo.victoryCounter);
 			defeatCounter.text = string.Format(Localization.Localize("FacebookGraph.UserInfo.Defeat.Label"), playerInfo.defeatCounter);
 		}
