@@ -11,10 +11,10 @@ public class ShowObjectOnFriendsTip : MonoBehaviourExt
         transform.localScale = new Vector3(0f, 0f, 1f);
 		gameObject.SetActive(false);
 
-		bool IsShowTip = PlayerPrefs.GetInt("Temp.Friends.TutorialTip", 0) == 1;
+		bool showTip = PlayerPrefs.GetInt("Temp.Friends.TutorialTip", 0) == 1;
 		label.text = PlayerPrefs.GetString("Temp.Friends.TutorialTip.Text");
 
-		if(IsShowTip)
+		if(showTip)
        		Show();
         else
     	    Hide();
