@@ -92,13 +92,13 @@ public class FriendsController : MonoBehaviourExt
 
         ServerCommon.GetFriendsSocial(delegate(ServerCommon.FriendInfo[] friends) {
             int count = Mathf.Clamp(3, 0, friends.Length);
-            ServerCommon.FriendInfo[] friendsRandom = (friends).Randomized();
+            ServerCommon.FriendInfo[] friendsRandom = friends.Randomized();
             currentCars = new Car[count];
             currentCarsInfo = new ServerCommon.PlayerInfo[count];
             for (int i = 0; i < count; i++)
             {
                 currentCars [i] = Cars.CreateGameInstance(friendsRandom [i].info); 
-                currentCarsInfo[i] = (friendsRandom [i].info);
+                currentCarsInfo[i] = friendsRandom [i].info;
             }
         }, delegate() {
         });
