@@ -18,8 +18,8 @@ public class Leaderboard {
 		public LeaderboardItem( JSON data, int place ) {
 			this.place = place;
 			this.info = new ServerCommon.PlayerInfo( data );
-			int rplace = data.ToInt( "pplace" );
-			this.previousPlace = rplace > 0 ? rplace : place;
+			int pplace = data.ToInt( "pplace" );
+			this.previousPlace = pplace > 0 ? pplace : place;
 		}
 
 		public LeaderboardItem( ServerCommon.PlayerInfo info, int place, int points, int prevPlace ) {
