@@ -18,8 +18,8 @@ public class Leaderboard {
 		public LeaderboardItem( JSON data, int place ) {
 			this.place = place;
 			this.info = new ServerCommon.PlayerInfo( data );
-			int rplace = data.ToInt( "pplace" );
-			this.previousPlace = rplace > 0 ? rplace : place;
+			int pplace = data.ToInt( "pplace" );
+			this.previousPlace = pplace > 0 ? pplace : place;
 		}
 
 		public LeaderboardItem( ServerCommon.PlayerInfo info, int place, int points, int prevPlace ) {
@@ -40,14 +40,14 @@ public class Leaderboard {
 
 	private static Leaderboard.LeaderboardItem lastMyInfo;
 
-	private static Dictionary<string, string> dic1 = new Dictionary<string, string>() {
+	private static Dictionary<string, string> leaderboardArgs = new Dictionary<string, string>() {
 		{ "uid", UserInfo.GetDeviceID() },
 		{ "period", "0" },
 		{ "key", string.Empty },
 		{ "league", string.Empty },
 	};
 
-	private static Dictionary<string, string> dic2 = new Dictionary<string, string>();
+	private static Dictionary<string, string> postResultsArgs = new Dictionary<string, string>();
 
 	public static void GetLeadeboards( string key, Action<Leaderboard.LeaderboardItem[]> onSuccess, Action<Leaderboard.LeaderboardItem> onSuccessMyInfo, Action onError, Leaderboard.TopPeriod period = TopPeriod.AllTime, bool forced = false, bool friendsOnly = false, bool includeSocial = true, int limit = -1 ) {
 		var keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague() + ( friendsOnly ? ".friends" : string.Empty );
@@ -61,16 +61,16 @@ public class Leaderboard {
 			return;
 		}
 		
-		dic1.Clear();
-		dic1.Add( "uid", UserInfo.GetDeviceID() );
-		dic1.Add( "period", ( (int)period ).ToString() );
-		dic1.Add( "key", key );
+		leaderboardArgs.Clear();
+		leaderboardArgs.Add( "uid", UserInfo.GetDeviceID() );
+		leaderboardArgs.Add( "period", ( (int)period ).ToString() );
+		leaderboardArgs.Add( "key", key );
 		var league = friendsOnly ? "10" : TopsWindowEvent.GetCurrentLeague().ToString();
-		dic1.Add( "league", league );
+		leaderboardArgs.Add( "league", league );
 		
 		if( friendsOnly ) {
-			dic1.Add( "friend", "1" );
-			dic1.Add( "fcount", limit.ToString() );
+			leaderboardArgs.Add( "friend", "1" );
+			leaderboardArgs.Add( "fcount", limit.ToString() );
 
 			if( includeSocial ) {
 				var friends = ServerCommon.LoadFriends( ServerCommon.FriendInfo.Type.FacebookInGame );
@@ -78,8 +78,8 @@ public class Leaderboard {
 				for( int i = 0, imax = friends.Length; i < imax; i++ ) {
 					ids[i] = friends[i].id;
 				}
-				var snq = "[{\"sn" + (int)SceneController.CurrentSocialNet + "\": {\"$in\": " + ME.Network.JSONBuilder.MakeArray( true, ids ) + "}}]";
-				dic1.Add( "sns", snq );
+				var snsQuery = "[{\"sn" + (int)SceneController.CurrentSocialNet + "\": {\"$in\": " + ME.Network.JSONBuilder.MakeArray( true, ids ) + "}}]";
+				leaderboardArgs.Add( "sns", snsQuery );
 			}
 		}
 
@@ -108,51 +108,51 @@ public class Leaderboard {
 			}, onError );
 			NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetMyPlace, ( result ) => {
 				var my = result.ToJSON( "my" );
-				Leaderboard.LeaderboardItem li;
+				Leaderboard.LeaderboardItem myItem;
 				if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
-					li = Leaderboard.lastMyInfo;
+					myItem = Leaderboard.lastMyInfo;
 				} else {
 					var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
-					Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+					Leaderboard.lastMyInfo = myItem = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 				}
 				
 				if( lbRecievedKey != keyWithPeriod ) {
-					NSController.instance.StartCoroutine( WaitLeaderboard( keyWithPeriod, li, onSuccessMyInfo ) );
+					NSController.instance.StartCoroutine( WaitLeaderboard( keyWithPeriod, myItem, onSuccessMyInfo ) );
 				} else {
-					li = FixMyPlace( li, keyWithPeriod );
+					myItem = FixMyPlace( myItem, keyWithPeriod );
 					if( onSuccessMyInfo != null ) {
-						onSuccessMyInfo( li );
+						onSuccessMyInfo( myItem );
 					}
 				}
 			}, ( error ) => {
 				if( onError != null ) {
 					onError();
 				}
-			}, dic1, true );
+			}, leaderboardArgs, true );
 			
 			return;
 		}
 		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.GetLeaderboard, ( result ) => {
 			var my = result.ToJSON("my");
-			Leaderboard.LeaderboardItem li;
+			Leaderboard.LeaderboardItem myItem;
 			if( !friendsOnly && TopsController.GetUserLeagueIndex( key ) != TopsWindowEvent.GetCurrentLeague() && Leaderboard.lastMyInfo != null ) {
-				li = Leaderboard.lastMyInfo;
+				myItem = Leaderboard.lastMyInfo;
 			} else {
 				var pplace = my.fields.ContainsKey("pplace") ? my.ToInt("pplace") : my.ToInt( "place" );
-				Leaderboard.lastMyInfo = li = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
+				Leaderboard.lastMyInfo = myItem = new Leaderboard.LeaderboardItem( UserData.GetPlayerInfo(), my.ToInt( "place" ), my.ToInt( "points" ), pplace );
 			}
 			
-			ParseLeaderboard( result.ToArray( "leaders" ), key, keyWithPeriod, onSuccess, friendsOnly, limit, li );
+			ParseLeaderboard( result.ToArray( "leaders" ), key, keyWithPeriod, onSuccess, friendsOnly, limit, myItem );
 
-			leaderBoardsCacheMy.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem>( li ) );
+			leaderBoardsCacheMy.AddValue( keyWithPeriod, new CacheItem<Leaderboard.LeaderboardItem>( myItem ) );
 			if( onSuccessMyInfo != null ) {
-				onSuccessMyInfo( li );
+				onSuccessMyInfo( myItem );
 			}
 		}, ( err ) => {
 			if( onError != null ) {
 				onError();
 			}
-		}, dic1, true );
+		}, leaderboardArgs, true );
 	}
 
 
@@ -223,24 +223,24 @@ public class Leaderboard {
 	}
 
 	public static void PostResults( string key, int points, bool meWon, int league ) {
-		dic2.Clear();
-		dic2.Add( "uid", UserInfo.GetDeviceID().Trim() );
-        dic2.Add( "key", key.Trim() );
-		dic2.Add( "win", meWon ? "1" : "0" );
-		dic2.Add( "points", points.ToString() );
-		dic2.Add( "league", league.ToString() );
+		postResultsArgs.Clear();
+		postResultsArgs.Add( "uid", UserInfo.GetDeviceID().Trim() );
+        postResultsArgs.Add( "key", key.Trim() );
+		postResultsArgs.Add( "win", meWon ? "1" : "0" );
+		postResultsArgs.Add( "points", points.ToString() );
+		postResultsArgs.Add( "league", league.ToString() );
 
 		NSController.instance.GetMethod( ME.Network.Common.NetworkConstants.Common.LEADERBOARD_SERVER, NSController.Methods.PostTopResults, ( r ) => {
-			var pds = System.Enum.GetValues( typeof(TopPeriod) );
+			var periods = System.Enum.GetValues( typeof(TopPeriod) );
 			Leaderboard.lastMyInfo = null;
-			foreach( TopPeriod pd in pds ) {
-				string keyWithPeriod = key + "." + ( (int)pd ) + "." + TopsWindowEvent.GetCurrentLeague();
+			foreach( TopPeriod period in periods ) {
+				string keyWithPeriod = key + "." + ( (int)period ) + "." + TopsWindowEvent.GetCurrentLeague();
 				leaderBoardsCache.ResetByKey( keyWithPeriod );
 				leaderBoardsCacheMy.ResetByKey( keyWithPeriod );
 			}
 		}, ( err ) => {
-			global::SendagainManager.Add(err);
-		}, dic2 , true);
+			SendagainManager.Add(err);
+		}, postResultsArgs , true);
 	}
 
 }

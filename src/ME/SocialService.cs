@@ -56,7 +56,6 @@ namespace ME
 
         public static ISocialAchievementService GetAchievementService()
         {
-			SocialService instance = SocialService.instance;
             ISocialAchievementService result = null;
             if (instance.googlePlay.IsInstalled())
                 result = instance.googlePlay;
@@ -67,7 +66,6 @@ namespace ME
 
 		public static ISocialService GetService(Type type)
 		{
-			SocialService instance = SocialService.instance;
 			ISocialService result = null;
 			switch (type)
 			{
@@ -313,7 +311,7 @@ namespace ME
 			{
 				if (!IsAuthenticated())
 					return;
-				Social.ReportScore((long)score, board, (success) => { });
+				Social.ReportScore(score, board, (success) => { });
 			}
 
 			public void SubmitAchievement(string achievementId, float progress)
@@ -956,7 +954,6 @@ namespace ME
 					dictionary.Add("fields", "id,name,picture.type(square)");
 				dictionary.Add("limit", "100");
 				dictionary.Add("offset", "0");
-				var dict = dictionary;
 				FB.API(appInstalled ? "/me/friends" : "/me/invitable_friends", HttpMethod.GET, (result) =>
 				{
 					if (!string.IsNullOrEmpty(result.Error))
@@ -1023,8 +1020,8 @@ namespace ME
 								photoUrl = data.ToString("url");
 						}
 						var item = Bots.GetRandomItem();
-						var ct = item.GetAvatarSmall();
-						var playerInfo = new ServerCommon.PlayerInfo(name, ct, Cars.GetRandomId(), 0, 0, 0, 0, 0, false);
+						var botAvatar = item.GetAvatarSmall();
+						var playerInfo = new ServerCommon.PlayerInfo(name, botAvatar, Cars.GetRandomId(), 0, 0, 0, 0, 0, false);
 						var friend = new ServerCommon.FriendInfo();
 						friend.info = playerInfo;
 						friend.type = appInstalled ? ServerCommon.FriendInfo.Type.FacebookInGame : ServerCommon.FriendInfo.Type.FacebookOther;
@@ -1041,9 +1038,9 @@ namespace ME
 							{
 								TakePhoto((small, large) =>
 								{
-									var ct2 = new Texture2D(1, 1);
-									ct2.LoadImage(small);
-									info.info.avatar = ct2;
+									var avatar = new Texture2D(1, 1);
+									avatar.LoadImage(small);
+									info.info.avatar = avatar;
 									increaseAndCheck();
 								}, () =>
 								{
@@ -1076,7 +1073,7 @@ namespace ME
 							getPhoto(photoUrl, friend);
 						}
 					}
-				}, dict);
+				}, dictionary);
 			}
 
 			public void Init()
@@ -1234,7 +1231,6 @@ namespace ME
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
 					dictionary.Add("type", "large");
 					dictionary.Add("redirect", "false");
-					var dict = dictionary;
 					FB.API("/" + userId + "/picture", HttpMethod.GET, (result) => 
 					{
 						if (!string.IsNullOrEmpty(result.Error))
@@ -1274,7 +1270,7 @@ namespace ME
 						{
 							onFailed();
 						}
-					}, dict);
+					}, dictionary);
 				}, () =>
 				{
 					if (onFailed != null)
