@@ -45,15 +45,14 @@ public class GridItemMissionItemTask : MonoBehaviourExt {
             this.comboGrid.gameObject.SetActive(true);
 
             var counter = 0;
-            foreach (var item1 in items) {
+            foreach (var comboId in items) {
 
-                var ttt = Combo.GetIdInfo(item1);
-                var text1 = ttt.GetIcon();
+                var comboIcon = Combo.GetIdInfo(comboId).GetIcon();
 
                 var inst = GameObject.Instantiate<ComboListItemIcon>(this.comboSource);
                 inst.SetParent(this.comboGrid.transform);
                 inst.name = "Item" + (++counter).ToString("0000");
-                inst.Init(text1, true, true);
+                inst.Init(comboIcon, true, true);
                 this.comboGrid.AddGridItem(inst.transform);
 
             }
