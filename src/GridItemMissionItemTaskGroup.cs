@@ -45,7 +45,7 @@ public class GridItemMissionItemTaskGroup : MonoBehaviourExt {
 
             if (task.GetItemType() == TaskBase.Type.Task) {
 
-                var taskFixed = task as TaskInfo;
+                var taskInfo = task as TaskInfo;
                 last = GameObject.Instantiate<GridItemMissionItemTask>(this.source);
                 last.name = "Item" + (++i).ToString("00000");
                 last.SetParent(this.root);
@@ -60,7 +60,7 @@ public class GridItemMissionItemTaskGroup : MonoBehaviourExt {
 
                 }
                 last.SetLast(false);
-                last.SetValue(taskFixed.IsTimed() == true ? taskFixed.GetMaxTime() : 0, taskFixed.GetText(), taskFixed.id, taskFixed.combo);
+                last.SetValue(taskInfo.IsTimed() == true ? taskInfo.GetMaxTime() : 0, taskInfo.GetText(), taskInfo.id, taskInfo.combo);
 
                 prev = last;
                 this.anchorTo = last.anchorTo;
