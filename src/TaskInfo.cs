@@ -827,7 +827,6 @@ public class TaskInfo : TaskBase
 
     public override bool IsValid()
     {
-        bool isValid = true;
-        return count || timed || dont == isValid;
+        return count || timed || dont;
     }
 }
