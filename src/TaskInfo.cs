@@ -608,8 +608,7 @@ public class TaskInfo : TaskBase
 
     int GetPointsFromCount()
     {
-        CombosInfo.Item combosInfoItem = Combo.GetIdInfo(id);
-        return currentCount * combosInfoItem.GetPoints();
+        return currentCount * Combo.GetIdInfo(id).GetPoints();
     }
 
     public bool SetProgress(int count)
