@@ -219,8 +219,7 @@ public class AchievementsInfo : ScriptableObject
                     gold += award.goldValue;
                 }
             }
-            Cost result = new Cost(cash, gold);
-            return result;
+            return new Cost(cash, gold);
         }
         
         public Cost GetAward()
