@@ -26,8 +26,7 @@ public class GridItemMission : GridItem {
 
     public MapItemInfo.Mission.Item GetItem() {
 
-        var item = this.missionInfo.GetItem(this.complexityLevel);
-        return item;
+        return this.missionInfo.GetItem(this.complexityLevel);
 
     }
 
