@@ -20,8 +20,7 @@ public class MissionInfoWindowEvent : WindowEvent {
 
         Missions.opponent = null;
         if(Missions.itemInfo.botInfo.enabled) {
-            ServerCommon.PlayerInfo opponent = UserData.GetFreeRideOpponent(Missions.mapInfo.id, Missions.itemInfo.botInfo.carId);
-            Missions.opponent = opponent;
+            Missions.opponent = UserData.GetFreeRideOpponent(Missions.mapInfo.id, Missions.itemInfo.botInfo.carId);
         }
     }
 
