@@ -128,9 +128,7 @@ public class MissionsTasksModule : WindowModule {
 
 		if (this.initialized == true) return;
 
-		var itemInfo = Missions.itemInfo;
-		var currentTasks = itemInfo.GetTasksGroups();
-		this.InitTaskGroups(currentTasks);
+		this.InitTaskGroups(Missions.itemInfo.GetTasksGroups());
 
 		this.fired = false;
 		this.missionEnded = false;
