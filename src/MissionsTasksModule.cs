@@ -404,10 +404,10 @@ public class MissionsTasksModule : WindowModule {
 			this.timeContainer.SetActive(false);
 
 		}
-		string seconds = string.Format(Localization.Localize("Missions.Game.Time.Label"), Strings.SecondsToTime(finishTimeRest));
+		string timeText = string.Format(Localization.Localize("Missions.Game.Time.Label"), Strings.SecondsToTime(finishTimeRest));
 		for (int i = 0; i < this.finishTime.Length; ++i) {
 			
-			this.finishTime[i].text = seconds;
+			this.finishTime[i].text = timeText;
 
 		}
 
