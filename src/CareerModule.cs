@@ -46,12 +46,9 @@ public class CareerModule : WindowModule {
 		this.myScores.OnInit(Career.roomInfo.my, true);
 		this.opponentScores.OnInit(Career.roomInfo.opponent, false);
 
-		int points = Career.itemInfo.pointsValue;
-		float stepTime = Career.itemInfo.pointsStepTime;
-
 		this.pointsTimer = 0f;
-		this.pointsStep = stepTime;
-		this.pointsValue = points;
+		this.pointsStep = Career.itemInfo.pointsStepTime;
+		this.pointsValue = Career.itemInfo.pointsValue;
 	}
 
 	public void Update() {
