@@ -68,13 +68,13 @@ public class Missions : MonoBehaviourExt
     }
     public static void AddStar()
     {
-        int oldStars = RaceController.GetStars();
-        oldStars++;
+        int stars = RaceController.GetStars();
+        stars++;
 
-        if (oldStars > 3)
-            oldStars = 3;
+        if (stars > 3)
+            stars = 3;
         
-        SetStars(oldStars);
+        SetStars(stars);
     }
     public static void SetStars(int stars)
     {
