@@ -68,17 +68,17 @@ public class AchievementsInfo : ScriptableObject
             {
                 bool success = false;
                 
-                int modelledValue = UserData.GetAchievementProgress(key, index);
+                int progress = UserData.GetAchievementProgress(key, index);
                 
-                modelledValue += value;
+                progress += value;
                 
-                if (modelledValue >= needValue)
+                if (progress >= needValue)
                 {
-                    modelledValue = needValue;
+                    progress = needValue;
                     success = true;
                 }
                 
-                UserData.SetAchievementProgress(key, index, modelledValue);
+                UserData.SetAchievementProgress(key, index, progress);
                 
                 return success;
             }
@@ -145,7 +145,7 @@ public class AchievementsInfo : ScriptableObject
             var item = items[index];
             if (item.SubmitProgress(key, index, value))
             {
-                int cache = UserData.GetAchievementProgress(key, index);
+                int progress = UserData.GetAchievementProgress(key, index);
                 index++;
                 int count = items.Length;
                 if (index >= count)
@@ -156,7 +156,7 @@ public class AchievementsInfo : ScriptableObject
                 }
                 else
                 {
-                    UserData.SetAchievementProgress(key, index, cache);
+                    UserData.SetAchievementProgress(key, index, progress);
                     UserData.SetAchievementIndex(key, index);
                 }
                 if (submitToRemoteService && !string.IsNullOrEmpty(achievementId))
