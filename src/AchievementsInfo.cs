@@ -160,7 +160,7 @@ public class AchievementsInfo : ScriptableObject
                     UserData.SetAchievementIndex(key, index);
                 }
                 if (submitToRemoteService && !string.IsNullOrEmpty(achievementId))
-                    ME.SocialService.SubmitAchievement(achievementId, IsCompleted() ? 1f : (float)index / (float)count);
+                    ME.SocialService.SubmitAchievement(achievementId, IsCompleted() ? 1f : (float)index / count);
                 return true;
             }
             return false;

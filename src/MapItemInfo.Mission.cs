@@ -135,7 +135,7 @@ public partial class MapItemInfo
 			
 			public float GetStarsCompletePercent()
 			{
-				return (float)GetCurrentScore() / (float)maxStarsScore;
+				return (float)GetCurrentScore() / maxStarsScore;
 			}
 
 			#endregion

@@ -97,7 +97,7 @@ public class Maps : MonoBehaviourExt
             }
         }
 
-        return (float)complete / (float)count;
+        return (float)complete / count;
     }
 
     public static MapItemInfo GetMultiplayerMap(int id)
