@@ -128,9 +128,7 @@ public class MissionsTasksModule : WindowModule {
 
 		if (this.initialized == true) return;
 
-		var itemInfo = Missions.itemInfo;
-		var currentTasks = itemInfo.GetTasksGroups();
-		this.InitTaskGroups(currentTasks);
+		this.InitTaskGroups(Missions.itemInfo.GetTasksGroups());
 
 		this.fired = false;
 		this.missionEnded = false;
@@ -406,10 +404,10 @@ public class MissionsTasksModule : WindowModule {
 			this.timeContainer.SetActive(false);
 
 		}
-		string seconds = string.Format(Localization.Localize("Missions.Game.Time.Label"), Strings.SecondsToTime(finishTimeRest));
+		string timeText = string.Format(Localization.Localize("Missions.Game.Time.Label"), Strings.SecondsToTime(finishTimeRest));
 		for (int i = 0; i < this.finishTime.Length; ++i) {
 			
-			this.finishTime[i].text = seconds;
+			this.finishTime[i].text = timeText;
 
 		}
 

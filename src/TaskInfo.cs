@@ -608,8 +608,7 @@ public class TaskInfo : TaskBase
 
     int GetPointsFromCount()
     {
-        CombosInfo.Item combosInfoItem = Combo.GetIdInfo(id);
-        return currentCount * combosInfoItem.GetPoints();
+        return currentCount * Combo.GetIdInfo(id).GetPoints();
     }
 
     public bool SetProgress(int count)
@@ -827,7 +826,6 @@ public class TaskInfo : TaskBase
 
     public override bool IsValid()
     {
-        bool isValid = true;
-        return count || timed || dont == isValid;
+        return count || timed || dont;
     }
 }
